@@ -1,0 +1,315 @@
+using AppUi.UserCtl;
+using CommunityToolkit.Maui.Views;
+using DevOpt;
+
+namespace AppUi.Views;
+
+public partial class Pg004 : ContentPage
+{
+    private TimerEx _tm;
+
+	private bool _auto = true;
+	bool _isRead = false;
+	private Dictionary<string, ChCnt> _chlist = new Dictionary<string, ChCnt>();
+
+	public Pg004()
+	{
+		InitializeComponent();
+        _tm = new TimerEx();
+        // Interval is in milliseconds; it sets the debounce window for slider edits before a
+        // limiter frame is sent.
+        _tm.Interval = 150;
+        _tm.AutoReset = true;
+        _tm.Elapsed += tm_Elapsed;
+        // These handlers are static events that are never removed, so they keep the page alive and
+        // still fire after it closes; _isRead is what gates the status updates.
+        BleOpt.DataReceived += onDataReceived;
+        BleOpt.DevLeaved += onDevLeaved;
+    }
+
+    private async Task InitiLmt()
+    {
+        await MainThread.InvokeOnMainThreadAsync(async () =>
+        {
+            DisplayInfo mainDisplayInfo = DeviceDisplay.Current.MainDisplayInfo;
+            double num = mainDisplayInfo.Width / mainDisplayInfo.Density;
+            // Fits three items per row into the screen width in device-independent units, after
+            // leaving 100 units of room and a 1.2 scale factor.
+            double num2 = (num / 1.2f - 100.0) / 3.0;
+            // Channels are numbered by index, so LimitList must hold "Out0" through "Out{count-1}"
+            // or the lookups below throw.
+            int count = CSysMess.Dm.LimitList.Count;
+            grdst.ColumnDefinitions.Clear();
+            // Clears the lookup table and the grid columns but not vsllmt or grdst's children, so
+            // each appearance appends another set of channels.
+            _chlist.Clear();
+            for (int i = 0; i < count; i++)
+            {
+                string chName = "Out" + i.ToString();
+                string text = "CH " + (i + 1).ToString();
+                ChCnt cnt = new ChCnt();
+                cnt.StyleId = chName;
+                _chlist.Add(chName, cnt);
+                LmtItem lmtItem = new LmtItem();
+                lmtItem.Name = chName + "_Thd";
+                lmtItem.Tag = "Thd";
+                lmtItem.WidthRequest = num2;
+                lmtItem.HeightRequest = 90.0;
+                lmtItem.Auto = false;
+                lmtItem.Margin = new Thickness(0.0, 10.0, 0.0, 10.0);
+                lmtItem.Output = chName;
+                lmtItem.Text = "Threshold";
+                lmtItem.MinValue = -60f;
+                lmtItem.MaxValue = 6f;
+                lmtItem.ValueChanged += item_ValueChanged;
+                lmtItem.ValueClicked += onValueClicked;
+                cnt.AddItem(lmtItem);
+                LmtItem lmtItem2 = new LmtItem();
+                lmtItem2.Name = chName + "_Atk";
+                lmtItem2.Tag = "Atk";
+                lmtItem2.WidthRequest = num2;
+                lmtItem2.HeightRequest = 90.0;
+                lmtItem2.Auto = true;
+                lmtItem2.Margin = new Thickness(20.0, 10.0, 0.0, 10.0);
+                lmtItem2.Output = chName;
+                lmtItem2.Text = "Attack";
+                lmtItem2.MinValue = 0f;
+                lmtItem2.MaxValue = 200f;
+                lmtItem2.ValueClicked += onValueClicked;
+                lmtItem2.ValueChanged += item_ValueChanged;
+                cnt.AddItem(lmtItem2);
+                LmtItem lmtItem3 = new LmtItem();
+                lmtItem3.Name = chName + "_Rel";
+                lmtItem3.Tag = "Rel";
+                lmtItem3.WidthRequest = num2;
+                lmtItem3.HeightRequest = 90.0;
+                lmtItem3.Auto = true;
+                lmtItem3.Margin = new Thickness(20.0, 10.0, 0.0, 10.0);
+                lmtItem3.Output = chName;
+                lmtItem3.Text = "Release";
+                lmtItem3.MinValue = 0f;
+                lmtItem3.MaxValue = 990f;
+                lmtItem3.ValueClicked += onValueClicked;
+                lmtItem3.ValueChanged += item_ValueChanged;
+                cnt.AddItem(lmtItem3);
+                lmtItem.Value = CSysMess.Dm.LimitList[chName].Thrd;
+                // Attack is stored in tenths, so a stored 125 shows as 12.5; every write back
+                // multiplies by 10 to keep that scale.
+                lmtItem2.Value = (float)CSysMess.Dm.LimitList[chName].Attack / 10f;
+                lmtItem3.Value = CSysMess.Dm.LimitList[chName].Release;
+                cnt.Text = text;
+                cnt.BackgroundColor = ((i % 2 == 0) ? Color.FromRgb(31, 29, 30) : Color.FromRgb(18, 18, 18));
+                vsllmt.Children.Add(cnt);
+                grdst.ColumnDefinitions.Add(new ColumnDefinition
+                {
+                    Width = new GridLength(1.0, GridUnitType.Star)
+                });
+                LmtSta lmtSta = new LmtSta();
+                lmtSta.Name = "sta_" + chName;
+                lmtSta.Text = text;
+                lmtSta.Output = chName;
+                lmtSta.Margin = new Thickness(0.0, 3.0, 0.0, 5.0);
+                lmtSta.WidthRequest = 40.0;
+                lmtSta.State = 0;
+                lmtSta.VerticalOptions = LayoutOptions.Fill;
+                grdst.SetColumn(lmtSta, i);
+                grdst.Children.Add(lmtSta);
+                // Yields between channels so the UI thread can draw as the list builds, at a cost
+                // of about 100 ms per channel.
+                await Task.Delay(100);
+            }
+        });
+        // Runs once the dispatched build has finished, so the spinner stays up until every channel
+        // exists.
+        pbar.IsRunning = false;
+        pbar.IsVisible = false;
+        grd.IsVisible = true;
+    }
+
+    private void onValueClicked(object sender, EventArgs e)
+    {
+        LmtItem lmtItem = sender as LmtItem;
+        PopKeyBoard popKeyBoard = new PopKeyBoard();
+        popKeyBoard.Places = 0;
+        popKeyBoard.TriView = lmtItem;
+        popKeyBoard.OptType = lmtItem.Tag.ToString();
+        popKeyBoard.MaxValue = lmtItem.MaxValue;
+        popKeyBoard.MinValue = lmtItem.MinValue;
+        popKeyBoard.Value = lmtItem.Value;
+        popKeyBoard.Places = 0;
+        popKeyBoard.ValueChanged += keyValueChanged;
+        this.ShowPopupAsync(popKeyBoard);
+    }
+
+    private void keyValueChanged(object sender, EventArgs e)
+    {
+        PopKeyBoard popKeyBoard = sender as PopKeyBoard;
+        LmtItem lmtItem = (LmtItem)popKeyBoard.TriView;
+        switch (popKeyBoard.OptType)
+        {
+            case "Thd":
+                lmtItem.Value = popKeyBoard.Value;
+                // A cast to short drops the fraction; the keypad is set to 0 decimal places, so
+                // none should arrive.
+                CSysMess.Dm.LimitList[lmtItem.Output].Thrd = (short)popKeyBoard.Value;
+                if (_auto)
+                {
+                    // Auto timing comes from this channel's high-pass Fc: 560 * Fc^-1.042. For Fc
+                    // = 100 that is about 4.6, which rounds to 5, giving Attack 50 (shown as 5.0)
+                    // and Release 80.
+                    double num = 560.0 * Math.Pow(CSysMess.Dm.HpList[lmtItem.Output].Fc, -1.042);
+                    // Rounds to a whole number through its text form; a result beyond the short
+                    // range makes Parse throw.
+                    short num2 = short.Parse(num.ToString("0"));
+                    // A high Fc drives the result below 0.5, which rounds to 0; the floor of 1
+                    // keeps attack and release nonzero.
+                    if (num2 < 1)
+                    {
+                        num2 = 1;
+                    }
+                    CSysMess.Dm.LimitList[lmtItem.Output].Attack = (short)(num2 * 10);
+                    // Release is always 16 times the rounded base, and Attack 10 times it in
+                    // tenths, so in auto mode the two stay in a fixed ratio.
+                    CSysMess.Dm.LimitList[lmtItem.Output].Release = (short)(16 * num2);
+                    ChCnt chCnt = _chlist[lmtItem.Output];
+                    ((LmtItem)chCnt.FindView(lmtItem.Output + "_Atk")).Value = (float)CSysMess.Dm.LimitList[lmtItem.Output].Attack / 10f;
+                    ((LmtItem)chCnt.FindView(lmtItem.Output + "_Rel")).Value = CSysMess.Dm.LimitList[lmtItem.Output].Release;
+                }
+                break;
+            case "Atk":
+                lmtItem.Value = popKeyBoard.Value;
+                CSysMess.Dm.LimitList[lmtItem.Output].Attack = (short)(popKeyBoard.Value * 10f);
+                break;
+            case "Rel":
+                lmtItem.Value = popKeyBoard.Value;
+                CSysMess.Dm.LimitList[lmtItem.Output].Release = (short)popKeyBoard.Value;
+                break;
+        }
+        byte[] rec = null;
+        // The channel number is parsed back out of the "OutN" key, so the key format set when the
+        // page builds its controls must stay as it is.
+        byte ch = byte.Parse(lmtItem.Output.Replace("Out", ""));
+        // Values typed on the keypad are sent at once, with no debounce, unlike slider changes.
+        AmFunBuild.LimitSet(CSysMess.Dm.DevInfo.ProId, 0, ch, CSysMess.Dm.LimitList[lmtItem.Output], needName: true, ref rec);
+    }
+
+    private void item_ValueChanged(object sender, EventArgs e)
+    {
+        LmtItem lmtItem = (LmtItem)sender;
+        string[] array = lmtItem.Name.Split('_');
+        if (lmtItem.Name.Contains("Thd"))
+        {
+            CSysMess.Dm.LimitList[array[0]].Thrd = (short)lmtItem.Value;
+            if (_auto)
+            {
+                double num = 560.0 * Math.Pow(CSysMess.Dm.HpList[array[0]].Fc, -1.042);
+                short num2 = short.Parse(num.ToString("0"));
+                if (num2 < 1)
+                {
+                    num2 = 1;
+                }
+                CSysMess.Dm.LimitList[array[0]].Attack = (short)(num2 * 10);
+                CSysMess.Dm.LimitList[array[0]].Release = (short)(16 * num2);
+                ChCnt chCnt = _chlist[array[0]];
+                ((LmtItem)chCnt.FindView(array[0] + "_Atk")).Value = (float)CSysMess.Dm.LimitList[array[0]].Attack / 10f;
+                ((LmtItem)chCnt.FindView(array[0] + "_Rel")).Value = CSysMess.Dm.LimitList[array[0]].Release;
+            }
+        }
+        else if (lmtItem.Name.Contains("Atk"))
+        {
+            CSysMess.Dm.LimitList[array[0]].Attack = (short)(lmtItem.Value * 10f);
+        }
+        else
+        {
+            CSysMess.Dm.LimitList[array[0]].Release = (short)lmtItem.Value;
+        }
+        // Slider drags only update the model and restart the timer; the send goes out when the
+        // timer fires, after input has paused.
+        _tm.Output = array[0];
+        // Only the last channel touched is kept in Output, so if two channels change within one
+        // interval, only the later one is sent.
+        _tm.Enabled = true;
+    }
+
+    private void tm_Elapsed(object? sender, System.Timers.ElapsedEventArgs e)
+    {
+        // Although AutoReset is on, turning the timer off here makes each change send once.
+        _tm.Enabled = false;
+        byte[] rec = null;
+        byte ch = byte.Parse(_tm.Output.Replace("Out", ""));
+        AmFunBuild.LimitSet(CSysMess.Dm.DevInfo.ProId, 0, ch, CSysMess.Dm.LimitList[_tm.Output], needName: true, ref rec);
+    }
+
+    protected override async void OnAppearing()
+    {
+        base.OnAppearing();
+        btn_Cnnt.Source = (CSysMess.Dm.Online ? "online" : "offline");
+        lbl_Dev.Text = CSysMess.Dm.DevName;
+        _isRead = true;
+        await InitiLmt();
+    }
+
+    protected override async void OnSizeAllocated(double width, double height)
+    {
+        base.OnSizeAllocated(width, height);
+    }
+
+    private async void OnCloseModalClicked(object sender, EventArgs e)
+    {
+        _isRead = false;
+        await Shell.Current.GoToAsync("..");
+    }
+
+    private void btn_Swt_SwitchChanged(object sender, EventArgs e)
+    {
+        _auto = btn_Swt.Auto;
+        foreach (IView child in vsllmt.Children)
+        {
+            if (child is ChCnt)
+            {
+                ChCnt chCnt = (ChCnt)child;
+                string styleId = chCnt.StyleId;
+                ((LmtItem)chCnt.FindView(styleId + "_Atk")).Auto = _auto;
+                ((LmtItem)chCnt.FindView(styleId + "_Rel")).Auto = _auto;
+            }
+        }
+    }
+
+    private void onDataReceived(byte[] write, byte[] recdata, ushort comId)
+    {
+        base.Dispatcher.Dispatch(delegate
+        {
+            // Ignores frames while the page is not showing and any command other than limiter
+            // status.
+            if (!_isRead || comId != 7937)
+            {
+                return;
+            }
+            foreach (IView child in grdst.Children)
+            {
+                if (child is LmtSta)
+                {
+                    LmtSta lmtSta = (LmtSta)child;
+                    // Reads the state the BLE layer has already stored; the payload passed in is
+                    // not parsed here.
+                    lmtSta.State = CSysMess.Dm.LmtStaList[lmtSta.Output].State;
+                }
+            }
+        });
+    }
+
+    private async void btn_Cnnt_Clicked(object sender, EventArgs e)
+    {
+        await Shell.Current.GoToAsync("..");
+        // Navigates away before rescanning, so this page is not showing during the scan.
+        AppCommon.ScandBle();
+    }
+
+    private void onDevLeaved(byte[] write, byte[] recdata, ushort comId)
+    {
+        base.Dispatcher.Dispatch(delegate
+        {
+            btn_Cnnt.Source = "offline";
+        });
+    }
+}
