@@ -1,4 +1,4 @@
-using CSysMess;
+using static DevOpt.CSysMess;
 
 namespace DevOpt
 {

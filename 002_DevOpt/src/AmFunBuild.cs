@@ -1,4 +1,4 @@
-using BleOpt;
+using static DevOpt.BleOpt;
 
 namespace DevOpt
 {

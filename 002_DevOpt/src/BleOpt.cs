@@ -1,12 +1,11 @@
-using AmAnalFuncs;
-using DevOpt.Common;
-using DevOpt.common;
+using DevOpt;
+using static DevOpt.CCommon;
 using Plugin.BLE.Abstractions;
 using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using static AmAnalFuncs.AmAnalFun;
+using static DevOpt.AmAnalFun;
 
 namespace DevOpt
 {

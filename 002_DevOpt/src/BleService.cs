@@ -7,7 +7,7 @@ using Plugin.BLE.Abstractions.EventArgs;
 using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Exceptions;
 
-using BleOpt;
+using static DevOpt.BleOpt;
 
 namespace DevOpt
 {
