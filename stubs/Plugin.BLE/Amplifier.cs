@@ -32,10 +32,12 @@ namespace Plugin.BLE
 
         readonly List<byte> _pending = new();
         readonly List<byte[]> _received = new();
-        readonly Service _service;
+        Service _service;
         Task _replies = Task.CompletedTask;
 
-        public Amplifier() { _service = new Service(this); }
+        // Each connection has its own GATT service, so notifications subscribed on an earlier
+        // connection end with it.
+        internal void Connect() => _service = new Service(this);
 
         public Guid Id { get; } = Guid.Parse("00000000-0000-0000-0000-0000000000a1");
         public string Name => "DSP AMP";

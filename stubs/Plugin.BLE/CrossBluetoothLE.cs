@@ -37,6 +37,7 @@ namespace Plugin.BLE
 
         public Task ConnectToDeviceAsync(IDevice device)
         {
+            CrossBluetoothLE.Amplifier.Connect();
             DeviceConnected?.Invoke(this, new DeviceEventArgs { Device = device });
             return Task.CompletedTask;
         }
