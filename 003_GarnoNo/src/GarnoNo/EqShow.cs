@@ -36,13 +36,13 @@ namespace GarnoNo
 
         private Color _eqBtnColor = Color.FromRgb(241, 209, 90);
         private Color _hpBtnColor= Color.FromRgb(241, 209, 90);
-        private bool _isEqDown;
-        private bool _isHlpDown;
+        protected bool _isEqDown;
+        protected bool _isHlpDown;
 
         private int _eqWidth = 10;
         private int _hlpWidth = 10;
 
-        private bool _isinit;
+        protected bool _isinit;
 
         private Color _activeItemColor = Color.FromRgb(241, 209, 90);
         public bool IsEqDown { get { return _isEqDown; } }
@@ -63,14 +63,14 @@ namespace GarnoNo
         private PointF _qpr;
         private int _optType;
         private bool _itemDrawImage;
-        private int _currEqIndex;
+        protected int _currEqIndex;
         public float _offsetX;
         public float _offsetY;
 
-        private List<Item> EqItems;
-        private List<Item> HlpItems;
+        protected List<Item> EqItems;
+        protected List<Item> HlpItems;
 
-        private int _seletType;
+        protected int _seletType;
         private Item _selectItem;
 
         #region 属性
@@ -257,7 +257,7 @@ namespace GarnoNo
         /// <summary>
         /// 显示均衡器背景区域高度
         /// </summary>
-        private float _tableHeight = 200;
+        protected float _tableHeight = 200;
 
         private int _decCount = 12;
 
@@ -277,23 +277,23 @@ namespace GarnoNo
         /// <summary>
         /// 对数坐标系统的对数尺度
         /// </summary>
-        private float[] _pStepList = new float[8];
+        protected float[] _pStepList = new float[8];
 
         /// <summary>
         /// PEQ显示棋子移动最小增益值
         /// </summary>
-        private int _minTickGain = -18;
-        private int _maxTickGain = 18;
+        protected int _minTickGain = -18;
+        protected int _maxTickGain = 18;
 
         /// <summary>
         /// PEQ允许数的最小增益值
         /// </summary>
-        private int _minGain = -15;
+        protected int _minGain = -15;
 
         /// <summary>
         /// PEQ允许数的最大增益值
         /// </summary>
-        private int _maxGain = 15;
+        protected int _maxGain = 15;
 
         /// <summary>
         /// PEQ的个数 默认31

@@ -1,5 +1,7 @@
 using System;
+#if ANDROID
 using Android.Views;
+#endif
 using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
@@ -7,8 +9,8 @@ using Microsoft.Maui.Graphics;
 namespace GarnoNo
 {
     /// <summary>
-    /// A GraphicsView that raises down, move and up events in device-independent units. It works
-    /// only on Android, where a native touch listener is attached.
+    /// A GraphicsView that raises down, move and up events in device-independent units. On Android
+    /// a native touch listener is attached; elsewhere GraphicsView's own interactions feed them.
     /// </summary>
     public class TouchGraphicsView : GraphicsView
     {
@@ -18,11 +20,19 @@ namespace GarnoNo
         int n;
         public TouchGraphicsView()
         {
+#if ANDROID
             // The native view exists only once a handler is assigned, so the listener is attached
             // on HandlerChanged rather than in the constructor.
             this.HandlerChanged += OnHandlerChanged;
+#else
+            // The interaction points are already in this view's device-independent units.
+            StartInteraction += (s, e) => OnTouchDown(e.Touches[0]);
+            DragInteraction += (s, e) => OnTouchMove(e.Touches[0]);
+            EndInteraction += (s, e) => OnTouchUp(e.Touches[0]);
+#endif
         }
 
+#if ANDROID
         private void OnHandlerChanged(object sender, EventArgs e)
         {
             // Runs again on every handler change; when the handler is removed, PlatformView is
@@ -32,6 +42,7 @@ namespace GarnoNo
                 pfView.SetOnTouchListener(new TouchListener(this));
             }
         }
+#endif
 
         internal void OnTouchDown(Point point)
         {

@@ -1,8 +1,10 @@
 #nullable disable
 namespace GarnoNo;
 
+#if ANDROID
 using Android.Views;
 using Android.Views.Animations;
+#endif
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
@@ -34,6 +36,7 @@ public class TouchImageButton : ImageButton
     /// </summary>
     public event EventHandler<Microsoft.Maui.Graphics.Point> TouchCancel;
 
+#if ANDROID
     /// <summary>
     ///     Called when the underlying platform handler is changed.
     ///     Attaches the Android touch listener to the native view.
@@ -47,6 +50,17 @@ public class TouchImageButton : ImageButton
         // Attach native touch listener when platform view is available
         (Handler?.PlatformView as Android.Views.View)?.SetOnTouchListener(new TouchListener(this));
     }
+#else
+    /// <summary>
+    ///     Off Android, ImageButton's own Pressed and Released carry no position, so the centre
+    ///     of the button (device-independent units, as on Android) is passed.
+    /// </summary>
+    public TouchImageButton()
+    {
+        Pressed += (s, e) => InvokeTouchEvent(new Point(Width / 2, Height / 2), TouchAction.Down);
+        Released += (s, e) => InvokeTouchEvent(new Point(Width / 2, Height / 2), TouchAction.Up);
+    }
+#endif
 
     /// <summary>
     ///     Invokes the appropriate touch event with the given screen position.
@@ -85,6 +99,7 @@ public class TouchImageButton : ImageButton
         }
     }
 
+#if ANDROID
     /// <summary>
     ///     Native Android touch listener wrapper.
     ///     Bridges Android <see cref="MotionEventActions" /> into MAUI touch events.
@@ -154,6 +169,7 @@ public class TouchImageButton : ImageButton
             return false;
         }
     }
+#endif
 
     /// <summary>
     ///     Represents the type of touch interaction detected by the button.

@@ -1,3 +1,4 @@
+#if ANDROID
 using Android.Views;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
@@ -45,3 +46,4 @@ namespace GarnoNo
         }
     }
 }
+#endif
