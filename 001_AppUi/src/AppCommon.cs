@@ -8,7 +8,7 @@ using System.Net.Http;
 using System.Text;
 using System.Text.Json;
 using DevOpt;
-using DevOpt.BleOpt;
+using static DevOpt.BleOpt;
 using Microsoft.Maui.Storage;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;

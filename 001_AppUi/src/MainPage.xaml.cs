@@ -3,16 +3,18 @@ using System.Globalization;
 using AppUi.Modes;
 using AppUi.UserCtl;
 using AppUi.Views;
+#if ANDROID
 using Android.Content;
 using Android.Service.QuickSettings;
 using Android.Views;
+#endif
 using CommunityToolkit.Maui.Views;
 using DevOpt;
 using GarnoNo;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Graphics;
-using Java.Interop;
 #if ANDROID
+using Java.Interop;
 using Android.Media.Audiofx;
 using Android.Widget;
 using Microsoft.Maui.Platform;

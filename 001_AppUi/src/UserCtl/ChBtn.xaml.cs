@@ -1,6 +1,5 @@
 namespace AppUi.UserCtl;
 
-[XamlFilePath("UserCtl\\ChBtn.xaml")]
 public partial class ChBtn
 {
     string _channel = "Out0";

@@ -1,4 +1,3 @@
-using HW001_DevOpt;
 
 namespace AppUi.UserCtl;
 

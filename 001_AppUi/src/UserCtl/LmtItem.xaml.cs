@@ -1,11 +1,4 @@
 using System.ComponentModel;
-using ElneRen;
-using ElneRen.Dev;
-using ElneRen.Dev.Protocol.Automation;
-using ElneRen.FileSystem;
-using ElneRen.FileSystem.ConfigurationFile;
-using ElneRen.Math;
-using ElneRen.Security;
 using Microsoft.Maui.Controls;
 
 namespace AppUi.UserCtl;

@@ -2,7 +2,8 @@ using System;
 
 using GarnoNo;
 
-using M = Microsoft.Maui;
+using M = Microsoft.Maui.Graphics;
+using Font = Microsoft.Maui.Graphics.Font;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 

@@ -1,10 +1,13 @@
 using Microsoft.Maui.Graphics;
 using GarnoNo;
+#if ANDROID
 using Android.Views;
+#endif
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics.Platform;
 using Microsoft.Maui.Platform;
 using System.Reflection;
+using IImage = Microsoft.Maui.Graphics.IImage;
 
 namespace AppUi.UserCtl
 {
@@ -91,11 +94,15 @@ namespace AppUi.UserCtl
             {
                 // Stops the parent, for example a ScrollView, from taking the gesture while the
                 // thumb is dragged.
+#if ANDROID
                 if (Handler.PlatformView is Android.Views.View view)
                 {
                     if (view.Parent != null)
                         view.Parent.RequestDisallowInterceptTouchEvent(true);
                 }
+#else
+                holdScroll(true);
+#endif
                 // Units per pixel; a 300-wide view with range 75 gives 0.25, so a 40 px move
                 // changes the value by 10.
                 float sv = (float)((_max - _min) / Width);
@@ -114,23 +121,40 @@ namespace AppUi.UserCtl
             }
             else
             {
+#if ANDROID
                 if (Handler.PlatformView is Android.Views.View view)
                 {
                     if (view.Parent != null)
                         view.Parent.RequestDisallowInterceptTouchEvent(false);
                 }
+#endif
             }
         }
         private void TouchUpEx(object sender, Point e)
         {
             _isdown = false;
             // Lets the parent intercept touches again once the finger lifts.
+#if ANDROID
             if (Handler.PlatformView is Android.Views.View view)
             {
                 if (view.Parent != null)
                     view.Parent.RequestDisallowInterceptTouchEvent(false);
             }
+#else
+            holdScroll(false);
+#endif
         }
+#if !ANDROID
+        ScrollOrientation? _slvOrientation;
+        // Off Android the ScrollView itself stops scrolling while the thumb is held (as GarnoNo's EqList does).
+        void holdScroll(bool hold)
+        {
+            if (_slv == null || hold == (_slvOrientation != null)) return;
+            if (hold) _slvOrientation = _slv.Orientation;
+            _slv.Orientation = hold ? ScrollOrientation.Neither : _slvOrientation.Value;
+            if (!hold) _slvOrientation = null;
+        }
+#endif
         private void TouchDownEx(object sender, Point e)
         {
             // A drag only starts when the touch lands on the thumb; touching the bare track does

@@ -27,7 +27,9 @@ public partial class Pg001 : ContentPage
         DevOpt.BleOpt.DevLeaved += new DevOpt.BleOpt.IoEvents(this.onDevLeaved);
 
 
+#if ANDROID
         Platform.CurrentActivity.Window.SetFlags(Android.Views.WindowManagerFlags.LayoutNoLimits, Android.Views.WindowManagerFlags.LayoutNoLimits);
+#endif
     }
 
 

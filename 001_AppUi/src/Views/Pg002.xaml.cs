@@ -1,6 +1,7 @@
 using AppUi.UserCtl;
 using DevOpt;
 using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Layouts;
 using System.Timers;
 using static DevOpt.BleOpt;
 using static DevOpt.CSysMess;

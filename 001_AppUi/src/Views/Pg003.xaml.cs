@@ -2,15 +2,16 @@ using GarnoNo;
 using DevOpt;
 using System.Data;
 using System.Collections.ObjectModel;
-using AppCommon = AppUi.Common;
 using AppUi.UserCtl;
 using AppUi.Modes;
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Graphics.Platform;
 using Microsoft.Maui;
 using System;
+#if ANDROID
 using Android.Views;
 using Android.Util;
+#endif
 namespace AppUi.Views;
 
 public partial class Pg003 : ContentPage
@@ -451,7 +452,9 @@ public partial class Pg003 : ContentPage
 
         if (menu.ToString() == "OK")
         {
+#if ANDROID
             Platform.CurrentActivity?.Window?.SetFlags(WindowManagerFlags.LayoutNoLimits, WindowManagerFlags.LayoutNoLimits);
+#endif
             await DisplayAlert("Tips", "Channel copy successful!", "OK");
         }
 

@@ -190,7 +190,7 @@ public partial class Pg004 : ContentPage
         // page builds its controls must stay as it is.
         byte ch = byte.Parse(lmtItem.Output.Replace("Out", ""));
         // Values typed on the keypad are sent at once, with no debounce, unlike slider changes.
-        AmFunBuild.LimitSet(CSysMess.Dm.DevInfo.ProId, 0, ch, CSysMess.Dm.LimitList[lmtItem.Output], needName: true, ref rec);
+        AmFunBuild.LimitSet(CSysMess.Dm.DevInfo.ProId, 0, ch, CSysMess.Dm.LimitList[lmtItem.Output], send: true, ref rec);
     }
 
     private void item_ValueChanged(object sender, EventArgs e)
@@ -237,7 +237,7 @@ public partial class Pg004 : ContentPage
         _tm.Enabled = false;
         byte[] rec = null;
         byte ch = byte.Parse(_tm.Output.Replace("Out", ""));
-        AmFunBuild.LimitSet(CSysMess.Dm.DevInfo.ProId, 0, ch, CSysMess.Dm.LimitList[_tm.Output], needName: true, ref rec);
+        AmFunBuild.LimitSet(CSysMess.Dm.DevInfo.ProId, 0, ch, CSysMess.Dm.LimitList[_tm.Output], send: true, ref rec);
     }
 
     protected override async void OnAppearing()

@@ -153,9 +153,11 @@ public partial class Pg005 : ContentPage
     }
     async void btn_Rst_Clicked(object sender, EventArgs e)
     {
+#if ANDROID
         var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
         // Sets the Android window to LayoutNoLimits before the alert is shown.
         activity.Window.SetFlags(Android.Views.WindowManagerFlags.LayoutNoLimits, Android.Views.WindowManagerFlags.LayoutNoLimits);
+#endif
         bool answer = await DisplayAlert("Question", "Reset all equalization for this channel?", "Yes", "Cancel");
         if (!answer) return;
         DataRow[] rs = AppCommon.DeviceDt.Select("proid" + "='" + CSysMess.Dm.DevInfo.ProId.ToString() + "'");

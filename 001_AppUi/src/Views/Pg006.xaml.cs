@@ -162,7 +162,9 @@ public partial class Pg006 : ContentPage
 
     private async void btn_Rst_Clicked(object sender, EventArgs e)
     {
+#if ANDROID
         Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.Window.SetFlags(Android.Views.WindowManagerFlags.KeepScreenOn, Android.Views.WindowManagerFlags.KeepScreenOn);
+#endif
         bool t = await this.DisplayAlert("Question", "Reset all equalization for this channel?", "Yes", "Cancel");
         if (!t)
         {

@@ -23,7 +23,9 @@ public partial class PopKeyBoard : Popup
 	{
         InitializeComponent();
         // 設置最頂層
+#if ANDROID
         Platform.CurrentActivity.Window.SetFlags(Android.Views.WindowManagerFlags.LayoutInScreen, Android.Views.WindowManagerFlags.LayoutInScreen);
+#endif
 
         // 設置大小
         var display = DeviceDisplay.Current.MainDisplayInfo;

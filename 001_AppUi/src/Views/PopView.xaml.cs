@@ -21,7 +21,9 @@ public partial class PopView : Popup
         Opened += onOpened;
         // KeepScreenOn is set on the whole Android activity window and is never cleared here, so
         // it stays on after the popup closes.
+#if ANDROID
         Microsoft.Maui.ApplicationModel.Platform.CurrentActivity!.Window!.SetFlags(Android.Views.WindowManagerFlags.KeepScreenOn, Android.Views.WindowManagerFlags.KeepScreenOn);
+#endif
     }
 
     /// <summary>
