@@ -1,7 +1,11 @@
 // Starts the app once per test run as the start example does, on the phone-platform stand-in (the
-// app keeps its model, queue and BLE service in statics, as one process on a phone does).
+// app keeps its model, queue and BLE service in statics, as one process on a phone does), and walks
+// the user's way to the states the job tests start from.
 using AppUi;
+using AppUi.Views;
+using DevOpt;
 using Phone;
+using Plugin.BLE;
 
 static class AppSession
 {
@@ -12,7 +16,67 @@ static class AppSession
         return AppCommon.MainPage;
     });
 
-    public static MainPage Main => Started.Value;
+    public static Amplifier Amp => CrossBluetoothLE.Amplifier;
 
     public static T Find<T>(string name, Element scope = null) where T : Element => PhoneHost.Find<T>(name, scope);
+
+    public static string ImageOf(ImageButton button) => PhoneHost.Run(() => ((FileImageSource)button.Source).File);
+
+    /// <summary>The main page, shown, with no popup open, offline, and the amplifier as it starts.</summary>
+    public static MainPage Home()
+    {
+        var main = Started.Value;
+        PhoneHost.Run(() => { foreach (var p in CommunityToolkit.Maui.Views.Popup.OpenPopups.ToList()) p.CloseAsync(); });
+        if (PhoneHost.CurrentPage != main)
+        {
+            PhoneHost.Run(() => Shell.Current.Navigation.PopToRootAsync());
+            PhoneHost.WaitUntil(() => PhoneHost.CurrentPage == main);
+        }
+        if (CSysMess.Dm.Online)
+        {
+            PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
+            PhoneHost.WaitUntil(() => !CSysMess.Dm.Online && BleOpt.DataList.Count == 0);
+        }
+        // The product chosen again: a fresh model, as at start.
+        PhoneHost.Tap(Find<Label>("lbl_Dev"));
+        PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PopDevList);
+        PhoneHost.Pick(Find<ListView>("lv"), 0);
+        PhoneHost.WaitUntil(() => PhoneHost.CurrentPage == main);
+        Amp.ProductId = 0xF183;
+        PhoneHost.Alerts.Clear();
+        return main;
+    }
+
+    /// <summary>From the main page: the connect icon, the amplifier picked from PgBle, its settings read;
+    /// returns once PgPwSet is shown.</summary>
+    public static PgPwSet ConnectToPassword()
+    {
+        Home();
+        Amp.ClearReceived();
+        PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
+        PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PgBle && BleOpt.Ble.Devices.Count > 0);
+        PhoneHost.Pick(Find<ListView>("DevicesListView"), 0);
+        PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PgPwSet, 10000);
+        return (PgPwSet)PhoneHost.CurrentPage;
+    }
+
+    /// <summary>Connected and unlocked with the amplifier's password (it reports none): back on the main page.</summary>
+    public static MainPage Connect()
+    {
+        ConnectToPassword();
+        PhoneHost.Tap(Find<Button>("btn_Ok"));
+        PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is MainPage && CSysMess.Dm.Online);
+        Amp.ClearReceived();
+        return Started.Value;
+    }
+
+    /// <summary>The frames the amplifier received with function code func.</summary>
+    public static byte[][] Received(ushort func) => Amp.Received.Where(f => BitConverter.ToUInt16(f, 4) == func).ToArray();
+
+    /// <summary>Waits until the amplifier has received a frame with function code func, and returns the last.</summary>
+    public static byte[] WaitFor(ushort func, int timeoutMs = 5000)
+    {
+        PhoneHost.WaitUntil(() => Received(func).Length > 0, timeoutMs);
+        return Received(func)[^1];
+    }
 }

@@ -9,7 +9,7 @@ public class StartTests
     [Fact]
     public void StartShowsTheMainPageOfTheDefaultProductOffline()
     {
-        _ = AppSession.Main;
+        AppSession.Home();
         var dm = CSysMess.Dm;
         Assert.Equal(61827, dm.DevInfo.ProId);
         Assert.Equal(Enumerable.Range(0, 8).Select(i => "Out" + i), dm.ChGainList.Keys);

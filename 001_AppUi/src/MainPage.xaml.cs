@@ -260,6 +260,14 @@ public partial class MainPage : ContentPage
         }
     }
 
+    //Product name: choose the DSP model while offline
+    private async void lbl_Dev_Tapped(object sender, TappedEventArgs e)
+    {
+        if (_isRead || CSysMess.Dm.Online) return;
+
+        await Shell.Current.GoToAsync(nameof(PopDevList));
+    }
+
     //Connect buttons
     private async void btn_Cnnt_Pressed(object sender, EventArgs e)
     {

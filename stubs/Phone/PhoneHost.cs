@@ -38,6 +38,8 @@ public static partial class PhoneHost
 
     static PhoneHost()
     {
+        // A phone's eight cores: the app's send loop holds a pool thread for good, and its awaits need others.
+        ThreadPool.SetMinThreads(8, 8);
         DispatcherProvider.SetCurrent(Ui);
         Internal(typeof(MainThread), "SetCustomImplementation", () => !Ui.IsDispatchRequired, (Action<Action>)(a => Ui.Dispatch(a)));
         Internal(typeof(DeviceDisplay), "SetCurrent", new Essentials());

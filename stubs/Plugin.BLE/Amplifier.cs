@@ -33,11 +33,18 @@ namespace Plugin.BLE
         readonly List<byte> _pending = new();
         readonly List<byte[]> _received = new();
         Service _service;
-        Task _replies = Task.CompletedTask;
+        // The amplifier's own radio: replies go out from its own thread, in the order the frames came.
+        readonly System.Collections.Concurrent.BlockingCollection<byte[]> _replies = new();
 
         // Each connection has its own GATT service, so notifications subscribed on an earlier
         // connection end with it.
         internal void Connect() => _service = new Service(this);
+
+        public Amplifier()
+        {
+            new Thread(() => { foreach (var reply in _replies.GetConsumingEnumerable()) _service.Notify.Update(reply); })
+                { IsBackground = true, Name = "Amplifier" }.Start();
+        }
 
         public Guid Id { get; } = Guid.Parse("00000000-0000-0000-0000-0000000000a1");
         public string Name => "DSP AMP";
@@ -66,9 +73,8 @@ namespace Plugin.BLE
                     _pending.RemoveRange(0, frame.Length);
                     _received.Add(frame);
                     Console.WriteLine("Amplifier received: " + BitConverter.ToString(frame).Replace('-', ' '));
-                    byte[] reply = Answer(frame);
-                    // Notified after WriteAsync has returned, in the order the frames came.
-                    _replies = _replies.ContinueWith(_ => _service.Notify.Update(reply));
+                    // Notified after WriteAsync has returned.
+                    _replies.Add(Answer(frame));
                 }
             }
         }
