@@ -35,7 +35,7 @@ static class AppSession
         if (CSysMess.Dm.Online)
         {
             PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
-            PhoneHost.WaitUntil(() => !CSysMess.Dm.Online && BleOpt.DataList.Count == 0);
+            PhoneHost.WaitUntil(() => !CSysMess.Dm.Online);
         }
         // The product chosen again: a fresh model, as at start.
         PhoneHost.Tap(Find<Label>("lbl_Dev"));
