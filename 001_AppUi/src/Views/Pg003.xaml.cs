@@ -423,9 +423,9 @@ public partial class Pg003 : ContentPage
         _tm.Enabled = true;
     }
     /// <summary>
-    /// A null result means the popup was dismissed. Otherwise both filters of the source channel
-    /// are copied to each target and written to the device one channel at a time, and the success
-    /// message appears only when the result is "OK".
+    /// Only the result "OK" (Copy with a source and a target) copies: both filters of the source
+    /// channel go to each target, written to the device one channel at a time, and the success
+    /// message appears. A dismissal (null) or Cancel ("NO") leaves the channels as they are.
     /// </summary>
     private async void btn_Copy_Clicked(object sender, EventArgs e)
     {
@@ -437,7 +437,7 @@ public partial class Pg003 : ContentPage
         popCopy.Size = new Size((float)screenWidth / 3, (float)screenHeight);
         popCopy.ChNum = CSysMess.Dm.HpList.Count;
         var menu = await this.ShowPopupAsync(popCopy);
-        if (menu == null) { return; }
+        if (menu?.ToString() != "OK") { return; }
         string fromChn = popCopy.FromChn;
         foreach (var toChn in popCopy.ToChnList)
         {
