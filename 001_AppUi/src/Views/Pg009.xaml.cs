@@ -214,7 +214,8 @@ public partial class Pg009 : ContentPage
         {
             string FileName = Path.GetFileName(filepath);
 
-            string[] values = FileName.Split('.');
+            // <name>.<product id>: the name may hold dots itself.
+            string[] values = [Path.GetFileNameWithoutExtension(FileName), Path.GetExtension(FileName).TrimStart('.')];
             if (values[1] == CSysMess.Dm.DevInfo.ProId.ToString())
             {
                 var item = new UserCtl.PstItem();

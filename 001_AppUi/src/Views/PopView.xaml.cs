@@ -128,10 +128,10 @@ public partial class PopView : Popup
                     }            
                 }
                 rt += $"{Ci}" + "  ";
-                // A channel with no non-zero mixer gain gets its label but no line break, so the
-                // next channel follows on the same line. The slice removes the trailing '+'.
+                // The slice removes the trailing '+'; a channel with no route ends its line too.
                 if (!ln.Equals(""))
-                    rt += ln[..^1] + "\r\n";
+                    rt += ln[..^1];
+                rt += "\r\n";
                 gain += $"{Ci}" + $"  [ {(fc.Presets[0].ChGainList[i].Gain / 100f).ToString()}dB ]\r\n";
                 Cross += $"{Ci}";                
                 if (fc.Presets[0].HpList[i].Bypass==0)
