@@ -32,6 +32,7 @@ public class ConnectTests
     {
         var model = Home() is not null ? CSysMess.Dm : null;
         Amp.ProductId = 0x1234;
+        Amp.ClearReceived(); // frames an earlier test left
         PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PgBle && BleOpt.Ble.Devices.Count > 0);
         PhoneHost.Pick(Find<ListView>("DevicesListView"), 0);
