@@ -63,10 +63,9 @@ public class ConnectTests
         Assert.True(CSysMess.Dm.Online);
         Assert.True(OnlineIcon);
         // The one-second poll: voltage, limiter state (8 outputs) and input clip (2).
-        WaitFor(0x1F03, 3000);
-        Assert.Equal("55-FF-83-F1-01-20-00-00-00-00", BitConverter.ToString(Received(0x2001)[0]));
-        Assert.Equal("55-FF-83-F1-01-1F-01-00-08-F8-FF", BitConverter.ToString(Received(0x1F01)[0]));
-        Assert.Equal("55-FF-83-F1-03-1F-01-00-02-FE-FF", BitConverter.ToString(Received(0x1F03)[0]));
+        Assert.Equal("55-FF-83-F1-01-20-00-00-00-00", BitConverter.ToString(WaitFor(0x2001, 3000)));
+        Assert.Equal("55-FF-83-F1-01-1F-01-00-08-F8-FF", BitConverter.ToString(WaitFor(0x1F01, 3000)));
+        Assert.Equal("55-FF-83-F1-03-1F-01-00-02-FE-FF", BitConverter.ToString(WaitFor(0x1F03, 3000)));
     }
 
     [Fact]
