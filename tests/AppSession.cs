@@ -22,7 +22,7 @@ static class AppSession
 
     public static string ImageOf(ImageButton button) => PhoneHost.Run(() => ((FileImageSource)button.Source).File);
 
-    /// <summary>The main page, shown, with no popup open, offline, and the amplifier as it starts.</summary>
+    /// <summary>The main page, shown, with no popup open, offline, a fresh model, and the amplifier as it starts.</summary>
     public static MainPage Home()
     {
         var main = Started.Value;
@@ -43,6 +43,7 @@ static class AppSession
         PhoneHost.Pick(Find<ListView>("lv"), 0);
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage == main);
         Amp.ProductId = 0xF183;
+        Amp.ClearReceived();
         PhoneHost.Alerts.Clear();
         return main;
     }
@@ -52,7 +53,6 @@ static class AppSession
     public static PgPwSet ConnectToPassword()
     {
         Home();
-        Amp.ClearReceived();
         PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PgBle && BleOpt.Ble.Devices.Count > 0);
         PhoneHost.Pick(Find<ListView>("DevicesListView"), 0);

@@ -31,9 +31,7 @@ public class ConnectTests
     public void AnUnknownProductStaysOfflineWithTheOldModel()
     {
         var model = Home() is not null ? CSysMess.Dm : null;
-        Amp.ClearReceived();   // frames of an earlier test
         Amp.ProductId = 0x1234;
-        Amp.ClearReceived(); // frames an earlier test left
         PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PgBle && BleOpt.Ble.Devices.Count > 0);
         PhoneHost.Pick(Find<ListView>("DevicesListView"), 0);
