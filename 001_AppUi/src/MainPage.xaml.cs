@@ -100,7 +100,7 @@ public partial class MainPage : ContentPage
         try
         {
             CSysMess.Dm = AppCommon.InlitDevMess(pid);
-            CSysMess.Dm.DevInfo.ProId = proid;
+            CSysMess.Dm.DevInfo.ProId = pid;
 
             foreach (var k in CSysMess.Dm.OutModeList.Keys)
             {
@@ -182,7 +182,7 @@ public partial class MainPage : ContentPage
             }
 
             //Main Gain
-            bar_Main.Value = CSysMess.Dm.MainGain.Gain/100;
+            bar_Main.Value = CSysMess.Dm.MainGain.Gain/100f;
 
             //Noise gate
             bar_Ng.Value = CSysMess.Dm.NoiseGate.Thd;
@@ -304,7 +304,7 @@ public partial class MainPage : ContentPage
     {
         if (_isRead)
         {
-            bar_Main.Value = CSysMess.Dm.MainGain.Gain / 100;
+            bar_Main.Value = CSysMess.Dm.MainGain.Gain / 100f;
             return;
         }
 
@@ -564,13 +564,13 @@ public partial class MainPage : ContentPage
         if (result == false) return;
 
         byte[] data=null;
-        AmFunBuild.FacReset(CSysMess.Dm.DevInfo.ProId, true, ref data);
+        AmFunBuild.FacReset(CSysMess.Dm.DevInfo.ProId, false, ref data);
         _datalist = AppCommon.GetDevAllData(0);
         pbar.IsVisible = true;
         pbar.IsRunning = true;
 
         _isRead = true;
-        BleOpt.DataList.Enqueue(_datalist.Dequeue());
+        BleOpt.DataList.Enqueue(data);
     }
 	
 	private void btn_EqPar_Clicked(object sender, EventArgs e)
