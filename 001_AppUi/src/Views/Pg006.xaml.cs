@@ -149,7 +149,7 @@ public partial class Pg006 : ContentPage
         // 350 and a Q of 1.41 becomes 141; every display path divides by 100f to undo this.
         CSysMess.Dm.EqList[_chn][e.Index].Gain = (short)(this.eq.MainPeqList[e.Index].Gain * 100);
         CSysMess.Dm.EqList[_chn][e.Index].Fc = Convert.ToUInt16(this.eq.MainPeqList[e.Index].Fc);
-        CSysMess.Dm.EqList[_chn][e.Index].Q = (short)(this.eq.MainPeqList[e.Index].Q * 100);
+        CSysMess.Dm.EqList[_chn][e.Index].Q = Convert.ToInt16(this.eq.MainPeqList[e.Index].Q * 100);
 
         this.upd_Fc.Value = CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Fc;
         this.upd_Q.Value = CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q / 100f;
@@ -401,7 +401,8 @@ public partial class Pg006 : ContentPage
     {
         PopCopy pop = new PopCopy();
         pop.ChNum = CSysMess.Dm.HpList.Count;
-        await this.ShowPopupAsync(pop);
+        pop.ParentPage = this;
+        if (await this.ShowPopupAsync(pop) as string != "OK") return;
         string formCh = pop.FromChn;
         List<string> toChList = pop.ToChnList;
         foreach (var chn in toChList)
@@ -438,7 +439,7 @@ public partial class Pg006 : ContentPage
     private void upd_Q_ValueChanged(object sender, EventArgs e)
     {
         // The Q field holds the real value, for example 0.71, which is stored as 71.
-        CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q = (short)(this.upd_Q.Value * 100);
+        CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q = Convert.ToInt16(this.upd_Q.Value * 100);
 
         this.eq.setEq(eq.CurrEqIndex, CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Type
             , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Fc
@@ -499,7 +500,7 @@ public partial class Pg006 : ContentPage
         else
         {
             this.upd_Q.Value = pop.Value;
-            CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q = (short)(this.upd_Q.Value * 100);
+            CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q = Convert.ToInt16(this.upd_Q.Value * 100);
 
             this.eq.setEq(eq.CurrEqIndex, CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Type
                 , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Fc

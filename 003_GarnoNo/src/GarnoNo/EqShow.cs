@@ -368,9 +368,9 @@ namespace GarnoNo
             }
             // One output sample per horizontal pixel across the three decades, plus two.
             _pixl = (int)_offsetX * 3 + 2;
-            // Before layout the size can be negative. Returning here leaves _isinit false, so the
-            // next size allocation tries again.
-            if (_pixl < 0)
+            // Before layout the size can be negative, and a scroll view's first pass gives no height.
+            // Returning here leaves _isinit false, so the next size allocation tries again.
+            if (_pixl < 0 || _tableHeight <= 0)
             {
                 return;
             }
