@@ -17,10 +17,7 @@ public class EqPageTests
     /// <summary>Connected, on the EQ page the menu button opens, its graph laid out.</summary>
     static EqList Open<TPage>(string menu)
     {
-        // Home() waits for an empty send queue after disconnecting, but a poll that fires as the
-        // link goes down leaves its frames queued (the app clears them on the next connect): retry.
-        try { Connect(); }
-        catch (TimeoutException) when (!CSysMess.Dm.Online && BleOpt.DataList.Count > 0) { Connect(); }
+        Connect();
         PhoneHost.Tap(Find<MenuBtn>(menu));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is TPage && Find<EqList>("eq").Width > 0);
         return Find<EqList>("eq");
