@@ -31,6 +31,7 @@ public class ConnectTests
     public void AnUnknownProductStaysOfflineWithTheOldModel()
     {
         var model = Home() is not null ? CSysMess.Dm : null;
+        Amp.ClearReceived();
         Amp.ProductId = 0x1234;
         PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PgBle && BleOpt.Ble.Devices.Count > 0);

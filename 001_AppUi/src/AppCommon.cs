@@ -1340,7 +1340,10 @@ namespace AppUi
         public static async void ScandBle()
         {
             if (Ble.IsConnected)
+            {
                 await Ble.DisconnectDeviceAsync();
+                CSysMess.Dm.Online = false;
+            }
             await Microsoft.Maui.Controls.Shell.Current.GoToAsync("PgBle");
         }
         #endregion
