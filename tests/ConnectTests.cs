@@ -30,8 +30,8 @@ public class ConnectTests
     [Fact]
     public void AnUnknownProductStaysOfflineWithTheOldModel()
     {
-        var model = Home() is not null ? CSysMess.Dm : null;
-        Amp.ClearReceived();
+        Home();
+        var model = CSysMess.Dm;
         Amp.ProductId = 0x1234;
         PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PgBle && BleOpt.Ble.Devices.Count > 0);
