@@ -70,6 +70,16 @@ static class AppSession
         return Started.Value;
     }
 
+    /// <summary>A frame to the start product: header, function, length, payload, checksum.</summary>
+    public static byte[] Frame(ushort func, params byte[] payload) => new byte[] { 0x55, 0xFF, 0x83, 0xF1 }
+        .Concat(BitConverter.GetBytes(func)).Concat(BitConverter.GetBytes((ushort)payload.Length)).Concat(payload)
+        .Concat(BitConverter.GetBytes((ushort)-payload.Sum(b => b))).ToArray();
+
+    public static string Hex(byte[] frame) => BitConverter.ToString(frame);
+
+    /// <summary>The frames the amplifier received, less MainPage's one-second poll.</summary>
+    public static byte[][] Commands => Amp.Received.Where(f => BitConverter.ToUInt16(f, 4) is not (0x2001 or 0x1F01 or 0x1F03)).ToArray();
+
     /// <summary>The frames the amplifier received with function code func.</summary>
     public static byte[][] Received(ushort func) => Amp.Received.Where(f => BitConverter.ToUInt16(f, 4) == func).ToArray();
 

@@ -12,7 +12,6 @@ using static AppSession;
 public class CrossoverTests
 {
     static EqList Eq => Find<EqList>("eq", PhoneHost.CurrentPage);
-    static string Hex(byte[] frame) => BitConverter.ToString(frame);
     static ushort Fc(byte[] frame) => BitConverter.ToUInt16(frame, 10);
     static string Shown(string upt) => PhoneHost.Run(() => Find<Button>("lbl_Text", Find<UpdText>(upt, PhoneHost.CurrentPage)).Text);
     static string TypeShown(string dwn) => PhoneHost.Run(() => Find<DownBtn>(dwn, PhoneHost.CurrentPage).Text);

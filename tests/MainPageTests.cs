@@ -11,17 +11,7 @@ using static AppSession;
 
 public class MainPageTests
 {
-    static readonly ushort[] Poll = { 0x2001, 0x1F01, 0x1F03 };
-
-    // A frame to the default product: header, function, length, payload, checksum (minus the payload's sum).
-    static string Frame(ushort func, params byte[] payload) => BitConverter.ToString(new byte[] { 0x55, 0xFF, 0x83, 0xF1 }
-        .Concat(BitConverter.GetBytes(func)).Concat(BitConverter.GetBytes((ushort)payload.Length)).Concat(payload)
-        .Concat(BitConverter.GetBytes((ushort)-payload.Sum(b => b))).ToArray());
-
-    static string Hex(byte[] frame) => BitConverter.ToString(frame);
-
-    // The frames the amplifier received, less the one-second poll.
-    static string[] Sent => Amp.Received.Where(f => !Poll.Contains(BitConverter.ToUInt16(f, 4))).Select(Hex).ToArray();
+    static string[] Sent => Commands.Select(Hex).ToArray();
 
     static PgBar Bar(string name) => Find<PgBar>("bar", Find<NoTrackBar>(name));
 
@@ -82,7 +72,7 @@ public class MainPageTests
         var bar = Bar("bar_Main");
         Drag(bar, 66, -10.5f); // 0 dB to -10.5 dB of the -60..6 range
         Assert.Equal(-1050, CSysMess.Dm.MainGain.Gain);
-        Assert.Equal(Frame(0x1101, 0xE6, 0xFB, 0, 0), Hex(WaitFor(0x1101)));
+        Assert.Equal(Hex(Frame(0x1101, 0xE6, 0xFB, 0, 0)), Hex(WaitFor(0x1101)));
         Assert.Single(Received(0x1101));
 
         // The level comes back as it was set when the page shows again.
@@ -96,11 +86,11 @@ public class MainPageTests
         Amp.ClearReceived();
         PhoneHost.Tap(Find<ImageButton>("btn_Mute"));
         Assert.Equal("ismute", ImageOf(Find<ImageButton>("btn_Mute")));
-        Assert.Equal(Frame(0x1101, 0xE6, 0xFB, 1, 0), Hex(WaitFor(0x1101, 1000)));
+        Assert.Equal(Hex(Frame(0x1101, 0xE6, 0xFB, 1, 0)), Hex(WaitFor(0x1101, 1000)));
         PhoneHost.Tap(Find<ImageButton>("btn_Mute"));
         Assert.Equal("mute", ImageOf(Find<ImageButton>("btn_Mute")));
         PhoneHost.WaitUntil(() => Received(0x1101).Length == 2);
-        Assert.Equal(Frame(0x1101, 0xE6, 0xFB, 0, 0), Hex(Received(0x1101)[1]));
+        Assert.Equal(Hex(Frame(0x1101, 0xE6, 0xFB, 0, 0)), Hex(Received(0x1101)[1]));
     }
 
     [Fact]
@@ -110,13 +100,13 @@ public class MainPageTests
         // The amplifier reported 0 dB, above the -120..-60 range: the first move stops at -60.
         Drag(Bar("bar_Ng"), 60, -1, -10.5f);
         Assert.Equal(-70, CSysMess.Dm.NoiseGate.Thd);
-        Assert.Equal(Frame(0x1501, 0xBA, 0xFF, 0), Hex(WaitFor(0x1501)));
+        Assert.Equal(Hex(Frame(0x1501, 0xBA, 0xFF, 0)), Hex(WaitFor(0x1501)));
         Assert.Single(Received(0x1501));
 
         PhoneHost.Tap(Find<SwtTextBtn>("stb_NgBp"));
         Assert.Equal(1, CSysMess.Dm.NoiseGate.Bypass);
         PhoneHost.WaitUntil(() => Received(0x1501).Length == 2, 1000);
-        Assert.Equal(Frame(0x1501, 0xBA, 0xFF, 1), Hex(Received(0x1501)[1]));
+        Assert.Equal(Hex(Frame(0x1501, 0xBA, 0xFF, 1)), Hex(Received(0x1501)[1]));
     }
 
     [Fact]
@@ -140,7 +130,7 @@ public class MainPageTests
         var eqs = CSysMess.Dm.EqList["In"].Values.SelectMany(eq => BitConverter.GetBytes(eq.Fc).Concat(BitConverter.GetBytes(eq.Gain))
             .Concat(BitConverter.GetBytes(eq.Q)).Append(eq.Type).Append(eq.Bypass));
         Assert.Equal(-100, CSysMess.Dm.EqList["In"][0].Gain);
-        Assert.Equal(new[] { Frame(0x0706, new byte[] { 0, 0, 31, 0 }.Concat(eqs).ToArray()), Frame(0x0709, 0, 1) }, Sent);
+        Assert.Equal(new[] { Hex(Frame(0x0706, new byte[] { 0, 0, 31, 0 }.Concat(eqs).ToArray())), Hex(Frame(0x0709, 0, 1)) }, Sent);
         Assert.Equal("POP", PhoneHost.Run(() => Find<Button>("btn_EqPar", main).Text));
     }
 
@@ -163,7 +153,7 @@ public class MainPageTests
         PhoneHost.WaitUntil(() => Find<ActivityIndicator>("pbar", main).IsVisible);
         Drag(bar, 66, 3);
         Assert.Equal(-10.5f, PhoneHost.Run(() => bar.Value));
-        var expected = AppCommon.GetDevPresetData(5).Select(Hex).Append(Frame(0x0106, 5)).ToArray();
+        var expected = AppCommon.GetDevPresetData(5).Select(Hex).Append(Hex(Frame(0x0106, 5))).ToArray();
         PhoneHost.WaitUntil(() => Sent.Length == expected.Length && !Find<ActivityIndicator>("pbar", main).IsVisible, 10000);
         Assert.Equal(expected, Sent);
         Assert.Equal(5, CSysMess.Dm.PstInfo.Current);
@@ -186,7 +176,7 @@ public class MainPageTests
         Amp.ClearReceived();
         PhoneHost.Answers.Enqueue(true);
         PhoneHost.Tap(Find<ImageButton>("btn_Rset"));
-        var expected = AppCommon.GetDevAllData(0).Select(Hex).Prepend(Frame(0x0007)).ToArray();
+        var expected = AppCommon.GetDevAllData(0).Select(Hex).Prepend(Hex(Frame(0x0007))).ToArray();
         PhoneHost.WaitUntil(() => Sent.Length == expected.Length && !Find<ActivityIndicator>("pbar", main).IsVisible, 10000);
         Wait();
         Assert.Equal(expected, Sent);

@@ -28,8 +28,6 @@ public class MemoryTests
         if (local) PhoneHost.Tap("btn_Local");
     }
 
-    // The frames the amplifier received, without the main page's one-second poll.
-    static List<byte[]> Sent => Amp.Received.Where(f => !new ushort[] { 0x2001, 0x1F01, 0x1F03 }.Contains(BitConverter.ToUInt16(f, 4))).ToList();
 
     static Color Back(string button) => PhoneHost.Run(() => ((SolidColorBrush)Find<Button>(button).Background).Color);
 
@@ -95,7 +93,7 @@ public class MemoryTests
 
         byte[] load = null;
         AmFunBuild.PstLoad(CSysMess.Dm.DevInfo.ProId, 5, false, ref load);
-        Assert.Equal(AppCommon.GetDevPresetData(5).Append(load), Sent);
+        Assert.Equal(AppCommon.GetDevPresetData(5).Append(load), Commands);
         Assert.Equal("55-FF-83-F1-06-01-01-00-05-FB-FF", BitConverter.ToString(load));
         Assert.Equal(5, CSysMess.Dm.PstInfo.Current);
         Assert.Equal(Marked, Back("btn_5"));
@@ -127,7 +125,7 @@ public class MemoryTests
         Assert.Equal(-100, CSysMess.Dm.NoiseGate.Thd);
         Assert.Equal(20, CSysMess.Dm.HpList["Out7"].Fc);
         Assert.Equal(100, CSysMess.Dm.MixList["Out0"]["In0"].Gain);
-        Assert.Equal(AppCommon.SetDevAllData(0), Sent);
+        Assert.Equal(AppCommon.SetDevAllData(0), Commands);
     }
 
     [Fact]

@@ -51,11 +51,6 @@ public class RoutingGainPhaseDelayTests
         PhoneHost.Drag(bar, new PointF(x, y), new PointF(x + by / 2, y), new PointF(x + by, y));
     }
 
-    /// <summary>The frame the app sends to the amplifier of the start product.</summary>
-    static byte[] Frame(ushort func, params byte[] payload) => new byte[] { 0x55, 0xFF, 0x83, 0xF1 }
-        .Concat(BitConverter.GetBytes(func)).Concat(BitConverter.GetBytes((ushort)payload.Length)).Concat(payload)
-        .Concat(BitConverter.GetBytes((ushort)-payload.Sum(b => b))).ToArray();
-
     static void Sent(byte[] frame) => PhoneHost.WaitUntil(() => Amp.Received.Any(f => f.SequenceEqual(frame)));
 
     [Fact]
