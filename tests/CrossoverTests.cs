@@ -58,17 +58,39 @@ public class CrossoverTests
             Assert.Equal(Colors.White, chs[0].TextColor);
         });
 
+        Assert.Equal(Colors.White, Strokes()[0]);
+        Assert.DoesNotContain(Colors.Red, Strokes());
         PhoneHost.Tap(Find<CheckBox>("chk", chs[0]));
+        PhoneHost.Tap(Find<CheckBox>("chk", chs[2]));
         PhoneHost.Run(() =>
         {
-            var overlay = Assert.Single(Eq.HLpList);
-            Assert.Equal(0, overlay.Key);
-            Assert.Equal(5000f, overlay.Value[1].Fc);
-            Assert.Equal(7, overlay.Value[1].Slope);   // BW-24 (type 3) is curve code 07
-            Assert.Equal(20f, overlay.Value[0].Fc);
+            Assert.Equal(new[] { 0, 2 }, Eq.HLpList.Keys);
+            var overlay = Eq.HLpList[0];
+            Assert.Equal(5000f, overlay[1].Fc);
+            Assert.Equal(7, overlay[1].Slope);   // BW-24 (type 3) is curve code 07
+            Assert.Equal(20f, overlay[0].Fc);
         });
+        // Drawn over CH 2's curve in the ticked outputs' colours (the filter points follow).
+        Assert.Equal(new[] { Colors.White, Colors.Red, Colors.Green }, Strokes()[..3]);
         PhoneHost.Tap(Find<CheckBox>("chk", chs[0]));
+        PhoneHost.Tap(Find<CheckBox>("chk", chs[2]));
         Assert.Empty(PhoneHost.Run(() => Eq.HLpList));
+    }
+
+    /// <summary>The colours of the curves the graph strokes when drawn.</summary>
+    static Color[] Strokes() => PhoneHost.Run(() =>
+    {
+        var canvas = new Recorder();
+        Eq.Draw(canvas, new RectF(0, 0, (float)Eq.Width, (float)Eq.Height));
+        return canvas.Paths.ToArray();
+    });
+
+    class Recorder() : PictureCanvas(0, 0, 1, 1), ICanvas
+    {
+        Color _stroke;
+        public readonly List<Color> Paths = new();
+        Color ICanvas.StrokeColor { set => _stroke = value; }
+        void ICanvas.DrawPath(PathF path) => Paths.Add(_stroke);
     }
 
     [Fact]

@@ -346,8 +346,12 @@ namespace GarnoNo
         {
             if (_isinit)
                 return;
+            // A colour list the page has set before the first layout stays.
+            if (_otherColorList == null)
+            {
             _otherColorList = new Dictionary<int, Color>();
             _otherColorList.Add(0, Colors.Red);
+            }
 
             // The plot spans three decades, so each decade is a third of the table width in
             // pixels.
@@ -675,6 +679,27 @@ namespace GarnoNo
             canvas.DrawPath(lineF);
 
         }
+        /// <summary>
+        /// The filter curves of the other channels in HLpList (the outputs a page overlays), each a
+        /// line in its OtherColorList colour over the main curve.
+        /// </summary>
+        private void DrawOtherCurves(ICanvas canvas)
+        {
+            if (_hLpList == null || _yOutList == null)
+                return;
+            foreach (var hlp in _hLpList.Where(h => h.Value != _mainHLpList))
+            {
+                double[] yOut = new double[_pixl];
+                FilterCurve.Filter(_mainPeqList, 0, hlp.Value, hlp.Value.Length, yOut, _pixl, _minHz, _maxHz);
+                PathF lineF = new PathF();
+                float Y(int i) => Math.Clamp(std_y - _ratio * (float)yOut[i], 0, (float)_tableHeight);
+                lineF.MoveTo(_tableLeft, Y(0));
+                for (int i = 1; i < yOut.Length; i++)
+                    lineF.LineTo(_tableLeft + i, Y(i));
+                canvas.StrokeColor = _otherColorList.TryGetValue(hlp.Key, out var color) ? color : _mainCurveColor;
+                canvas.DrawPath(lineF);
+            }
+        }
         public void Draw(ICanvas canvas, RectF dirtyRect)
         {
             canvas.StrokeColor = Colors.DarkGray;
@@ -687,6 +712,7 @@ namespace GarnoNo
             canvas.Alpha = 0.5f;
             canvas.Antialias = true;
             DrawCurveList(canvas);
+            DrawOtherCurves(canvas);
 
             if (EqItems == null || HlpItems == null)
                 return;
