@@ -101,7 +101,7 @@ namespace AppUi.UserCtl
                         view.Parent.RequestDisallowInterceptTouchEvent(true);
                 }
 #else
-                holdScroll(true);
+                HoldScroll(_slv, true);
 #endif
                 // Units per pixel; a 300-wide view with range 75 gives 0.25, so a 40 px move
                 // changes the value by 10.
@@ -141,20 +141,9 @@ namespace AppUi.UserCtl
                     view.Parent.RequestDisallowInterceptTouchEvent(false);
             }
 #else
-            holdScroll(false);
+            HoldScroll(_slv, false);
 #endif
         }
-#if !ANDROID
-        ScrollOrientation? _slvOrientation;
-        // Off Android the ScrollView itself stops scrolling while the thumb is held (as GarnoNo's EqList does).
-        void holdScroll(bool hold)
-        {
-            if (_slv == null || hold == (_slvOrientation != null)) return;
-            if (hold) _slvOrientation = _slv.Orientation;
-            _slv.Orientation = hold ? ScrollOrientation.Neither : _slvOrientation.Value;
-            if (!hold) _slvOrientation = null;
-        }
-#endif
         private void TouchDownEx(object sender, Point e)
         {
             // A drag only starts when the touch lands on the thumb; touching the bare track does

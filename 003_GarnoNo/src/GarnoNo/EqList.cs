@@ -28,7 +28,6 @@ namespace GarnoNo
 
         public Color EqBtnColor { get => EqBtnClor; set => EqBtnClor = value; }
 
-        private ScrollOrientation _slvOrientation;
         private bool _initiRaised;
 
         public EqList()
@@ -83,7 +82,7 @@ namespace GarnoNo
             {
                 _isHlpDown = true;
             }
-            holdScroll(true);
+            HoldScroll(Slv, true);
             Invalidate();
             PressedCallback?.Invoke(this, new CurveEventArgs(hit.Type, hit.Index));
         }
@@ -119,25 +118,7 @@ namespace GarnoNo
             }
             _isEqDown = false;
             _isHlpDown = false;
-            holdScroll(false);
-        }
-
-        /// <summary>
-        /// Keeps the ScrollView from taking the gesture while a point is held.
-        /// </summary>
-        private void holdScroll(bool hold)
-        {
-#if ANDROID
-            // As TrackBar does, for every parent: on Android, Orientation Neither would move the
-            // content to another native parent mid-touch and cancel the drag.
-            (Handler?.PlatformView as Android.Views.View)?.Parent?.RequestDisallowInterceptTouchEvent(hold);
-#else
-            if (Slv == null)
-                return;
-            if (hold)
-                _slvOrientation = Slv.Orientation;
-            Slv.Orientation = hold ? ScrollOrientation.Neither : _slvOrientation;
-#endif
+            HoldScroll(Slv, false);
         }
     }
 }
