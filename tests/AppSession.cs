@@ -2,6 +2,7 @@
 // app keeps its model, queue and BLE service in statics, as one process on a phone does), and walks
 // the user's way to the states the job tests start from.
 using AppUi;
+using AppUi.UserCtl;
 using AppUi.Views;
 using DevOpt;
 using Phone;
@@ -89,4 +90,28 @@ static class AppSession
         PhoneHost.WaitUntil(() => Received(func).Length > 0, timeoutMs);
         return Received(func)[^1];
     }
+
+    /// <summary>On the keypad popup, once it shows: taps the keys of text ('.' and '-' too), then OK.</summary>
+    public static void Keypad(string text)
+    {
+        PhoneHost.WaitUntil(() => PhoneHost.Screen is PopKeyBoard);
+        foreach (var key in text)
+            PhoneHost.Tap(Find<Button>(key == '.' ? "btn_Dot" : key == '-' ? "btn_Dec" : "btn_" + key));
+        PhoneHost.Tap(Find<Button>("btn_OK"));
+        PhoneHost.WaitUntil(() => PhoneHost.Screen is not PopKeyBoard);
+    }
+
+    /// <summary>Taps the value a spinner (UpdText) shows and enters text on the keypad it opens.</summary>
+    public static void Key(string spinner, string text)
+    {
+        PhoneHost.Tap(Find<Button>("lbl_Text", Find<UpdText>(spinner)));
+        Keypad(text);
+    }
+
+    /// <summary>The value a spinner (UpdText) shows.</summary>
+    public static string Shown(string spinner) => PhoneHost.Run(() => Find<Button>("lbl_Text", Find<UpdText>(spinner)).Text);
+
+    /// <summary>Ticks the check box of output ch in PopCopy's "vls_from" or "vls_to" column.</summary>
+    public static void Tick(string column, int ch) =>
+        PhoneHost.Tap(Find<CheckBox>("chk", PhoneHost.Run(() => Find<VerticalStackLayout>(column).Children.OfType<CheckBoxEx>().ElementAt(ch))));
 }

@@ -13,7 +13,6 @@ public class CrossoverTests
 {
     static EqList Eq => Find<EqList>("eq", PhoneHost.CurrentPage);
     static ushort Fc(byte[] frame) => BitConverter.ToUInt16(frame, 10);
-    static string Shown(string upt) => PhoneHost.Run(() => Find<Button>("lbl_Text", Find<UpdText>(upt, PhoneHost.CurrentPage)).Text);
     static string TypeShown(string dwn) => PhoneHost.Run(() => Find<DownBtn>(dwn, PhoneHost.CurrentPage).Text);
 
     /// <summary>From the main page's menu to the crossover page, once it shows its labels.</summary>
@@ -22,21 +21,6 @@ public class CrossoverTests
         PhoneHost.Tap(Find<MenuBtn>("btn_Crve"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is Pg003 && !string.IsNullOrEmpty(TypeShown("dwn_H")));
     }
-
-    /// <summary>Taps the value of a spinner, types digits on the keypad and presses OK.</summary>
-    static void Key(string upt, string digits)
-    {
-        PhoneHost.Tap(Find<Button>("lbl_Text", Find<UpdText>(upt)));
-        PhoneHost.WaitUntil(() => PhoneHost.Screen is PopKeyBoard);
-        foreach (var d in digits)
-            PhoneHost.Tap(Find<Button>("btn_" + d));
-        PhoneHost.Tap(Find<Button>("btn_OK"));
-        PhoneHost.WaitUntil(() => PhoneHost.Screen is Pg003);
-    }
-
-    /// <summary>Ticks the check box of output ch in PopCopy's "vls_from" or "vls_to" column.</summary>
-    static void Tick(string column, int ch) =>
-        PhoneHost.Tap(Find<CheckBox>("chk", PhoneHost.Run(() => Find<VerticalStackLayout>(column).Children.OfType<CheckBoxEx>().ElementAt(ch))));
 
     [Fact]
     public void TheChannelStripSelectsTheOutputShownAndATickOverlaysItsFilters()

@@ -141,8 +141,6 @@ public class EqPageTests
 
     static Button Channel(int n) => Find<Button>("btn", Find<HorizontalStackLayout>("vsl").Children.OfType<ChBtn>().ElementAt(n));
 
-    static string Shown(string spinner) => PhoneHost.Run(() => Find<Button>("lbl_Text", Find<UpdText>(spinner)).Text);
-
     static byte[] OutBand(byte ch, byte band, ushort fc, short gain, short q = 430) => new byte[] { 0, ch, band, 0 }.Concat(Band(fc, gain, q)).ToArray();
 
     [Fact]
@@ -176,8 +174,6 @@ public class EqPageTests
         Amp.ClearReceived();
     }
 
-    static void Keys(params string[] keys) { foreach (var key in keys) PhoneHost.Tap(Find<Button>(key)); }
-
     [Fact]
     public void OutputEqFrequencyAndQSpinnersAndKeypadsSetTheBand()
     {
@@ -195,11 +191,11 @@ public class EqPageTests
         // The keypads open on the value shown and send what OK takes at once.
         PhoneHost.Tap(Find<Button>("lbl_Text", fc));
         Assert.Equal("41", PhoneHost.Run(() => Find<Label>("lbl_Value").Text));
-        Keys("btn_1", "btn_2", "btn_5", "btn_0", "btn_OK");
+        Keypad("1250");
         Sent(OutBand(0, 3, 1250, 0));
         PhoneHost.Tap(Find<Button>("lbl_Text", q));
         Assert.Equal("4.30", PhoneHost.Run(() => Find<Label>("lbl_Value").Text));
-        Keys("btn_2", "btn_Dot", "btn_1", "btn_OK");
+        Keypad("2.1");
         Sent(OutBand(0, 3, 1250, 0, 210));
         Assert.Equal(1250, PhoneHost.Run(() => eq.MainPeqList[3].Fc));
 
@@ -224,9 +220,9 @@ public class EqPageTests
         // CH 1's bands copied to CH 4 and CH 8.
         PhoneHost.Tap(Find<Button>("btn_Copy"));
         PhoneHost.WaitUntil(() => PhoneHost.Screen is PopCopy);
-        PhoneHost.Tap(CopyBox("vls_from", 0));
-        PhoneHost.Tap(CopyBox("vls_to", 3));
-        PhoneHost.Tap(CopyBox("vls_to", 7));
+        Tick("vls_from", 0);
+        Tick("vls_to", 3);
+        Tick("vls_to", 7);
         PhoneHost.Tap(Find<Button>("btn_Ok"));
         PhoneHost.WaitUntil(() => Received(0x0702).Length == 2);
         Assert.Equal(new byte[] { 3, 7 }, Received(0x0702).Select(f => Payload(f)[1]));
@@ -242,7 +238,7 @@ public class EqPageTests
         int errors = PhoneHost.Errors.Count;
         PhoneHost.Tap(Find<Button>("btn_Copy"));
         PhoneHost.WaitUntil(() => PhoneHost.Screen is PopCopy);
-        PhoneHost.Tap(CopyBox("vls_to", 1));
+        Tick("vls_to", 1);
         PhoneHost.Tap(Find<Button>("btn_Ok"));
         PhoneHost.WaitUntil(() => PhoneHost.Alerts.Count == 1);
         Assert.Equal(("Tips", "Please select the copy source channel and target channel."), PhoneHost.Alerts[0]);
@@ -254,6 +250,4 @@ public class EqPageTests
         Assert.Equal(errors, PhoneHost.Errors.Count);
         Assert.Empty(Received(0x0702));
     }
-
-    static CheckBox CopyBox(string list, int n) => Find<CheckBox>("chk", Find<VerticalStackLayout>(list).Children.OfType<CheckBoxEx>().ElementAt(n));
 }

@@ -22,25 +22,14 @@ public class LimiterTests
 
     static string Shown(LmtItem item) => PhoneHost.Run(() => Find<Button>("lbl_Value", item).Text);
 
-    /// <summary>Taps the keys of text on the open keypad, then OK.</summary>
-    static void Keypad(string text)
-    {
-        PhoneHost.WaitUntil(() => PhoneHost.Screen is PopKeyBoard);
-        foreach (var key in text)
-            PhoneHost.Tap(Find<Button>(key == '.' ? "btn_Dot" : key == '-' ? "btn_Dec" : "btn_" + key));
-        PhoneHost.Tap(Find<Button>("btn_OK"));
-    }
-
     /// <summary>From MainPage: the crossover page's keypads give CH 1 a low pass of 20000 Hz and a high
     /// pass of hz (the amplifier reported 0 for both), then BACK.</summary>
     static void SetHighPassOfCh1(string hz)
     {
         PhoneHost.Tap(Find<MenuBtn>("btn_Crve"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is Pg003);
-        PhoneHost.Tap(Find<Button>("lbl_Text", Find<UpdText>("upt_L")));
-        Keypad("20000");
-        PhoneHost.Tap(Find<Button>("lbl_Text", Find<UpdText>("upt_H")));
-        Keypad(hz);
+        Key("upt_L", "20000");
+        Key("upt_H", hz);
         PhoneHost.WaitUntil(() => CSysMess.Dm.HpList["Out0"].Fc == ushort.Parse(hz));
         PhoneHost.Tap(Find<Button>("btn_Back"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is MainPage);
