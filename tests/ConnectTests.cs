@@ -38,7 +38,7 @@ public class ConnectTests
         PhoneHost.Pick(Find<ListView>("DevicesListView"), 0);
         PhoneHost.WaitUntil(() => Amp.Received.Count > 0);
         Thread.Sleep(500);
-        Assert.Equal(new[] { "55-FF-FF-FF-03-00-00-00-00-00" }, Amp.Received.Select(f => BitConverter.ToString(f)));
+        Assert.Equal(new[] { "55-FF-FF-FF-03-00-00-00-00-00" }, Amp.Received.Select(Hex));
         Assert.False(CSysMess.Dm.Online);
         Assert.Same(model.ChGainList, CSysMess.Dm.ChGainList);
         Assert.Equal(61827, CSysMess.Dm.DevInfo.ProId);
@@ -62,9 +62,9 @@ public class ConnectTests
         Assert.True(CSysMess.Dm.Online);
         Assert.True(OnlineIcon);
         // The one-second poll: voltage, limiter state (8 outputs) and input clip (2).
-        Assert.Equal("55-FF-83-F1-01-20-00-00-00-00", BitConverter.ToString(WaitFor(0x2001, 3000)));
-        Assert.Equal("55-FF-83-F1-01-1F-01-00-08-F8-FF", BitConverter.ToString(WaitFor(0x1F01, 3000)));
-        Assert.Equal("55-FF-83-F1-03-1F-01-00-02-FE-FF", BitConverter.ToString(WaitFor(0x1F03, 3000)));
+        Assert.Equal("55-FF-83-F1-01-20-00-00-00-00", Hex(WaitFor(0x2001, 3000)));
+        Assert.Equal("55-FF-83-F1-01-1F-01-00-08-F8-FF", Hex(WaitFor(0x1F01, 3000)));
+        Assert.Equal("55-FF-83-F1-03-1F-01-00-02-FE-FF", Hex(WaitFor(0x1F03, 3000)));
     }
 
     [Fact]
@@ -86,7 +86,7 @@ public class ConnectTests
         PhoneHost.Type(Find<Entry>("txt_Rew"), "\b2");
         PhoneHost.Tap(Find<Button>("btn_Ok"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is MainPage && CSysMess.Dm.Online);
-        Assert.Equal("55-FF-83-F1-06-00-08-00-61-62-31-32-00-00-00-00-DA-FE", BitConverter.ToString(WaitFor(0x0006)));
+        Assert.Equal("55-FF-83-F1-06-00-08-00-61-62-31-32-00-00-00-00-DA-FE", Hex(WaitFor(0x0006)));
         Assert.Equal("ab12", CSysMess.Dm.DevPw.GetPw());
     }
 

@@ -35,7 +35,7 @@ public class LimiterTests
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is MainPage);
     }
 
-    static string LastLimitSet() => BitConverter.ToString(Received(0x1E01).LastOrDefault() ?? []);
+    static string LastLimitSet() => Hex(Received(0x1E01).LastOrDefault() ?? []);
 
     [Fact]
     public void TheLimiterPageShowsOneRowAndOneLampPerOutput()
@@ -83,7 +83,7 @@ public class LimiterTests
         // Attack is typed in its shown unit and stored in tenths.
         PhoneHost.Tap(Find<Button>("lbl_Value", Item("Out1_Atk")));
         Keypad("12.5");
-        Assert.Equal("55-FF-83-F1-01-1E-08-00-00-01-00-00-7D-00-00-00-82-FF", BitConverter.ToString(WaitFor(0x1E01, 1000)));
+        Assert.Equal("55-FF-83-F1-01-1E-08-00-00-01-00-00-7D-00-00-00-82-FF", Hex(WaitFor(0x1E01, 1000)));
         Assert.Equal(125, CSysMess.Dm.LimitList["Out1"].Attack);
         Assert.Equal("13", Shown(Item("Out1_Atk")));
         // A threshold below -60 is taken as -60.
@@ -127,7 +127,7 @@ public class LimiterTests
         // 560 * 20000^-1.042 rounds to 0: base 1, attack 10, release 16; by keypad.
         PhoneHost.Tap(Find<Button>("lbl_Value", Item("Out0_Thd")));
         Keypad("-10");
-        Assert.Equal("55-FF-83-F1-01-1E-08-00-00-00-F6-FF-0A-00-10-00-F1-FD", BitConverter.ToString(WaitFor(0x1E01, 1000)));
+        Assert.Equal("55-FF-83-F1-01-1E-08-00-00-00-F6-FF-0A-00-10-00-F1-FD", Hex(WaitFor(0x1E01, 1000)));
         Assert.Equal(("1", "16"), (Shown(Item("Out0_Atk")), Shown(Item("Out0_Rel"))));
     }
 

@@ -63,7 +63,7 @@ public class MemoryTests
         // The amplifier reports no memory used: the first save asks nothing.
         PhoneHost.Tap("btn_3");
         PhoneHost.Tap("btn_Save");
-        Assert.Equal("55-FF-83-F1-05-01-15-00-03-6D-65-6D-6F-72-79-20-32-20-20-20-20-20-20-20-20-20-20-20-20-92-FB", BitConverter.ToString(WaitFor(0x0105)));
+        Assert.Equal("55-FF-83-F1-05-01-15-00-03-6D-65-6D-6F-72-79-20-32-20-20-20-20-20-20-20-20-20-20-20-20-92-FB", Hex(WaitFor(0x0105)));
         Assert.Empty(PhoneHost.Alerts);
 
         // Now it is used: cancelled, the save sends nothing; confirmed, it sends again.
@@ -94,7 +94,7 @@ public class MemoryTests
         byte[] load = null;
         AmFunBuild.PstLoad(CSysMess.Dm.DevInfo.ProId, 5, false, ref load);
         Assert.Equal(AppCommon.GetDevPresetData(5).Append(load), Commands);
-        Assert.Equal("55-FF-83-F1-06-01-01-00-05-FB-FF", BitConverter.ToString(load));
+        Assert.Equal("55-FF-83-F1-06-01-01-00-05-FB-FF", Hex(load));
         Assert.Equal(5, CSysMess.Dm.PstInfo.Current);
         Assert.Equal(Marked, Back("btn_5"));
     }
