@@ -91,6 +91,17 @@ static class AppSession
         return Received(func)[^1];
     }
 
+    /// <summary>Taps the button, picks row of the list popup (PopMem) it opens, and returns the rows it listed.</summary>
+    public static string[] Choose(string button, int row)
+    {
+        PhoneHost.Tap(Find<Button>(button));
+        PhoneHost.WaitUntil(() => PhoneHost.Screen is PopMem);
+        var rows = PhoneHost.Run(() => Find<ListView>("lv").ItemsSource.Cast<object>()
+            .Select(item => (string)item.GetType().GetProperty("Text").GetValue(item)).ToArray());
+        PhoneHost.Pick(Find<ListView>("lv"), row);
+        return rows;
+    }
+
     /// <summary>On the keypad popup, once it shows: taps the keys of text ('.' and '-' too), then OK.</summary>
     public static void Keypad(string text)
     {

@@ -128,9 +128,7 @@ public class EqPageTests
     public void InputEqPresetButtonAppliesThePickedPreset()
     {
         Open<Pg005>("btn_InEq");
-        PhoneHost.Tap(Find<Button>("btn_EqPar"));
-        PhoneHost.WaitUntil(() => PhoneHost.Screen is PopMem);
-        PhoneHost.Pick(Find<ListView>("lv"), 2);
+        Choose("btn_EqPar", 2);
         PhoneHost.WaitUntil(() => PhoneHost.Screen is Pg005);
         Assert.Equal("ROCK", PhoneHost.Run(() => Find<Button>("btn_EqPar").Text));
         // ROCK's gains (dB x100) on the bands as the amplifier reported them, then its effect id.

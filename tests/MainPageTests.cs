@@ -22,17 +22,6 @@ public class MainPageTests
         PhoneHost.Drag(bar, moves.Select(m => new PointF(x += m * w / range, 10)).Prepend(new PointF(w / 2, 10)).ToArray());
     }
 
-    // Taps the button, picks row of the list popup it opens, and returns the rows it listed.
-    static string[] Choose(string button, int row)
-    {
-        PhoneHost.Tap(Find<Button>(button));
-        PhoneHost.WaitUntil(() => PhoneHost.Screen is PopMem);
-        var rows = PhoneHost.Run(() => Find<ListView>("lv").ItemsSource.Cast<object>()
-            .Select(item => (string)item.GetType().GetProperty("Text").GetValue(item)).ToArray());
-        PhoneHost.Pick(Find<ListView>("lv"), row);
-        return rows;
-    }
-
     static void Wait() => Thread.Sleep(400);
 
     // Offline the button does nothing (no popup, no alert); then connected.
