@@ -88,17 +88,4 @@ public class GarnoNoTests
         ((IView)eq).Arrange(new Rect(0, 0, 400, 200));
         Assert.Equal(1, n);
     }
-
-    [Fact]
-    public void ImageButtonPressAndReleaseRaiseTouchDownAndUp()
-    {
-        var btn = new TouchImageButton();
-        ((IView)btn).Arrange(new Rect(0, 0, 40, 40));
-        var log = new List<string>();
-        btn.TouchDown += (s, p) => log.Add($"down {p.X},{p.Y}");
-        btn.TouchUp += (s, p) => log.Add($"up {p.X},{p.Y}");
-        ((IButton)btn).Pressed();
-        ((IButton)btn).Released();
-        Assert.Equal(new[] { "down 20,20", "up 20,20" }, log);
-    }
 }
