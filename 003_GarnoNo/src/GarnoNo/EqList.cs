@@ -28,8 +28,6 @@ namespace GarnoNo
 
         public Color EqBtnColor { get => EqBtnClor; set => EqBtnClor = value; }
 
-        private bool _initiRaised;
-
         public EqList()
         {
             TouchDown += onTouchDown;
@@ -39,12 +37,10 @@ namespace GarnoNo
 
         protected override void OnSizeAllocated(double width, double height)
         {
+            bool wasInit = _isinit;
             base.OnSizeAllocated(width, height);
-            if (_isinit && !_initiRaised)
-            {
-                _initiRaised = true;
+            if (!wasInit && _isinit)
                 InitiCallback?.Invoke(this, new CurveEventArgs(-1, -1));
-            }
         }
 
         /// <summary>
