@@ -110,16 +110,19 @@ public class ConnectTests
         Assert.False(CSysMess.Dm.Online);
         Assert.False(OnlineIcon);
 
+        // The amplifier goes out of range: the poll gets no answer, the link is given up.
         Connect();
         PhoneHost.Tap(Find<AppUi.UserCtl.MenuBtn>("btn_Gain"));
         PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is Pg002);
         Assert.Equal("online", ImageOf(Find<ImageButton>("btn_Cnnt")));
-        CrossBluetoothLE.Switch(false);
+        Amp.InRange = false;
         try
         {
-            PhoneHost.WaitUntil(() => !CSysMess.Dm.Online && ImageOf(Find<ImageButton>("btn_Cnnt")) == "offline");
+            PhoneHost.WaitUntil(() => !CSysMess.Dm.Online && ImageOf(Find<ImageButton>("btn_Cnnt")) == "offline", 10000);
             PhoneHost.WaitUntil(() => !OnlineIcon && !BleOpt.Ble.IsConnected);
         }
-        finally { CrossBluetoothLE.Switch(true); }
+        finally { Amp.InRange = true; }
+        // Back in range, it can be connected again.
+        Connect();
     }
 }

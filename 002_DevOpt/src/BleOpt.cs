@@ -38,8 +38,8 @@ namespace DevOpt
         static int timeout = 1000;
         static bool _resucc = false;
         /// <summary>
-        /// Write gate: cleared when a frame goes out, set again by a valid reply or by Stop =
-        /// false.
+        /// Write gate: cleared when a frame goes out, set again by a valid reply, a reply timeout
+        /// or Stop = false.
         /// </summary>
         static bool enableWrite = false;
       
@@ -142,6 +142,7 @@ namespace DevOpt
                     }
                     if (!_resucc)
                     {
+                        enableWrite = true;//超时后允许发送下一帧
                         if (comId == 0x2502)
                         {
                             if (istimeout) { if (FctrLearnFail != null) FctrLearnFail(write, null, comId); }

@@ -53,6 +53,9 @@ namespace Plugin.BLE
         /// <summary>Product id sent in the broadcast reply and as the device id of every reply.</summary>
         public ushort ProductId { get; set; } = 0xF183;
 
+        /// <summary>Out of range (a test sets it), what is written to it is lost and it answers nothing.</summary>
+        public bool InRange { get; set; } = true;
+
         /// <summary>The frames received so far, in order.</summary>
         public IReadOnlyList<byte[]> Received { get { lock (_received) return _received.ToArray(); } }
 
@@ -64,6 +67,7 @@ namespace Plugin.BLE
 
         void Write(byte[] data)
         {
+            if (!InRange) return;
             lock (_received)
             {
                 _pending.AddRange(data);
