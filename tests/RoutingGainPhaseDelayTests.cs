@@ -126,10 +126,10 @@ public class RoutingGainPhaseDelayTests
 
         // Linked, CH 2 moves by CH 1's step, and stops at +6 where CH 1's step would take it to +9.
         PhoneHost.Tap(Find<CheckBox>("chk", Rows<CheckBoxEx>()[0]));
-        Slide(Find<TrackBar>("tBar", items[0]), -1000);
-        Assert.Equal("-7dB", Text("lbl_Value", items[1]));
-        Sent(Frame(0x0301, 0, 0, 0x18, 0xFC, 0, 0));
-        Sent(Frame(0x0301, 0, 1, 0x44, 0xFD, 0, 0));
+        Slide(Find<TrackBar>("tBar", items[0]), -1290);
+        Assert.Equal("-9.9dB", Text("lbl_Value", items[1]));
+        Sent(Frame(0x0301, 0, 0, 0xF6, 0xFA, 0, 0));
+        Sent(Frame(0x0301, 0, 1, 0x22, 0xFC, 0, 0)); // -990, rounded as CH 1 is
         Slide(Find<TrackBar>("tBar", items[0]), 600);
         Assert.Equal(new short[] { 600, 600 }, new[] { CSysMess.Dm.ChGainList["Out0"].Gain, CSysMess.Dm.ChGainList["Out1"].Gain });
         Assert.Equal("6dB", Text("lbl_Value", items[1]));
@@ -171,12 +171,12 @@ public class RoutingGainPhaseDelayTests
         var items = Open<Pg008, DelayItem>("btn_Delay");
         Assert.Equal("0.0mm", Text("lbl_Value", items[1]));
 
-        Slide(Find<TrackBar>("tBar", items[1]), 3400); // 340 mm: 1 ms
-        Assert.Equal("340.0mm", Text("lbl_Value", items[1]));
-        Sent(Frame(0x0501, 0, 1, 100, 0, 0));
+        Slide(Find<TrackBar>("tBar", items[1]), 1802); // 180.2 mm: 0.53 ms
+        Assert.Equal("180.2mm", Text("lbl_Value", items[1]));
+        Sent(Frame(0x0501, 0, 1, 53, 0, 0));
         PhoneHost.Tap(Find<ImageButton>("btn_Add", items[1]));
-        Assert.Equal("347.1mm", Text("lbl_Value", items[1]));
-        Sent(Frame(0x0501, 0, 1, 102, 0, 0));
+        Assert.Equal("187.3mm", Text("lbl_Value", items[1]));
+        Sent(Frame(0x0501, 0, 1, 55, 0, 0));
 
         // The slider stops at 20 ms, and so does +; - stops at 0.
         Slide(Find<TrackBar>("tBar", items[1]), 99999);

@@ -141,7 +141,7 @@ public partial class Pg002 : ContentPage
                     if ((fVal1 + diff) > gItem.MaxValue)
                     {
                         gItem.Value = gItem.MaxValue;
-                        Dm.ChGainList[subName].Gain = (short)(gItem.Value * 100);
+                        Dm.ChGainList[subName].Gain = Convert.ToInt16(gItem.Value * 100);
                         // Each channel belongs to at most one pair, so the search ends at the
                         // first match.
                         break;
@@ -149,11 +149,11 @@ public partial class Pg002 : ContentPage
                     if ((fVal1 + diff) < gItem.MinValue)
                     {
                         gItem.Value = gItem.MinValue;
-                        Dm.ChGainList[subName].Gain = (short)(gItem.Value * 100);
+                        Dm.ChGainList[subName].Gain = Convert.ToInt16(gItem.Value * 100);
                         break;
                     }
                     gItem.Value = fVal1 + diff;
-                    Dm.ChGainList[subName].Gain = (short)(gItem.Value * 100);
+                    Dm.ChGainList[subName].Gain = Convert.ToInt16(gItem.Value * 100);
                     break;
                 }
             }

@@ -54,7 +54,7 @@ public partial class Pg008 : ContentPage
         DelayItem item = sender as DelayItem;
         // Slider value is stored scaled by 100, e.g. 12.34 becomes 1234; the maximum of 20 gives
         // 2000, well inside ushort.
-        CSysMess.Dm.DelayList[item.Output].Time = (ushort)(item.Value * 100);
+        CSysMess.Dm.DelayList[item.Output].Time = Convert.ToUInt16(item.Value * 100);
         _tmSend.Output = item.Output;
         // Re-enabling restarts the countdown, so rapid drags only send the final value; the
         // channel stored last wins if two sliders move within 150 ms.
