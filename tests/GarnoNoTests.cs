@@ -24,23 +24,19 @@ public class GarnoNoTests
     }
 
     [Fact]
-    public void DraggingABandMovesItsFcAndGainAndHoldsTheScrollView()
+    public void DraggingABandMovesItsFcAndGain()
     {
         var eq = Graph(4, true);   // bands at x = 30, 130, 230, 330
-        var slv = new ScrollView { Orientation = ScrollOrientation.Horizontal };
-        eq.Slv = slv;
         var log = Record(eq);
         IGraphicsView gv = eq;
 
         gv.StartInteraction(new[] { new PointF(133, 190) });
         gv.DragInteraction(new[] { new PointF(230, 126) });
-        Assert.Equal(ScrollOrientation.Neither, slv.Orientation);
         gv.EndInteraction(new[] { new PointF(230, 126) }, true);
 
         Assert.Equal(1, eq.CurrEqIndex);
         Assert.InRange(eq.MainPeqList[1].Fc, 1999, 2000);
         Assert.Equal(6f, eq.MainPeqList[1].Gain, 3);
-        Assert.Equal(ScrollOrientation.Horizontal, slv.Orientation);
         Assert.Equal(new[] { "pressed 0 1", "changed 0 1" }, log);
 
         // A tap on no point is a click on the graph.

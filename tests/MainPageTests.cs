@@ -158,10 +158,15 @@ public class MainPageTests
         Wait();
         Assert.Empty(Sent);
 
-        // Muted, with the ROCK preset before: the amplifier's values are shown after the reset.
+        // Muted, with the ROCK preset before: the amplifier's values are shown after the reset. The
+        // reset is tapped once the app has had the answer to the preset's last frame.
+        var answered = false;
+        BleOpt.IoEvents preset = (write, recdata, comId) => answered |= BitConverter.ToUInt16(write, 4) == 0x0709;
+        BleOpt.DataReceived += preset;
         PhoneHost.Tap(Find<ImageButton>("btn_Mute"));
         Choose("btn_EqPar", 2);
-        WaitFor(0x0709);
+        PhoneHost.WaitUntil(() => answered);
+        BleOpt.DataReceived -= preset;
         Amp.ClearReceived();
         PhoneHost.Answers.Enqueue(true);
         PhoneHost.Tap(Find<ImageButton>("btn_Rset"));

@@ -1,5 +1,3 @@
-// Shared state and helpers the protocol code and the app use: the live model (Dm), the app
-// settings (SystemSet, saved as JSON in Config.ini), the text table, and the byte/text helpers.
 using System.Data;
 using System.Text.Json;
 

@@ -1,5 +1,3 @@
-// The device model: DevMess is the live state (CSysMess.Dm) that AmAnalFun fills from replies and
-// AmFunBuild sends; DevPreset/McuPreset/DevFactory are the saved preset file (System.Text.Json).
 namespace DevOpt
 {
     public class DevMess : ICloneable

@@ -1,5 +1,3 @@
-// Device-level settings and states (not per memory): one class per block of the protocol. Field
-// widths follow the frame layouts in AmFunBuild/AmAnalFun (short/ushort = 2 bytes, byte = 1).
 using System.Text;
 
 namespace DevOpt
@@ -84,8 +82,7 @@ namespace DevOpt
         public M_SubVol Copy() => (M_SubVol)MemberwiseClone();
     }
 
-    /// <summary>Front-panel key learning. No file gives the key count; 16 is chosen (AnalFctr
-    /// walks the 0x2501 reply with a byte index, so up to 127 keys would fit).</summary>
+    /// <summary>Front-panel key learning: the 2-byte state of each of 16 keys.</summary>
     public class M_Fc
     {
         public ushort[] BtnStates { get; set; } = new ushort[16];

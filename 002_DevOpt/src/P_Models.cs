@@ -1,5 +1,3 @@
-// Preset-level settings (per memory): one class per block of the protocol. Field widths follow
-// the frame layouts in AmFunBuild/AmAnalFun (short/ushort = 2 bytes, byte = 1).
 namespace DevOpt
 {
     public class P_Gain
@@ -78,14 +76,20 @@ namespace DevOpt
         public P_PhaseAng Copy() => (P_PhaseAng)MemberwiseClone();
     }
 
-    /// <summary>Memory bookkeeping: the device reports the used memories as the 16-bit mask Valid,
-    /// the app reads one flag per memory in Valids; both are one value, bit 15 = memory 0 (MSB
-    /// first, as AppCommon.UInt16ToByteArr).</summary>
+    /// <summary>Memory bookkeeping: Valid, the device's 16-bit mask of used memories, sets one flag
+    /// per memory in Valids, bit 15 = memory 0 (MSB first, as AppCommon.UInt16ToByteArr).</summary>
     public class P_Info
     {
         public byte StartUp { get; set; }
         public byte Current { get; set; }
         public byte[] Valids { get; set; } = new byte[16];
-        public ushort Valid { set { for (int i = 0; i < 16; i++) Valids[i] = (byte)(value >> (15 - i) & 1); } }
+        public ushort Valid
+        {
+            set
+            {
+                for (int i = 0; i < 16; i++)
+                    Valids[i] = (byte)(value >> (15 - i) & 1);
+            }
+        }
     }
 }

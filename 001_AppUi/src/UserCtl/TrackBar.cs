@@ -100,8 +100,6 @@ namespace AppUi.UserCtl
                     if (view.Parent != null)
                         view.Parent.RequestDisallowInterceptTouchEvent(true);
                 }
-#else
-                HoldScroll(_slv, true);
 #endif
                 // Units per pixel; a 300-wide view with range 75 gives 0.25, so a 40 px move
                 // changes the value by 10.
@@ -140,8 +138,6 @@ namespace AppUi.UserCtl
                 if (view.Parent != null)
                     view.Parent.RequestDisallowInterceptTouchEvent(false);
             }
-#else
-            HoldScroll(_slv, false);
 #endif
         }
         private void TouchDownEx(object sender, Point e)

@@ -22,7 +22,7 @@ namespace GarnoNo
         public event EventHandler<CurveEventArgs> InitiCallback;
 
         /// <summary>
-        /// The ScrollView holding the graph; it does not scroll while a point is held.
+        /// The ScrollView holding the graph.
         /// </summary>
         public ScrollView Slv { get; set; }
 
@@ -78,7 +78,7 @@ namespace GarnoNo
             {
                 _isHlpDown = true;
             }
-            HoldScroll(Slv, true);
+            HoldScroll(true);
             Invalidate();
             PressedCallback?.Invoke(this, new CurveEventArgs(hit.Type, hit.Index));
         }
@@ -114,7 +114,7 @@ namespace GarnoNo
             }
             _isEqDown = false;
             _isHlpDown = false;
-            HoldScroll(Slv, false);
+            HoldScroll(false);
         }
     }
 }

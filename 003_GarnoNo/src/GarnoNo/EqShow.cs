@@ -349,8 +349,8 @@ namespace GarnoNo
             // A colour list the page has set before the first layout stays.
             if (_otherColorList == null)
             {
-            _otherColorList = new Dictionary<int, Color>();
-            _otherColorList.Add(0, Colors.Red);
+                _otherColorList = new Dictionary<int, Color>();
+                _otherColorList.Add(0, Colors.Red);
             }
 
             // The plot spans three decades, so each decade is a third of the table width in

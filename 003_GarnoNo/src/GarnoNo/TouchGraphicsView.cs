@@ -60,22 +60,14 @@ namespace GarnoNo
             TouchUp?.Invoke(this, point);
         }
 
-        ScrollOrientation? _slvOrientation;
         /// <summary>
-        /// Keeps slv, the ScrollView holding this view, from taking the gesture while a touch is held
-        /// (hold) and gives it back on release. On Android the native parent is told not to intercept:
-        /// Orientation Neither would move the content to another native parent mid-touch and cancel
-        /// the drag. Elsewhere slv stops scrolling and gets its orientation back.
+        /// Keeps the parent of this view, for example a ScrollView, from taking the gesture while a
+        /// touch is held (hold) and gives it back on release.
         /// </summary>
-        protected void HoldScroll(ScrollView slv, bool hold)
+        protected void HoldScroll(bool hold)
         {
 #if ANDROID
             (Handler?.PlatformView as Android.Views.View)?.Parent?.RequestDisallowInterceptTouchEvent(hold);
-#else
-            if (slv == null || hold == (_slvOrientation != null)) return;
-            if (hold) _slvOrientation = slv.Orientation;
-            slv.Orientation = hold ? ScrollOrientation.Neither : _slvOrientation.Value;
-            if (!hold) _slvOrientation = null;
 #endif
         }
     }
