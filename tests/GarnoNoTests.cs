@@ -1,6 +1,5 @@
 using GarnoNo;
 using Microsoft.Maui;
-using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Xunit;
 
