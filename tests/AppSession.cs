@@ -7,6 +7,7 @@ using AppUi.Views;
 using DevOpt;
 using Phone;
 using Plugin.BLE;
+using System.Reflection;
 
 static class AppSession
 {
@@ -70,6 +71,21 @@ static class AppSession
         Amp.ClearReceived();
         return Started.Value;
     }
+
+    /// <summary>The current page covered by another page and shown again, as Shell shows it on the way back.</summary>
+    public static void Reappear()
+    {
+        var page = PhoneHost.CurrentPage;
+        PhoneHost.Run(() => Shell.Current.GoToAsync(nameof(PopDevList)));
+        PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PopDevList);
+        PhoneHost.Run(() => Shell.Current.GoToAsync(".."));
+        PhoneHost.WaitUntil(() => PhoneHost.CurrentPage == page);
+    }
+
+    /// <summary>The objects whose handlers the event (of type, on instance, or static) holds.</summary>
+    public static object[] Listeners(Type type, string name, object instance = null) =>
+        ((Delegate)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(instance))
+            ?.GetInvocationList().Select(d => d.Target).ToArray() ?? [];
 
     /// <summary>A frame to the start product: header, function, length, payload, checksum.</summary>
     public static byte[] Frame(ushort func, params byte[] payload) => new byte[] { 0x55, 0xFF, 0x83, 0xF1 }

@@ -25,6 +25,8 @@ public class ConnectTests
         Assert.Equal(0, CSysMess.Dm.HpList["Out7"].Fc);
         Assert.Equal(0, CSysMess.Dm.EqList["In"][30].Fc);
         Assert.Equal(0, CSysMess.Dm.LimitList["Out3"].Attack);
+        // The device list, left by the connection, waits for one no more.
+        Assert.DoesNotContain(Listeners(typeof(BleService), "OnDeviceConnected", BleOpt.Ble), t => t is PgBle);
     }
 
     [Fact]

@@ -54,6 +54,14 @@ public class LimiterTests
         var (thd, atk, rel) = (Item("Out7_Thd"), Item("Out7_Atk"), Item("Out7_Rel"));
         Assert.Equal(("0", "10", "500"), (Shown(thd), Shown(atk), Shown(rel)));
         Assert.Equal((-60f, 6f, 0f, 200f, 0f, 990f), (thd.MinValue, thd.MaxValue, atk.MinValue, atk.MaxValue, rel.MinValue, rel.MaxValue));
+
+        // Covered and shown again, it builds its rows and lamps anew; closed, it listens to the amplifier no more.
+        Reappear();
+        PhoneHost.WaitUntil(() => Find<VerticalStackLayout>("vsllmt").Children.Count == 8 && Item("Out7_Thd") != thd);
+        PhoneHost.WaitUntil(() => Find<Grid>("grdst").Children.Count == 8 && Find<Grid>("grdst").ColumnDefinitions.Count == 8);
+        PhoneHost.Tap(Find<Button>("btn_Back"));
+        PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is MainPage);
+        Assert.DoesNotContain(Listeners(typeof(BleOpt), "DataReceived").Concat(Listeners(typeof(BleOpt), "DevLeaved")), t => t is Pg004);
     }
 
     [Fact]

@@ -51,6 +51,15 @@ public class RoutingGainPhaseDelayTests
         PhoneHost.Drag(bar, new PointF(x, y), new PointF(x + by / 2, y), new PointF(x + by, y));
     }
 
+    /// <summary>Opens the page, has it covered and shown again, and goes back: it shows its rows anew, one per output.</summary>
+    static void ShownAgain<TPage, T>(string menu, string list = "vsl") where TPage : Page
+    {
+        var before = Open<TPage, T>(menu, list);
+        Reappear();
+        PhoneHost.WaitUntil(() => Rows<T>(list) is { Count: 8 } rows && !rows.Intersect(before).Any());
+        Back();
+    }
+
     static void Sent(byte[] frame) => PhoneHost.WaitUntil(() => Amp.Received.Any(f => f.SequenceEqual(frame)));
 
     [Fact]
@@ -68,6 +77,16 @@ public class RoutingGainPhaseDelayTests
         Assert.Equal("50", Text("btn", Cells(rows[6])[0]));
         Assert.Equal("Main Atten:0", Text("btn_Atn"));
         Back();
+    }
+
+    [Fact]
+    public void EachPageShownAgainHoldsOneRowPerOutput()
+    {
+        Home();
+        ShownAgain<Pg001, ChCnt>("btn_Mix");
+        ShownAgain<Pg002, GainItem>("btn_Gain");
+        ShownAgain<Pg007, PhaseItem>("btn_Phase", "vsllmt");
+        ShownAgain<Pg008, DelayItem>("btn_Delay");
     }
 
     [Fact]

@@ -31,5 +31,26 @@ public class StartTests
             Assert.True(AppSession.Find<AppUi.UserCtl.SwtBtn>("sbtn_Out7").IsVisible);
             Assert.False(AppSession.Find<AppUi.UserCtl.SwtBtn>("sbtn_Out8").IsVisible);
         });
+
+        // Turned to portrait and back, the page is laid out again and keeps its model.
+        PhoneHost.Run(() =>
+        {
+            IView main = AppCommon.MainPage;
+            var (width, height) = (main.Frame.Width, main.Frame.Height);
+            main.Arrange(new Rect(0, 0, height, width));
+            main.Arrange(new Rect(0, 0, width, height));
+        });
+        Assert.Same(dm, CSysMess.Dm);
+    }
+
+    [Fact]
+    public void AConfigThatCannotBeReadGivesWayToTheDefaults()
+    {
+        AppSession.Home();
+        var file = Path.Combine(PhoneHost.AppDataDirectory, "Config.ini");
+        var lang = CSysMess.SysLang;
+        File.WriteAllText(file, "{");
+        try { AppCommon.InitiSystemSet(); } finally { CSysMess.SysLang = lang; }
+        Assert.Equal(115200, System.Text.Json.JsonSerializer.Deserialize<SystemSet>(File.ReadAllBytes(file)).BaudRate);
     }
 }

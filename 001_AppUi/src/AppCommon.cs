@@ -936,18 +936,25 @@ namespace AppUi
                 string fileName = System.IO.Path.Combine(FileSystem.AppDataDirectory, "Config.ini");
                 if (System.IO.File.Exists(fileName))
                 {
-                    using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                    try
                     {
-                        byte[] byData = new byte[fs.Length];
-                        fs.Read(byData, 0, (int)fs.Length);
-                        fs.Close();
-                        // Port, baud rate and language are mirrored onto CSysMess, so the rest of
-                        // the app reads them from there.
-                        CSysMess.SystemSet = JsonSerializer.Deserialize(byData, typeof(SystemSet)) as SystemSet;
-                        CSysMess.Port = CSysMess.SystemSet.Port;
-                        CSysMess.BaudRate = CSysMess.SystemSet.BaudRate;
-                        CSysMess.SysLang = CSysMess.SystemSet.SysLang;
-                        return;
+                        using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
+                        {
+                            byte[] byData = new byte[fs.Length];
+                            fs.Read(byData, 0, (int)fs.Length);
+                            fs.Close();
+                            // Port, baud rate and language are mirrored onto CSysMess, so the rest of
+                            // the app reads them from there.
+                            CSysMess.SystemSet = JsonSerializer.Deserialize(byData, typeof(SystemSet)) as SystemSet;
+                            CSysMess.Port = CSysMess.SystemSet.Port;
+                            CSysMess.BaudRate = CSysMess.SystemSet.BaudRate;
+                            CSysMess.SysLang = CSysMess.SystemSet.SysLang;
+                            return;
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // A Config.ini that cannot be read (empty, not JSON) is replaced by the defaults below.
                     }
                 }
                 CSysMess.SystemSet = new SystemSet();

@@ -95,7 +95,7 @@ public partial class MainPage : ContentPage
         }
     }
 
-    private void InitiDev(ushort pid)
+    private async void InitiDev(ushort pid)
     {
         try
         {
@@ -110,8 +110,9 @@ public partial class MainPage : ContentPage
             RefreshPage();
             _isIniti = true;
         }
-        catch(Exception)
+        catch(Exception ex)
         {
+            await DisplayAlert("Err", ex.Message, "OK");
         }
     }
 
@@ -119,6 +120,8 @@ public partial class MainPage : ContentPage
     protected override void OnSizeAllocated(double width, double height)
     {
         base.OnSizeAllocated(width, height);
+        // Set up once: a later layout pass (the screen turned) keeps the model and the link.
+        if (AppCommon.MainPage == this) return;
         InitiSys();
         InitiDev(proid);
         BleOpt.SendStart();
@@ -294,6 +297,7 @@ public partial class MainPage : ContentPage
             return;
         } 
 
+        if (_tmSend.Enabled && _tmSend.Tag?.ToString() != "Ng") tmSend_Elapsed(_tmSend, null);
         _tmSend.Tag = "Ng";
         CSysMess.Dm.NoiseGate.Thd = (short)bar_Ng.Value;
         _tmSend.Enabled = true;
@@ -308,6 +312,7 @@ public partial class MainPage : ContentPage
             return;
         }
 
+        if (_tmSend.Enabled && _tmSend.Tag?.ToString() != "Main") tmSend_Elapsed(_tmSend, null);
         _tmSend.Tag = "Main";
         CSysMess.Dm.MainGain.Gain = Convert.ToInt16(bar_Main.Value*100);
         _tmSend.Enabled = true;

@@ -20,8 +20,8 @@ namespace AppUi.UserCtl
         {
             Entry entry = (Entry)sender;
 
-            // Empty or whitespace-only text is let through, so clearing the field never reverts.
-            if (string.IsNullOrWhiteSpace(args.NewTextValue))
+            // Empty text is let through, so clearing the field never reverts.
+            if (string.IsNullOrEmpty(args.NewTextValue))
                 return;
 
             Regex regex = new Regex("^[a-zA-Z0-9]*$");

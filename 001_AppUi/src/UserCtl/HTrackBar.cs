@@ -62,6 +62,10 @@ public class HTrackBar : ContentView
     /// Width last used for layout, so that size events which don't change the width are skipped.
     /// </summary>
     private double _lastWidth = 0;
+    /// <summary>
+    /// Thumb offset when the drag started; TotalX counts from there.
+    /// </summary>
+    private double _panStartX;
 
     public HTrackBar()
     {
@@ -197,11 +201,13 @@ public class HTrackBar : ContentView
     }
 
     /// <summary>
-    /// Only Running updates are handled, so nothing happens when a drag starts, completes or is
-    /// cancelled.
+    /// A drag's start keeps the thumb's offset, and each Running update moves it by the distance
+    /// dragged since then; nothing happens when a drag completes or is cancelled.
     /// </summary>
     private void OnPanUpdated(object sender, PanUpdatedEventArgs e)
     {
+        if (e.StatusType == GestureStatus.Started)
+            _panStartX = _thumb.TranslationX;
         if (e.StatusType == GestureStatus.Running)
         {
             // Returns before layout so the later division can't use a zero or negative width.
@@ -212,17 +218,18 @@ public class HTrackBar : ContentView
             double adjustedWidth = _container.Width - _thumb.Width;
 
             // 비율 계산
-            double ratio = Math.Max(0, Math.Min(adjustedWidth, _thumb.TranslationX + e.TotalX)) / adjustedWidth;
+            double ratio = Math.Max(0, Math.Min(adjustedWidth, _panStartX + e.TotalX)) / adjustedWidth;
 
             // 값 업데이트
             double newValue = Minimum + (Maximum - Minimum) * ratio;
+            double oldValue = Value;
             Value = newValue;
 
             // 프로그레스 바만 업데이트
             UpdateProgressPosition();
 
             // 값 변경 이벤트
-            ValueChanged?.Invoke(this, new ValueChangedEventArgs(Value, newValue));
+            ValueChanged?.Invoke(this, new ValueChangedEventArgs(oldValue, newValue));
         }
     }
 
@@ -249,13 +256,14 @@ public class HTrackBar : ContentView
             double newValue = Minimum + (Maximum - Minimum) * newX;
 
             // 값 업데이트
+            double oldValue = Value;
             Value = newValue;
 
             // 프로그레스 바만 업데이트
             UpdateProgressPosition();
 
             // 값 변경 이벤트
-            ValueChanged?.Invoke(this, new ValueChangedEventArgs(Value, newValue));
+            ValueChanged?.Invoke(this, new ValueChangedEventArgs(oldValue, newValue));
         }
     }
 

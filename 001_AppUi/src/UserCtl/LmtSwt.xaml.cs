@@ -23,7 +23,7 @@ public partial class LmtSwt : ContentView
 			_auto = value;
 			btn_State.Source = (_auto) ? "auto" : "disauto";
 			lbl_Text.Text = (_auto) ? "AUTO" : "MANUAL";
-			bdbtn.HorizontalOptions = (_auto) ? LayoutOptions.Start : LayoutOptions.End;
+			bdbtn.HorizontalOptions = (_auto) ? LayoutOptions.End : LayoutOptions.Start;
 		}
 	}
 	protected override void OnSizeAllocated(double width, double height)
@@ -37,8 +37,8 @@ public partial class LmtSwt : ContentView
 		var cornerRadius = (float)height / 2;
 		bddr.StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle { CornerRadius = new Microsoft.Maui.CornerRadius(cornerRadius, cornerRadius, cornerRadius, cornerRadius) };
 
-		// Every size pass puts the knob back at End, whatever the current state.
-		bdbtn.HorizontalOptions = LayoutOptions.End;
+		// Every size pass puts the knob back on the side of the current state, as SetState does.
+		bdbtn.HorizontalOptions = (_auto) ? LayoutOptions.End : LayoutOptions.Start;
 		bdbtn.VerticalOptions = LayoutOptions.Center;
 		bdbtn.ClearValue(VisualElement.WidthProperty);
 		bdbtn.ClearValue(VisualElement.HeightProperty);

@@ -146,15 +146,15 @@ CancellationToken cancellationToken = default)
             try
             {
                 // The stream from the source's delegate is copied into memory, which gives
-                // ConvertViaStreamAsync a seekable stream at position zero.
-                var stream = await streamImageSource.Stream(cancellationToken);
+                // ConvertViaStreamAsync a seekable stream at position zero; it is disposed
+                // whether or not the copy succeeds.
+                using var stream = await streamImageSource.Stream(cancellationToken);
                 if (stream != null)
                 {
                     // 复制到内存流不支持Position的流
                     var memoryStream = new MemoryStream();
                     await stream.CopyToAsync(memoryStream, cancellationToken);
                     memoryStream.Position = 0;
-                    stream.Dispose();
 
                     return memoryStream;
                 }
@@ -234,14 +234,14 @@ CancellationToken cancellationToken = default)
         try
         {
             // 创建简单的白色图像作为占位符
-            var imageData = new byte[width * height * 4]; // RGBA
+            var imageData = Bmp(width, height); // BGRA after the header
 
             // 填充白色
-            for (int i = 0; i < imageData.Length; i += 4)
+            for (int i = 54; i < imageData.Length; i += 4)
             {
-                imageData[i] = 255;     // R
+                imageData[i] = 255;     // B
                 imageData[i + 1] = 255; // G
-                imageData[i + 2] = 255; // B
+                imageData[i + 2] = 255; // R
                 imageData[i + 3] = 255; // A
             }
 
@@ -254,6 +254,25 @@ CancellationToken cancellationToken = default)
         {
             return null;
         }
+    }
+
+    /// <summary>
+    /// An image file that PlatformImage.FromStream decodes, not raw pixels: a 32-bit BMP, its
+    /// 54-byte header followed by width * height pixels (BGRA, bottom row first), all zero.
+    /// </summary>
+    private static byte[] Bmp(int width, int height)
+    {
+        var data = new byte[54 + width * height * 4];
+        data[0] = (byte)'B';
+        data[1] = (byte)'M';
+        BitConverter.GetBytes(data.Length).CopyTo(data, 2);
+        BitConverter.GetBytes(54).CopyTo(data, 10);        // pixel offset
+        BitConverter.GetBytes(40).CopyTo(data, 14);        // info header size
+        BitConverter.GetBytes(width).CopyTo(data, 18);
+        BitConverter.GetBytes(height).CopyTo(data, 22);
+        BitConverter.GetBytes((short)1).CopyTo(data, 26);  // planes
+        BitConverter.GetBytes((short)32).CopyTo(data, 28); // bits per pixel
+        return data;
     }
 
     /// <summary>
@@ -285,7 +304,8 @@ CancellationToken cancellationToken = default)
         try
         {
             // 创建一个白色占位符图像
-            var whitePixel = new byte[] { 255, 255, 255, 255 }; // 白色
+            var whitePixel = Bmp(1, 1);
+            whitePixel.AsSpan(54).Fill(255); // 白色
 
             using (var stream = new MemoryStream(whitePixel))
             {

@@ -24,9 +24,6 @@ public partial class Pg001 : ContentPage
         _tm.Elapsed += new ElapsedEventHandler(tm_Elapsed);
         
 
-        DevOpt.BleOpt.DevLeaved += new DevOpt.BleOpt.IoEvents(this.onDevLeaved);
-
-
 #if ANDROID
         Platform.CurrentActivity.Window.SetFlags(Android.Views.WindowManagerFlags.LayoutNoLimits, Android.Views.WindowManagerFlags.LayoutNoLimits);
 #endif
@@ -68,6 +65,9 @@ public partial class Pg001 : ContentPage
 
 
 			int inum = int.Parse(AppCommon.DeviceDt.Select($"proid='{CSysMess.Dm.DevInfo.ProId}'")[0]["innum"].ToString());
+
+			// Shown again (a page over it closed), the rows are built anew.
+			vsl.Children.Clear();
 
 			var count = CSysMess.Dm.ChGainList.Count;
 			for (int i = 0; i < count; i++)
@@ -151,8 +151,9 @@ public partial class Pg001 : ContentPage
 		// built from the model, not from the tile.
 		_curitem.Value = cur.Value;
 		CSysMess.Dm.MixList[_curitem.Output][_curitem.Input].Gain = Convert.ToByte(_curitem.Value);
-		// Only one pending output is remembered, so editing a second channel within 150 ms
-		// replaces the first one's send.
+		// Only one pending output is remembered, so a pending send for another output or the
+		// attenuation goes out before this one is taken.
+		if (_tm.Enabled && (_tm.Tag.ToString() != "Mix" || _tm.Output != _curitem.Output)) tm_Elapsed(_tm, null);
 		_tm.Output = _curitem.Output;
 		_tm.Tag = "Mix";
 		_tm.Enabled = true;
@@ -168,6 +169,7 @@ public partial class Pg001 : ContentPage
 	protected async override void OnAppearing()
 	{
 		base.OnAppearing();
+		DevOpt.BleOpt.DevLeaved += new DevOpt.BleOpt.IoEvents(this.onDevLeaved);
 		lbl_Dev.Text = DevOpt.CSysMess.Dm.DevName;
 		btn_Cnnt.Source = (DevOpt.CSysMess.Dm.Online ? "online" : "offline");
 		btn_Atn.Text = "Main Atten:" + CSysMess.Dm.SrcAtten.Value ;
@@ -175,6 +177,13 @@ public partial class Pg001 : ContentPage
 	}
 
 
+
+    // The device events are static: a page that is not shown stops listening, so a closed one is let go.
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        DevOpt.BleOpt.DevLeaved -= this.onDevLeaved;
+    }
 
     private async void OnCloseModalClicked(object sender, EventArgs e)
     {
@@ -246,8 +255,9 @@ public partial class Pg001 : ContentPage
         PopValSet cur = sender as PopValSet;
         CSysMess.Dm.SrcAtten.Value = (byte)cur.Value;
         btn_Atn.Text = "Main Atten:" + CSysMess.Dm.SrcAtten.Value;
-        // Shares the timer with mix edits; whichever tag was set last decides what is sent, so an
-        // attenuation change can displace a pending mix send.
+        // Shares the timer with mix edits; a pending mix send goes out before the attenuation
+        // takes the timer.
+        if (_tm.Enabled && _tm.Tag.ToString() == "Mix") tm_Elapsed(_tm, null);
         _tm.Tag = "Atten";
         _tm.Enabled = true;
     }

@@ -26,7 +26,6 @@ public partial class Pg002 : ContentPage
         _tm.Interval = 150;
         _tm.AutoReset = true;
         _tm.Elapsed += tm_Elapsed;
-        DevLeaved += onDevLeaved;
     }
 
     #region [ 初始化界面调节器 ]
@@ -38,6 +37,10 @@ public partial class Pg002 : ContentPage
             var screenWidthDp = mainDisplayInfo.Width / mainDisplayInfo.Density;
             var screenHightDp = mainDisplayInfo.Height / mainDisplayInfo.Density;
             const int hei = 85;
+            // Shown again (a page over it closed), the rows and their links are built anew.
+            vsl.Children.Clear();
+            _itemlist.Clear();
+            _linkList.Clear();
             for (int i = 0; i < Dm.ChGainList.Count; i++)
             {
                 GainItem item = new GainItem();
@@ -159,8 +162,9 @@ public partial class Pg002 : ContentPage
             }
         }
         // Every slider change restarts the 150 ms timer with the latest channel, so only the last
-        // value after a pause is sent. If a different channel moves within that window, only that
-        // channel and its partner get sent.
+        // value after a pause is sent. If a different channel moves within that window, the
+        // pending one (and its partner) is sent first.
+        if (_tm.Enabled && _tm.Output != item.Channel) tm_Elapsed(_tm, null);
         _tm.Output = item.Channel;
         _tm.Enabled = true;
     }
@@ -192,11 +196,19 @@ public partial class Pg002 : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        DevLeaved += onDevLeaved;
         // The status icon only reflects the state at the time the page appears. Later disconnects
         // are handled by onDevLeaved.
         btn_Cnnt.Source = Dm.Online ? "online" : "offline";
         lbl_Dev.Text = Dm.DevName;
         await InitiGainItem();
+    }
+
+    // The device events are static: a page that is not shown stops listening, so a closed one is let go.
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        DevLeaved -= onDevLeaved;
     }
 
     private async void OnCloseModalClicked(object sender, EventArgs e)

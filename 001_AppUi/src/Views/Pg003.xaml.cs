@@ -40,8 +40,6 @@ public partial class Pg003 : ContentPage
         _tm.AutoReset = true;
         _tm.Elapsed += tm_Elapsed;
         eq.ValueChanged += onValueChanged;
-
-        BleOpt.DevLeaved += onDevLeaved;
     }
     #endregion
 
@@ -228,6 +226,8 @@ public partial class Pg003 : ContentPage
         }
         btn.BackColor = Color.FromRgb(30, 30, 30);
         btn.TextColor = Color.FromRgb(255, 73, 14);
+        // A change still waiting for the timer belongs to the channel shown so far: it goes out first.
+        if (_tm.Enabled) tm_Elapsed(_tm, null);
         _chn = btn.Channel;
 
         RefreshPage();
@@ -271,6 +271,7 @@ public partial class Pg003 : ContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
+        BleOpt.DevLeaved += onDevLeaved;
         btn_Cnnt.Source = CSysMess.Dm.Online ? "online" : "offline";
         lbl_Dev.Text = CSysMess.Dm.DevName;
 
@@ -286,6 +287,13 @@ public partial class Pg003 : ContentPage
         base.OnSizeAllocated(width, height);
         await Task.Delay(50);
         RefreshPage();
+    }
+
+    // The device events are static: a page that is not shown stops listening, so a closed one is let go.
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        BleOpt.DevLeaved -= onDevLeaved;
     }
 
     private async void OnCloseModalClicked(object sender, EventArgs e)

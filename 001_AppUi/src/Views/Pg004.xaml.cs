@@ -21,10 +21,6 @@ public partial class Pg004 : ContentPage
         _tm.Interval = 150;
         _tm.AutoReset = true;
         _tm.Elapsed += tm_Elapsed;
-        // These handlers are static events that are never removed, so they keep the page alive and
-        // still fire after it closes; _isRead is what gates the status updates.
-        BleOpt.DataReceived += onDataReceived;
-        BleOpt.DevLeaved += onDevLeaved;
     }
 
     private async Task InitiLmt()
@@ -40,9 +36,11 @@ public partial class Pg004 : ContentPage
             // or the lookups below throw.
             int count = CSysMess.Dm.LimitList.Count;
             grdst.ColumnDefinitions.Clear();
-            // Clears the lookup table and the grid columns but not vsllmt or grdst's children, so
-            // each appearance appends another set of channels.
+            // Clears the lookup table, the rows and the lamps, so each appearance builds one set of
+            // channels.
             _chlist.Clear();
+            vsllmt.Children.Clear();
+            grdst.Children.Clear();
             for (int i = 0; i < count; i++)
             {
                 string chName = "Out" + i.ToString();
@@ -69,7 +67,7 @@ public partial class Pg004 : ContentPage
                 lmtItem2.Tag = "Atk";
                 lmtItem2.WidthRequest = num2;
                 lmtItem2.HeightRequest = 90.0;
-                lmtItem2.Auto = true;
+                lmtItem2.Auto = _auto;
                 lmtItem2.Margin = new Thickness(20.0, 10.0, 0.0, 10.0);
                 lmtItem2.Output = chName;
                 lmtItem2.Text = "Attack";
@@ -83,7 +81,7 @@ public partial class Pg004 : ContentPage
                 lmtItem3.Tag = "Rel";
                 lmtItem3.WidthRequest = num2;
                 lmtItem3.HeightRequest = 90.0;
-                lmtItem3.Auto = true;
+                lmtItem3.Auto = _auto;
                 lmtItem3.Margin = new Thickness(20.0, 10.0, 0.0, 10.0);
                 lmtItem3.Output = chName;
                 lmtItem3.Text = "Release";
@@ -225,9 +223,10 @@ public partial class Pg004 : ContentPage
         }
         // Slider drags only update the model and restart the timer; the send goes out when the
         // timer fires, after input has paused.
+        // Only the last channel touched is kept in Output, so if another channel's change is still
+        // pending, it is sent first.
+        if (_tm.Enabled && _tm.Output != array[0]) tm_Elapsed(_tm, null);
         _tm.Output = array[0];
-        // Only the last channel touched is kept in Output, so if two channels change within one
-        // interval, only the later one is sent.
         _tm.Enabled = true;
     }
 
@@ -243,10 +242,21 @@ public partial class Pg004 : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        // The device events are static: the page listens only while it is shown, so a closed one
+        // is let go and updates no status.
+        BleOpt.DataReceived += onDataReceived;
+        BleOpt.DevLeaved += onDevLeaved;
         btn_Cnnt.Source = (CSysMess.Dm.Online ? "online" : "offline");
         lbl_Dev.Text = CSysMess.Dm.DevName;
         _isRead = true;
         await InitiLmt();
+    }
+
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        BleOpt.DataReceived -= onDataReceived;
+        BleOpt.DevLeaved -= onDevLeaved;
     }
 
     protected override async void OnSizeAllocated(double width, double height)

@@ -9,6 +9,7 @@ using CommunityToolkit.Maui.Views;
 using GarnoNo;
 using Microsoft.Maui.Graphics;
 using System.Data;
+using System.Globalization;
 using Microsoft.Maui.Platform;
 
 namespace AppUi.Views;
@@ -38,7 +39,6 @@ public partial class Pg005 : ContentPage
         _tm.Interval = 150;
         _tm.AutoReset = true;
         _tm.Elapsed += _tm_Elapsed;
-        BleOpt.DevLeaved += onDevLeaved;
         _eqParList = new ObservableCollection<object>();
         // Each entry of C0020 is "name:gain,gain,..." separated by '|'; the name becomes both the
         // dictionary key and the list text, so names must be unique or Add throws.
@@ -66,14 +66,14 @@ public partial class Pg005 : ContentPage
                 lbl.HeightRequest = 40;
                 string txt = lbl.Text;                
                 float fc = 0;                
-                // Labels with a "k" suffix are in kHz, e.g. "12.5k" becomes 12500 Hz.
+                // Labels with a "k" suffix are in kHz, e.g. "12.5k" becomes 12500 Hz, in any culture.
                 if (txt.Contains("k"))
                 {
-                    fc = float.Parse(txt.Replace("k", "")) * 1000;
+                    fc = float.Parse(txt.Replace("k", ""), CultureInfo.InvariantCulture) * 1000;
                 }
                 else
                 {
-                    fc = float.Parse(txt);
+                    fc = float.Parse(txt, CultureInfo.InvariantCulture);
                 }                
                 // Each frequency label is centred over its point on the curve by subtracting half
                 // of its 50-unit width; "1.25k" parses to 1250.
@@ -104,8 +104,15 @@ public partial class Pg005 : ContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
+        BleOpt.DevLeaved += onDevLeaved;
         lbl_Dev.Text = CSysMess.Dm.DevName;
         btn_Cnnt.Source = CSysMess.Dm.Online ? "online" : "offline";       
+    }
+    // The device events are static: a page that is not shown stops listening, so a closed one is let go.
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        BleOpt.DevLeaved -= onDevLeaved;
     }
     protected override void OnSizeAllocated(double width, double height)
     {
@@ -144,7 +151,8 @@ public partial class Pg005 : ContentPage
            0,
            CSysMess.Dm.InEqEff, true, ref rst);
         // Dragging raises many ValueChanged events; the band itself is only sent when _tmSend
-        // fires, while the preset id is sent at once.
+        // fires, while the preset id is sent at once. Tag keeps the band edited.
+        _tmSend.Tag = eq.CurrEqIndex;
         _tmSend.Enabled = true;
     }
     async void OnCloseModalClicked(object sender, EventArgs e)
@@ -211,13 +219,13 @@ public partial class Pg005 : ContentPage
     void _tmSend_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
         // One-shot use of an auto-reset timer: it is disabled first so each enable produces a
-        // single send.
+        // single send, of the band edited (Tag), even if another band has been pressed since.
         _tmSend.Enabled = false;
         byte[] upData = null;
         AmFunBuild.InEqSet(
             CSysMess.Dm.DevInfo.ProId,
-              0, 0, (byte)eq.CurrEqIndex,
-              CSysMess.Dm.EqList["In"][eq.CurrEqIndex]
+              0, 0, (byte)(int)_tmSend.Tag,
+              CSysMess.Dm.EqList["In"][(int)_tmSend.Tag]
           , true, ref upData);
     }
     void _tm_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
@@ -259,6 +267,7 @@ public partial class Pg005 : ContentPage
                                 CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Bypass);               
                 // The device send is not made here; restarting _tmSend coalesces a burst of steps
                 // into one write of the current band 150 ms later.
+                _tmSend.Tag = eq.CurrEqIndex;
                 _tmSend.Enabled = true;
             }          
         });

@@ -38,7 +38,6 @@ public partial class Pg006 : ContentPage
         _tm.Interval = 150;
         _tm.AutoReset = true;
         _tm.Elapsed += _tm_Elapsed;
-        BleOpt.DevLeaved += onDevLeaved;
         this.eq.Slv = this.scrollViewForEq;
     }
     private void InitiChBtn()
@@ -115,9 +114,17 @@ public partial class Pg006 : ContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
+        BleOpt.DevLeaved += onDevLeaved;
         this.btn_Cnnt.Source = CSysMess.Dm.Online == true ? "online" : "offline";
         this.lbl_Dev.Text = CSysMess.Dm.DevName;
         InitiChBtn();
+    }
+
+    // The device events are static: a page that is not shown stops listening, so a closed one is let go.
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        BleOpt.DevLeaved -= onDevLeaved;
     }
 
     protected override void OnSizeAllocated(double width, double height)
@@ -155,6 +162,8 @@ public partial class Pg006 : ContentPage
         this.upd_Q.Value = CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q / 100f;
         // Dragging raises many ValueChanged events; enabling the send timer instead of sending
         // here folds a burst of edits into one ChEqSet about 150 ms after the latest restart.
+        _tmSend.Output = _chn;
+        _tmSend.Tag = eq.CurrEqIndex;
         _tmSend.Enabled = true;
     }
 
@@ -257,11 +266,11 @@ public partial class Pg006 : ContentPage
     private void _tmSend_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
         // The timer auto-resets, so it turns itself off first and sends once per enable; it sends
-        // the band that is current when it fires, not necessarily the one that was edited.
+        // the band that was edited (Output, Tag), even if another channel or band is chosen since.
         _tmSend.Enabled = false;
         byte[] write = null;
-        byte ch = byte.Parse(_chn.Replace("Out", ""));
-        AmFunBuild.ChEqSet(CSysMess.Dm.DevInfo.ProId, 0,ch, (byte)eq.CurrEqIndex, CSysMess.Dm.EqList[_chn][eq.CurrEqIndex], true, ref write);
+        byte ch = byte.Parse(_tmSend.Output.Replace("Out", ""));
+        AmFunBuild.ChEqSet(CSysMess.Dm.DevInfo.ProId, 0,ch, (byte)(int)_tmSend.Tag, CSysMess.Dm.EqList[_tmSend.Output][(int)_tmSend.Tag], true, ref write);
 
     }
 
@@ -317,6 +326,8 @@ public partial class Pg006 : ContentPage
                     , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q / 100f
                     , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Bypass);
 
+                _tmSend.Output = _chn;
+                _tmSend.Tag = eq.CurrEqIndex;
                 _tmSend.Enabled = true;
             }
         }));
@@ -433,6 +444,8 @@ public partial class Pg006 : ContentPage
             , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Gain / 100f
             , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q / 100f
             , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Bypass);
+        _tmSend.Output = _chn;
+        _tmSend.Tag = eq.CurrEqIndex;
         _tmSend.Enabled = true;
     }
 
@@ -446,6 +459,8 @@ public partial class Pg006 : ContentPage
             , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Gain / 100f
             , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Q / 100f
             , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Bypass);
+        _tmSend.Output = _chn;
+        _tmSend.Tag = eq.CurrEqIndex;
         _tmSend.Enabled = true;
     }
 

@@ -9,7 +9,6 @@ public partial class Pg007 : ContentPage
     public Pg007()
     {
         InitializeComponent();
-        BleOpt.DevLeaved  += onDevLeaved;
     }
 
     #endregion
@@ -26,6 +25,8 @@ public partial class Pg007 : ContentPage
             // rgap is computed from the stack width but never read below; on first appearance
             // Width may still be -1 before layout.
             double rgap = (float)(vsllmt.Width - 600 - vsllmt.Width / 1.2 * 0.2) / 2;
+            // Shown again (a page over it closed), the rows are built anew.
+            vsllmt.Children.Clear();
             for (int i = 0; i < itemCnt; i++)
             {
                 // Keys follow "Out0", "Out1" and so on; ChGainList must hold one for every index
@@ -80,9 +81,17 @@ public partial class Pg007 : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        BleOpt.DevLeaved  += onDevLeaved;
         btn_Cnnt.Source =  CSysMess.Dm.Online ? "online" : "offline";
         lbl_Dev.Text = CSysMess.Dm.DevName;
         await InitiLmt();
+    }
+
+    // The device events are static: a page that is not shown stops listening, so a closed one is let go.
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        BleOpt.DevLeaved -= onDevLeaved;
     }
 
     /// <summary>

@@ -15,8 +15,6 @@ public partial class Pg008 : ContentPage
         _tmSend.Interval = 150;
         _tmSend.AutoReset = true;
         _tmSend.Elapsed += _tmSend_Elapsed;
-
-        DevLeaved += onDevLeaved;
     }
 
     private async Task InitiGainItem()
@@ -24,7 +22,8 @@ public partial class Pg008 : ContentPage
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             // Count follows ChGainList, but each item reads DelayList by "Out{i}", so both must
-            // hold the same channels.
+            // hold the same channels. Shown again (a page over it closed), the rows are built anew.
+            vsl.Children.Clear();
             for (int i = 0; i < CSysMess.Dm.ChGainList.Count; i++)
             {
                 DelayItem item = new DelayItem();
@@ -55,9 +54,10 @@ public partial class Pg008 : ContentPage
         // Slider value is stored scaled by 100, e.g. 12.34 becomes 1234; the maximum of 20 gives
         // 2000, well inside ushort.
         CSysMess.Dm.DelayList[item.Output].Time = Convert.ToUInt16(item.Value * 100);
+        // Another channel's change still waiting for the timer is sent first.
+        if (_tmSend.Enabled && _tmSend.Output != item.Output) _tmSend_Elapsed(_tmSend, null);
         _tmSend.Output = item.Output;
-        // Re-enabling restarts the countdown, so rapid drags only send the final value; the
-        // channel stored last wins if two sliders move within 150 ms.
+        // Re-enabling restarts the countdown, so rapid drags only send the final value.
         _tmSend.Enabled = true;
     }
     /// <summary>
@@ -76,9 +76,17 @@ public partial class Pg008 : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        DevLeaved += onDevLeaved;
         btn_Cnnt.Source = CSysMess.Dm.Online ? "online" : "offline";
         lbl_Dev.Text = CSysMess.Dm.DevName;
         await InitiGainItem();
+    }
+
+    // The device events are static: a page that is not shown stops listening, so a closed one is let go.
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        DevLeaved -= onDevLeaved;
     }
     private async void OnCloseModalClicked(object sender, EventArgs e)
     {

@@ -13,9 +13,6 @@ public partial class PgBle : ContentPage
     {
         InitializeComponent();
         DevicesListView.ItemsSource = Ble.Devices;
-        // The handler is added once in the constructor and removed only by the back button. A page
-        // left through a successful connection stays subscribed.
-        Ble.OnDeviceConnected += OnDeviceConnected;
     }
 
     private async void OnDeviceConnected(object? sender, DeviceEventArgs e)
@@ -85,8 +82,17 @@ public partial class PgBle : ContentPage
     protected override async void OnAppearing()
     {
         base.OnAppearing();
+        // The page waits for a connection while it is shown, however it is left (back button,
+        // connection or system back), so a closed page is let go.
+        Ble.OnDeviceConnected += OnDeviceConnected;
         Ble.Devices.Clear();
         await OnScan();
+    }
+
+    protected override void OnDisappearing()
+    {
+        base.OnDisappearing();
+        Ble.OnDeviceConnected -= OnDeviceConnected;
     }
 
     private async void OnCloseModalClicked(object sender, EventArgs e)

@@ -127,8 +127,8 @@ public partial class PopValSet :CommunityToolkit.Maui.Views.Popup
         if (v > _maxValue) { v = _maxValue; }
         Value = v;
 
-        // The event is raised here and in tBar_ValueChanged, so a listener may see one click more
-        // than once if the slider reports the change.
+        // The slider reports only a drag (setting its Value raises nothing), so the click's change
+        // is raised here, once.
         ValueChanged?.Invoke(this, e);
     }
 

@@ -68,7 +68,7 @@ public partial class PopView : Popup
     /// <summary>
     /// 审阅音效布局
     /// </summary>
-    public  void RefreshForm()
+    public async void RefreshForm()
     {
         try
         {                       
@@ -81,8 +81,8 @@ public partial class PopView : Popup
                 return;
             List<string>Lbpnl=new List<string>();
             // Only the first '|'-separated group of "typelist" is used. Its comma-separated
-            // entries are indexed by the HP/LP filter Type, so a Type past the list's end throws
-            // and leaves every label unchanged.
+            // entries are indexed by the HP/LP filter Type, so a Type past the list's end throws,
+            // leaves every label unchanged and shows the error.
             Lbpnl = ItemList[0]["typelist"].ToString().Replace("\n","").Split('|')[0].Split(',').ToList();
             string conf = File.ReadAllText(_path);
             var opt = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
@@ -114,7 +114,7 @@ public partial class PopView : Popup
             }
             Eq_In = $"{Eq_In}";         
             // The channel count comes from the live device, not from the file. Any file list
-            // shorter than that count throws, and the whole refresh is silently dropped.
+            // shorter than that count throws, and the whole refresh stops with an error message.
             for (int i = 0; i < CSysMess.Dm.ChGainList.Count; i++)
             {
                 string Ci = $"CH {i+1}";
@@ -181,8 +181,10 @@ public partial class PopView : Popup
             Lbl_Phase.Text = Phase;
             Lbl_Rout.Text = rt;
         }
-        catch (Exception)
-        {}
+        catch (Exception ex)
+        {
+            await Shell.Current.DisplayAlert("Err", ex.Message, "OK");
+        }
     }
 
     /// <summary>
