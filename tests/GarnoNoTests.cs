@@ -74,6 +74,14 @@ public class GarnoNoTests
     }
 
     [Fact]
+    public void AnotherCurvesBandCanBeSetOnceTheCurveCountIsSet()
+    {
+        var eq = Graph(4, true);
+        eq.CurveCount = 2;
+        eq.SetOtherEq(1, 3, 0, 1000, 6, 1, 0);   // threw: the curve had no bands
+    }
+
+    [Fact]
     public void InitiCallbackComesOnceWhenTheGraphHasItsSize()
     {
         var eq = new EqList();

@@ -17,6 +17,7 @@ namespace GarnoNo
             HlpItems = new List<Item>();
 
             _hLpList = new Dictionary<int, Hlp[]>();
+            _peqList = new Dictionary<int, Eq[]>();
 
 
             base.Drawable = this;
@@ -166,11 +167,11 @@ namespace GarnoNo
                     _peqList = new Dictionary<int, Eq[]>();
                 }
 
-                // Dictionary.Add throws if a key already exists, so setting this twice with
-                // overlapping ranges fails. The arrays start out null.
+                // Setting this again keeps the curves already there. A new curve starts with
+                // _peqCount flat bands.
                 for (int i = 0; i < _curveCount; i++)
                 {
-                    _peqList.Add(i, null);
+                    _peqList.TryAdd(i, Array.ConvertAll(new Eq[_peqCount], e => new Eq { Q = 1 }));
                 }
             }
 
@@ -606,8 +607,8 @@ namespace GarnoNo
             if (_mainPeqList == null || _mainHLpList == null || _yOutList == null)
                 return;
 
-            float bottom = (float)_tableHeight;
-            float top = 0;
+            float bottom = _tableTop + (float)_tableHeight;
+            float top = _tableTop;
             canvas.StrokeSize = 1;
             // Fills _yOutList with the combined response in dB, one value per pixel column, before
             // it is plotted.
@@ -615,8 +616,8 @@ namespace GarnoNo
 
             PathF lineF = new PathF();
             PathF fillF = new PathF();
-            lineF.MoveTo(_tableLeft, (float)(std_y - _ratio * _yOutList[0]));
-            fillF.MoveTo(_tableLeft, (float)(std_y - _ratio * _yOutList[0]));
+            lineF.MoveTo(_tableLeft, Math.Clamp((float)(std_y - _ratio * _yOutList[0]), top, bottom));
+            fillF.MoveTo(_tableLeft, Math.Clamp((float)(std_y - _ratio * _yOutList[0]), top, bottom));
             float w = 0;
             float left = 0;
             for (int i = 0; i < _yOutList.Length; i++)
@@ -624,7 +625,7 @@ namespace GarnoNo
                 float x = _tableLeft + i;
                 float y = std_y - _ratio * (float)_yOutList[i];
 
-                // Clamps into 0.._tableHeight. These bounds do not include _tableTop.
+                // Clamps into the table, _tableTop.._tableTop + _tableHeight.
                 if(y> bottom)
                 {
                     y = bottom;
@@ -692,7 +693,7 @@ namespace GarnoNo
                 double[] yOut = new double[_pixl];
                 FilterCurve.Filter(_mainPeqList, 0, hlp.Value, hlp.Value.Length, yOut, _pixl, _minHz, _maxHz);
                 PathF lineF = new PathF();
-                float Y(int i) => Math.Clamp(std_y - _ratio * (float)yOut[i], 0, (float)_tableHeight);
+                float Y(int i) => Math.Clamp(std_y - _ratio * (float)yOut[i], _tableTop, _tableTop + (float)_tableHeight);
                 lineF.MoveTo(_tableLeft, Y(0));
                 for (int i = 1; i < yOut.Length; i++)
                     lineF.LineTo(_tableLeft + i, Y(i));
@@ -809,7 +810,8 @@ namespace GarnoNo
         }
 
         /// <summary>
-        /// Only the key is checked. The array under it must already be non-null and hold eqIndex.
+        /// Only the key is checked. eqIndex must be within the curve's bands, _peqCount when
+        /// CurveCount added it.
         /// </summary>
         public void SetOtherEq(int index, int eqIndex, byte type, float fc, float gain, float Qvalue, byte bypass)
         {
