@@ -346,8 +346,8 @@ namespace DevOpt
             // 设定设备编号
             byte[] bt = BitConverter.GetBytes((UInt16)pId);
             sendByte.AddRange(bt);
-            // 添加功能码 (0x0006)
-            bt = BitConverter.GetBytes((UInt16)6);
+            // 添加功能码 (0x0102)
+            bt = BitConverter.GetBytes((UInt16)0x0102);
             sendByte.AddRange(bt);
             // 添加数据 (可以根据需要动态添加数据)
             List<byte> tmpBytes = new List<byte>();

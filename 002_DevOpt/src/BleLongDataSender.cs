@@ -9,8 +9,8 @@ using System.Linq;
 namespace DevOpt
 {
     /// <summary>
-    /// Static sender shared by all callers: the characteristic and settings live in static fields,
-    /// so two concurrent sends would overwrite each other's characteristic.
+    /// Static sender shared by all callers: the settings live in static fields, and each send
+    /// passes its own characteristic down, so concurrent sends each write to their own.
     /// </summary>
     public class BleLongDataSender
     {
@@ -31,13 +31,13 @@ namespace DevOpt
 
             try
             {
-                // The characteristic is stored before splitting because SendChunksAsync reads it
-                // from the static field, not from a parameter.
+                // The characteristic is stored for NegotiateMtuAsync; SendChunksAsync takes this
+                // send's own as a parameter.
                 _characteristic = characteristic;
                 // SplitData cuts fixed 20-byte pieces with no header; the MTU field and
                 // SplitDataIntoChunks are not used on this path.
                 var chunks = SplitData(data);
-                await SendChunksAsync(chunks, cancellationToken);
+                await SendChunksAsync(characteristic, chunks, cancellationToken);
             }
             catch (OperationCanceledException)
             {
@@ -129,7 +129,7 @@ namespace DevOpt
         }
 
         // 发送所有分片（带重试机制）
-        private static async Task SendChunksAsync(List<byte[]> chunks, CancellationToken cancellationToken)
+        private static async Task SendChunksAsync(ICharacteristic characteristic, List<byte[]> chunks, CancellationToken cancellationToken)
         {
             for (int i = 0; i < chunks.Count; i++)
             {
@@ -148,7 +148,7 @@ namespace DevOpt
                         var str = DateTime.Now.ToString("HH:mm:ss:fff") + "发送分片:" + "\r\n" + asa;
                         Console.WriteLine(str);
 
-                        await _characteristic.WriteAsync(chunk, cancellationToken);
+                        await characteristic.WriteAsync(chunk, cancellationToken);
                         success = true;
 
                         // 控制发送节奏，避免接收端缓冲区溢出
