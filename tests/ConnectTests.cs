@@ -28,7 +28,7 @@ public class ConnectTests
     }
 
     [Fact]
-    public void AnUnknownProductStaysOfflineWithTheOldModel()
+    public void AnUnknownProductOrAnUnansweredBroadcastStaysOffline()
     {
         Home();
         var model = CSysMess.Dm;
@@ -43,6 +43,21 @@ public class ConnectTests
         Assert.Same(model.ChGainList, CSysMess.Dm.ChGainList);
         Assert.Equal(61827, CSysMess.Dm.DevInfo.ProId);
         Assert.IsType<MainPage>(PhoneHost.CurrentPage);
+
+        // Out of range, the broadcast gets no answer and the app stays offline; back in range, it connects.
+        Amp.ProductId = 0xF183;
+        Amp.InRange = false;
+        try
+        {
+            PhoneHost.Tap(Find<ImageButton>("btn_Cnnt"));
+            PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is PgBle && BleOpt.Ble.Devices.Count > 0);
+            PhoneHost.Pick(Find<ListView>("DevicesListView"), 0);
+            PhoneHost.WaitUntil(() => PhoneHost.CurrentPage is MainPage && BleOpt.Ble.IsConnected);
+            Thread.Sleep(500);
+            Assert.False(CSysMess.Dm.Online);
+        }
+        finally { Amp.InRange = true; }
+        Connect();
     }
 
     [Fact]
@@ -65,6 +80,20 @@ public class ConnectTests
         Assert.Equal("55-FF-83-F1-01-20-00-00-00-00", Hex(WaitFor(0x2001, 3000)));
         Assert.Equal("55-FF-83-F1-01-1F-01-00-08-F8-FF", Hex(WaitFor(0x1F01, 3000)));
         Assert.Equal("55-FF-83-F1-03-1F-01-00-02-FE-FF", Hex(WaitFor(0x1F03, 3000)));
+
+        // A heartbeat (the broadcast) queued while online is dropped unsent, and what follows it still goes out.
+        AmFunBuild.SendBroadcast();
+        PhoneHost.Tap(Find<ImageButton>("btn_Mute"));
+        WaitFor(0x1101);
+        Assert.Empty(Received(0x0003));
+
+        // The send loop stopped and started again sends again.
+        BleOpt.Stop = true;
+        PhoneHost.WaitUntil(() => !BleOpt.IsWork);
+        Amp.ClearReceived();
+        BleOpt.Stop = false;
+        BleOpt.SendStart();
+        WaitFor(0x2001, 3000);
     }
 
     [Fact]
@@ -123,6 +152,15 @@ public class ConnectTests
         }
         finally { Amp.InRange = true; }
         // Back in range, it can be connected again.
+        Connect();
+
+        // Bluetooth turned off while a command waits for its answer: on again, the amplifier connects.
+        Amp.InRange = false;
+        PhoneHost.Tap(Find<ImageButton>("btn_Mute"));
+        Thread.Sleep(500);
+        CrossBluetoothLE.Switch(false);
+        try { PhoneHost.WaitUntil(() => !CSysMess.Dm.Online && !OnlineIcon && !BleOpt.Ble.IsConnected); }
+        finally { CrossBluetoothLE.Switch(true); Amp.InRange = true; }
         Connect();
     }
 }

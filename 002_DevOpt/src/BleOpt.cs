@@ -38,8 +38,8 @@ namespace DevOpt
         static int timeout = 1000;
         static bool _resucc = false;
         /// <summary>
-        /// Write gate: cleared when a frame goes out, set again by a valid reply, a reply timeout
-        /// or Stop = false.
+        /// Write gate: cleared when a frame goes out, set again by a valid reply, a reply timeout,
+        /// an offline mark, a dropped heartbeat or Stop = false.
         /// </summary>
         static bool enableWrite = false;
       
@@ -79,8 +79,8 @@ namespace DevOpt
         {
             try
             {
-                // Guards against a second loop; the flag is never cleared here, so a later
-                // SendStart after the loop exits does nothing.
+                // Guards against a second loop; the flag is cleared when Stop ends the loop, so a
+                // later SendStart starts a new one.
                 if (_iswork) { return; }//一次启动
                 _iswork = true;
                 while (!_stop)
@@ -104,9 +104,9 @@ namespace DevOpt
                     UInt16 comId = BitConverter.ToUInt16(num, 0);
                     _fid = comId;
 
-                    // A heartbeat is dropped unsent while the device is online, and the gate stays
-                    // closed until Stop or a reply opens it.
-                    if (comId == 0x0003) { timeout = 150; if (CSysMess.Dm!=null && CSysMess.Dm.Online) { continue; } }//心跳超时不重发
+                    // A heartbeat is dropped unsent while the device is online, and the gate opens
+                    // again for the next frame.
+                    if (comId == 0x0003) { timeout = 150; if (CSysMess.Dm!=null && CSysMess.Dm.Online) { enableWrite = true; continue; } }//心跳超时不重发
                     else if (comId == 0x0002) { timeout = 300; }//设备地址
                     else if (comId == 0x0106) { timeout = 5000; }//写入功率探头
                     else if (comId == 0x0108) { timeout = 5000; }//写入探头名称变长
@@ -185,6 +185,7 @@ namespace DevOpt
                     }
                     Thread.Sleep(2);
                 }
+                _iswork = false;//循环结束后允许再次启动
             }
             catch (Exception)
             {               
@@ -193,10 +194,12 @@ namespace DevOpt
         //设置连接状态
         public static void SetOnlineState()
         {
-            // Setting _resucc ends any wait in progress so the send loop moves on at once.
+            // Setting _resucc ends any wait in progress and the gate opens, so the send loop moves
+            // on at once.
             if (CSysMess.Dm != null) CSysMess.Dm.Online = false;//实际设备掉线
             UInt16 comId = 0;
             _resucc = true;
+            enableWrite = true;
             // Command id is read from bytes 4 and 5 of the last frame sent; 0 when nothing has
             // been sent yet.
             if (write != null) comId = BitConverter.ToUInt16(write, 4);

@@ -13,8 +13,8 @@ namespace DevOpt
 {
     /// <summary>
     /// Wraps the shared CrossBluetoothLE adapter for one connection at a time. The connected
-    /// device, service and write characteristic are cleared again when the adapter reports a
-    /// disconnect.
+    /// device, service, characteristics and connected flag are cleared again when the adapter
+    /// reports a disconnect.
     /// </summary>
     public class BleService
     {
@@ -82,6 +82,8 @@ namespace DevOpt
             _connectedDevice = null;
             _targetService = null;
             _targetCharacteristicwrite = null;
+            _targetCharacteristicread = null;
+            _isconnected = false;
         }
 
         //监听设备连接

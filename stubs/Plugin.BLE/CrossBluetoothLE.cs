@@ -11,13 +11,22 @@ namespace Plugin.BLE
         public static Amplifier Amplifier { get; } = new Amplifier();
 
         public static IBluetoothLE Current { get; } = new BluetoothLE();
+
+        /// <summary>The phone's Bluetooth switch, for a test: turning it off ends the link.</summary>
+        public static void Switch(bool on) => ((BluetoothLE)Current).Switch(on);
     }
 
     class BluetoothLE : IBluetoothLE
     {
-        public BluetoothState State => BluetoothState.On;
+        public BluetoothState State { get; private set; } = BluetoothState.On;
         public IAdapter Adapter { get; } = new Adapter();
         public event EventHandler<BluetoothStateChangedArgs> StateChanged;
+
+        public void Switch(bool on)
+        {
+            State = on ? BluetoothState.On : BluetoothState.Off;
+            StateChanged?.Invoke(this, new BluetoothStateChangedArgs());
+        }
     }
 
     class Adapter : IAdapter
