@@ -90,15 +90,16 @@ namespace DevOpt.Platforms.Windows
         /// </summary>
         public void SendData(byte[] data)
         {
-            // Stuffs the report buffer from index 1; index 0 holds the report ID.
+            // Stuffs the report buffer from index 1; index 0 holds the report ID. Shorter data
+            // leaves the rest zero.
             outputReportBuffer = new byte[OutputReportLength];
-            for(int i = 0; i< (OutputReportLength - 1);i++)
+            for(int i = 0; i< (OutputReportLength - 1) && i < data.Length;i++)
             {
                  outputReportBuffer[i + 1] = data[i]; 
             }
 
-            // Neither catch rethrows, so callers get no exception and DataSend is not raised when
-            // the write fails.
+            // A failed write (HIDDeviceException) reaches the caller; other errors are printed.
+            // DataSend is raised only after the write.
             try
             {
                 Write(outputReportBuffer);
@@ -110,6 +111,7 @@ namespace DevOpt.Platforms.Windows
             }
             catch (HIDDeviceException e)
             {
+                throw;
             }
             catch (Exception e)
             {
@@ -168,6 +170,7 @@ namespace DevOpt.Platforms.Windows
             }
             catch (HIDDeviceException e)
             {
+                throw;
             }
             catch (Exception e)
             {
