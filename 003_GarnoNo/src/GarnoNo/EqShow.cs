@@ -162,11 +162,6 @@ namespace GarnoNo
             {
                 _curveCount = value;
 
-                if (_peqList == null)
-                {
-                    _peqList = new Dictionary<int, Eq[]>();
-                }
-
                 // Setting this again keeps the curves already there. A new curve starts with
                 // _peqCount flat bands.
                 for (int i = 0; i < _curveCount; i++)
@@ -616,8 +611,9 @@ namespace GarnoNo
 
             PathF lineF = new PathF();
             PathF fillF = new PathF();
-            lineF.MoveTo(_tableLeft, Math.Clamp((float)(std_y - _ratio * _yOutList[0]), top, bottom));
-            fillF.MoveTo(_tableLeft, Math.Clamp((float)(std_y - _ratio * _yOutList[0]), top, bottom));
+            float y0 = Math.Clamp((float)(std_y - _ratio * _yOutList[0]), top, bottom);
+            lineF.MoveTo(_tableLeft, y0);
+            fillF.MoveTo(_tableLeft, y0);
             float w = 0;
             float left = 0;
             for (int i = 0; i < _yOutList.Length; i++)
