@@ -12,7 +12,7 @@ namespace GarnoNo
         /// </summary>
         public const Byte PEQ_TYPE_PEQ = 0;
         public const Byte PEQ_TYPE_LOWSLV = 1;
-        public const Byte PEQ_TYPE_HOWSLV = 2;
+        public const Byte PEQ_TYPE_HIGHSLV = 2;
         public const Byte PEQ_TYPE_ALLPASS1 = 3;
         public const Byte PEQ_TYPE_ALLPASS2 = 4;
         public const int HLP_TYPE_H = 0;
