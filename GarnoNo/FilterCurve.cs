@@ -122,7 +122,7 @@ namespace GarnoNo
 
             switch (type)
             {
-                case 0:
+                case CurveHead.PEQ_TYPE_PEQ:
                     double cnst0;
                     cnst0 = Math.Cos(K);
                     // A peaking band scales the numerator damping by V and the denominator damping
@@ -136,7 +136,7 @@ namespace GarnoNo
                     coef[3] = 2 * cnst0 / aa0;
                     coef[4] = -(1.0 - B) / aa0;
                     break;
-                case 1: //S12dB（-3dB Ch Example)
+                case CurveHead.PEQ_TYPE_LOWSLV: //S12dB（-3dB Ch Example)
                     double cnst1;
                     double SQV;
                     double S2AB;
@@ -154,7 +154,7 @@ namespace GarnoNo
                     coef[3] = 2.0 * ((V - 1.0) + Vm1mc) / aa0;
                     coef[4] = -((V + 1.0) + Vm1pc - S2AB) / aa0;
                     break;
-                case 2: //S12dB
+                case CurveHead.PEQ_TYPE_HIGHSLV: //S12dB
                     double cnst2;
                     double SQV2;
                     double S2AB_2;
@@ -172,7 +172,7 @@ namespace GarnoNo
                     coef[3] = -2.0 * ((V - 1.0) - Vm1mc2) / aa0;
                     coef[4] = -((V + 1.0) - Vm1pc2 - S2AB_2) / aa0;
                     break;
-                case 3: //L 12dB
+                case CurveHead.PEQ_TYPE_ALLPASS1: //L 12dB
                     double cnst3;
                     cnst3 = Math.Cos(K);
                     aa0 = 1.0 + B;
@@ -182,7 +182,7 @@ namespace GarnoNo
                     coef[3] = -coef[0];
                     coef[4] = 0;
                     break;
-                case 4: //H 12dB
+                case CurveHead.PEQ_TYPE_ALLPASS2: //H 12dB
                     double cnst4;
                     cnst4 = Math.Cos(K);
                     aa0 = 1.0 + B;
@@ -218,7 +218,7 @@ namespace GarnoNo
             {
                 if (hlp[hp].Bypass != 1)
                 {
-                    if (hlp[hp].Type == 0) //HPF
+                    if (hlp[hp].Type == CurveHead.HLP_TYPE_H) //HPF
                     {
                         switch (hlp[hp].Slope)
                         {
@@ -226,65 +226,65 @@ namespace GarnoNo
                             // and a family (last argument: 0 = Butterworth, 1 = Bessel); `order`
                             // is the resulting number of biquad sections, which is half the filter
                             // order, rounded up.
-                            case 0: DAPBesAndButHPF(1, hlp[hp].Fc, coef, 0); order = 1; break;
-                            case 2: DAPBesAndButHPF(2, hlp[hp].Fc, coef, 0); order = 1; break;
-                            case 5: DAPBesAndButHPF(3, hlp[hp].Fc, coef, 0); order = 2; break;
-                            case 7: DAPBesAndButHPF(4, hlp[hp].Fc, coef, 0); order = 2; break;
-                            case 16: DAPBesAndButHPF(5, hlp[hp].Fc, coef, 0); order = 3; break;
-                            case 10: DAPBesAndButHPF(6, hlp[hp].Fc, coef, 0); order = 3; break;
-                            case 17: DAPBesAndButHPF(7, hlp[hp].Fc, coef, 0); order = 4; break;
-                            case 13: DAPBesAndButHPF(8, hlp[hp].Fc, coef, 0); order = 4; break;
+                            case CurveHead.BW_06: DAPBesAndButHPF(1, hlp[hp].Fc, coef, 0); order = 1; break;
+                            case CurveHead.BW_12: DAPBesAndButHPF(2, hlp[hp].Fc, coef, 0); order = 1; break;
+                            case CurveHead.BW_18: DAPBesAndButHPF(3, hlp[hp].Fc, coef, 0); order = 2; break;
+                            case CurveHead.BW_24: DAPBesAndButHPF(4, hlp[hp].Fc, coef, 0); order = 2; break;
+                            case CurveHead.BW_30: DAPBesAndButHPF(5, hlp[hp].Fc, coef, 0); order = 3; break;
+                            case CurveHead.BW_36: DAPBesAndButHPF(6, hlp[hp].Fc, coef, 0); order = 3; break;
+                            case CurveHead.BW_42: DAPBesAndButHPF(7, hlp[hp].Fc, coef, 0); order = 4; break;
+                            case CurveHead.BW_48: DAPBesAndButHPF(8, hlp[hp].Fc, coef, 0); order = 4; break;
 
-                            case 1: DAPBesAndButHPF(1, hlp[hp].Fc, coef, 1); order = 1; break;
-                            case 3: DAPBesAndButHPF(2, hlp[hp].Fc, coef, 1); order = 1; break;
-                            case 6: DAPBesAndButHPF(3, hlp[hp].Fc, coef, 1); order = 2; break;
-                            case 8: DAPBesAndButHPF(4, hlp[hp].Fc, coef, 1); order = 2; break;
-                            case 18: DAPBesAndButHPF(5, hlp[hp].Fc, coef, 1); order = 3; break;
-                            case 11: DAPBesAndButHPF(6, hlp[hp].Fc, coef, 1); order = 3; break;
-                            case 19: DAPBesAndButHPF(7, hlp[hp].Fc, coef, 1); order = 4; break;
-                            case 14: DAPBesAndButHPF(8, hlp[hp].Fc, coef, 1); order = 4; break;
+                            case CurveHead.BL_06: DAPBesAndButHPF(1, hlp[hp].Fc, coef, 1); order = 1; break;
+                            case CurveHead.BL_12: DAPBesAndButHPF(2, hlp[hp].Fc, coef, 1); order = 1; break;
+                            case CurveHead.BL_18: DAPBesAndButHPF(3, hlp[hp].Fc, coef, 1); order = 2; break;
+                            case CurveHead.BL_24: DAPBesAndButHPF(4, hlp[hp].Fc, coef, 1); order = 2; break;
+                            case CurveHead.BL_30: DAPBesAndButHPF(5, hlp[hp].Fc, coef, 1); order = 3; break;
+                            case CurveHead.BL_36: DAPBesAndButHPF(6, hlp[hp].Fc, coef, 1); order = 3; break;
+                            case CurveHead.BL_42: DAPBesAndButHPF(7, hlp[hp].Fc, coef, 1); order = 4; break;
+                            case CurveHead.BL_48: DAPBesAndButHPF(8, hlp[hp].Fc, coef, 1); order = 4; break;
 
                             // The Linkwitz-Riley slopes start at filter order 2, so there is no
                             // order-1 code.
-                            case 4: DAPLinkwitzHPF(2, hlp[hp].Fc, coef); order = 2; break;
-                            case 20: DAPLinkwitzHPF(3, hlp[hp].Fc, coef); order = 2; break;
-                            case 9: DAPLinkwitzHPF(4, hlp[hp].Fc, coef); order = 2; break;
-                            case 21: DAPLinkwitzHPF(5, hlp[hp].Fc, coef); order = 3; break;
-                            case 12: DAPLinkwitzHPF(6, hlp[hp].Fc, coef); order = 3; break;
-                            case 22: DAPLinkwitzHPF(7, hlp[hp].Fc, coef); order = 4; break;
-                            case 15: DAPLinkwitzHPF(8, hlp[hp].Fc, coef); order = 4; break;
+                            case CurveHead.LK_12: DAPLinkwitzHPF(2, hlp[hp].Fc, coef); order = 2; break;
+                            case CurveHead.LK_18: DAPLinkwitzHPF(3, hlp[hp].Fc, coef); order = 2; break;
+                            case CurveHead.LK_24: DAPLinkwitzHPF(4, hlp[hp].Fc, coef); order = 2; break;
+                            case CurveHead.LK_30: DAPLinkwitzHPF(5, hlp[hp].Fc, coef); order = 3; break;
+                            case CurveHead.LK_36: DAPLinkwitzHPF(6, hlp[hp].Fc, coef); order = 3; break;
+                            case CurveHead.LK_42: DAPLinkwitzHPF(7, hlp[hp].Fc, coef); order = 4; break;
+                            case CurveHead.LK_48: DAPLinkwitzHPF(8, hlp[hp].Fc, coef); order = 4; break;
                         }
                     }
 
-                    if (hlp[hp].Type == 1) //LPF
+                    if (hlp[hp].Type == CurveHead.HLP_TYPE_L) //LPF
                     {
                         switch (hlp[hp].Slope)
                         {
-                            case 0: DAPBesAndButLPF(1, hlp[hp].Fc, coef, 0); order = 1; break;
-                            case 2: DAPBesAndButLPF(2, hlp[hp].Fc, coef, 0); order = 1; break;
-                            case 5: DAPBesAndButLPF(3, hlp[hp].Fc, coef, 0); order = 2; break;
-                            case 7: DAPBesAndButLPF(4, hlp[hp].Fc, coef, 0); order = 2; break;
-                            case 16: DAPBesAndButLPF(5, hlp[hp].Fc, coef, 0); order = 3; break;
-                            case 10: DAPBesAndButLPF(6, hlp[hp].Fc, coef, 0); order = 3; break;
-                            case 17: DAPBesAndButLPF(7, hlp[hp].Fc, coef, 0); order = 4; break;
-                            case 13: DAPBesAndButLPF(8, hlp[hp].Fc, coef, 0); order = 4; break;
+                            case CurveHead.BW_06: DAPBesAndButLPF(1, hlp[hp].Fc, coef, 0); order = 1; break;
+                            case CurveHead.BW_12: DAPBesAndButLPF(2, hlp[hp].Fc, coef, 0); order = 1; break;
+                            case CurveHead.BW_18: DAPBesAndButLPF(3, hlp[hp].Fc, coef, 0); order = 2; break;
+                            case CurveHead.BW_24: DAPBesAndButLPF(4, hlp[hp].Fc, coef, 0); order = 2; break;
+                            case CurveHead.BW_30: DAPBesAndButLPF(5, hlp[hp].Fc, coef, 0); order = 3; break;
+                            case CurveHead.BW_36: DAPBesAndButLPF(6, hlp[hp].Fc, coef, 0); order = 3; break;
+                            case CurveHead.BW_42: DAPBesAndButLPF(7, hlp[hp].Fc, coef, 0); order = 4; break;
+                            case CurveHead.BW_48: DAPBesAndButLPF(8, hlp[hp].Fc, coef, 0); order = 4; break;
 
-                            case 1: DAPBesAndButLPF(1, hlp[hp].Fc, coef, 1); order = 1; break;
-                            case 3: DAPBesAndButLPF(2, hlp[hp].Fc, coef, 1); order = 1; break;
-                            case 6: DAPBesAndButLPF(3, hlp[hp].Fc, coef, 1); order = 2; break;
-                            case 8: DAPBesAndButLPF(4, hlp[hp].Fc, coef, 1); order = 2; break;
-                            case 18: DAPBesAndButLPF(5, hlp[hp].Fc, coef, 1); order = 3; break;
-                            case 11: DAPBesAndButLPF(6, hlp[hp].Fc, coef, 1); order = 3; break;
-                            case 19: DAPBesAndButLPF(7, hlp[hp].Fc, coef, 1); order = 4; break;
-                            case 14: DAPBesAndButLPF(8, hlp[hp].Fc, coef, 1); order = 4; break;
+                            case CurveHead.BL_06: DAPBesAndButLPF(1, hlp[hp].Fc, coef, 1); order = 1; break;
+                            case CurveHead.BL_12: DAPBesAndButLPF(2, hlp[hp].Fc, coef, 1); order = 1; break;
+                            case CurveHead.BL_18: DAPBesAndButLPF(3, hlp[hp].Fc, coef, 1); order = 2; break;
+                            case CurveHead.BL_24: DAPBesAndButLPF(4, hlp[hp].Fc, coef, 1); order = 2; break;
+                            case CurveHead.BL_30: DAPBesAndButLPF(5, hlp[hp].Fc, coef, 1); order = 3; break;
+                            case CurveHead.BL_36: DAPBesAndButLPF(6, hlp[hp].Fc, coef, 1); order = 3; break;
+                            case CurveHead.BL_42: DAPBesAndButLPF(7, hlp[hp].Fc, coef, 1); order = 4; break;
+                            case CurveHead.BL_48: DAPBesAndButLPF(8, hlp[hp].Fc, coef, 1); order = 4; break;
 
-                            case 4: DAPLinkwitzLPF(2, hlp[hp].Fc, coef); order = 2; break;
-                            case 20: DAPLinkwitzLPF(3, hlp[hp].Fc, coef); order = 2; break;
-                            case 9: DAPLinkwitzLPF(4, hlp[hp].Fc, coef); order = 2; break;
-                            case 21: DAPLinkwitzLPF(5, hlp[hp].Fc, coef); order = 3; break;
-                            case 12: DAPLinkwitzLPF(6, hlp[hp].Fc, coef); order = 3; break;
-                            case 22: DAPLinkwitzLPF(7, hlp[hp].Fc, coef); order = 4; break;
-                            case 15: DAPLinkwitzLPF(8, hlp[hp].Fc, coef); order = 4; break;
+                            case CurveHead.LK_12: DAPLinkwitzLPF(2, hlp[hp].Fc, coef); order = 2; break;
+                            case CurveHead.LK_18: DAPLinkwitzLPF(3, hlp[hp].Fc, coef); order = 2; break;
+                            case CurveHead.LK_24: DAPLinkwitzLPF(4, hlp[hp].Fc, coef); order = 2; break;
+                            case CurveHead.LK_30: DAPLinkwitzLPF(5, hlp[hp].Fc, coef); order = 3; break;
+                            case CurveHead.LK_36: DAPLinkwitzLPF(6, hlp[hp].Fc, coef); order = 3; break;
+                            case CurveHead.LK_42: DAPLinkwitzLPF(7, hlp[hp].Fc, coef); order = 4; break;
+                            case CurveHead.LK_48: DAPLinkwitzLPF(8, hlp[hp].Fc, coef); order = 4; break;
                         }
                     }
 
