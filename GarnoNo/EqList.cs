@@ -56,7 +56,7 @@ namespace GarnoNo
         /// </summary>
         public void AddHlpList(int key)
         {
-            AddHlpList(key, new[] { new Hlp { Type = 0, Bypass = 1, Fc = 20 }, new Hlp { Type = 1, Bypass = 1, Fc = 20000 } });
+            AddHlpList(key, new[] { new Hlp { Type = CurveHead.HLP_TYPE_H, Bypass = 1, Fc = 20 }, new Hlp { Type = CurveHead.HLP_TYPE_L, Bypass = 1, Fc = 20000 } });
         }
 
         private void onTouchDown(object sender, Point p)

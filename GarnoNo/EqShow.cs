@@ -451,7 +451,7 @@ namespace GarnoNo
                 float y = _tableTop+a ;
 
                 eQs[i] = new Eq();
-                eQs[i].Type = 0;
+                eQs[i].Type = CurveHead.PEQ_TYPE_PEQ;
                 eQs[i].Gain = 0;
                 eQs[i].Q = 1;
                 eQs[i].Bypass = 0;
@@ -523,7 +523,7 @@ namespace GarnoNo
 
                 var hlps = new Hlp[2];
                 hlps[0] = new Hlp();
-                hlps[0].Type = 0;
+                hlps[0].Type = CurveHead.HLP_TYPE_H;
                 // Both filters start bypassed, with the high-pass at 20 Hz and the low-pass at 20
                 // kHz.
                 hlps[0].Bypass = 1;
@@ -531,7 +531,7 @@ namespace GarnoNo
                 hlps[0].Slope = 0;
 
                 hlps[1] = new Hlp();
-                hlps[1].Type = 1;
+                hlps[1].Type = CurveHead.HLP_TYPE_L;
                 hlps[1].Bypass = 1;
                 hlps[1].Fc = 20000;
                 hlps[1].Slope = 0;
