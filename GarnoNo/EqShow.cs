@@ -363,7 +363,7 @@ namespace GarnoNo
             int index = 0;
             for (int i = 20; i < 100; i += 10)
             {
-                _pStepList[index] = (float)(_offsetX * (Math.Log10((double)i) - 1));
+                _pStepList[index] = (float)(_offsetX * (Math.Log10(i) - 1));
                 index++;
             }
             // One output sample per horizontal pixel across the three decades, plus two.
@@ -383,10 +383,10 @@ namespace GarnoNo
             float rangY = Math.Abs(_maxTickGain - _minTickGain);
 
             float atren = Math.Abs(_maxGain - _minGain);
-            float a = (float)_tableHeight * (atren / rangY);
+            float a = _tableHeight * (atren / rangY);
             // This is the vertical middle of the table, the 0 dB line that curve values are
             // measured from.
-            float start = (float)_tableHeight / 2 + _tableTop;
+            float start = _tableHeight / 2 + _tableTop;
             _ratio = a / Math.Abs(_maxGain - _minGain);
 
             buttonleft = (int)_tableLeft;
@@ -421,7 +421,7 @@ namespace GarnoNo
             float rangY = Math.Abs(_maxTickGain - _minTickGain);
             float maxtick = Math.Abs(_maxTickGain);
 
-            float a = (float)_tableHeight * maxtick / rangY;
+            float a = _tableHeight * maxtick / rangY;
 
             if (EqItems == null)
                 EqItems = new List<Item>();
@@ -488,7 +488,7 @@ namespace GarnoNo
             float maxtick = Math.Abs(_maxTickGain);
             float offset = 0;
 
-            offset = (float)_tableHeight * maxtick / rangY;
+            offset = _tableHeight * maxtick / rangY;
 
 
 
@@ -602,7 +602,7 @@ namespace GarnoNo
             if (_mainPeqList == null || _mainHLpList == null || _yOutList == null)
                 return;
 
-            float bottom = _tableTop + (float)_tableHeight;
+            float bottom = _tableTop + _tableHeight;
             float top = _tableTop;
             canvas.StrokeSize = 1;
             // Fills _yOutList with the combined response in dB, one value per pixel column, before
@@ -689,7 +689,7 @@ namespace GarnoNo
                 double[] yOut = new double[_pixl];
                 FilterCurve.Filter(_mainPeqList, 0, hlp.Value, hlp.Value.Length, yOut, _pixl, _minHz, _maxHz);
                 PathF lineF = new PathF();
-                float Y(int i) => Math.Clamp(std_y - _ratio * (float)yOut[i], _tableTop, _tableTop + (float)_tableHeight);
+                float Y(int i) => Math.Clamp(std_y - _ratio * (float)yOut[i], _tableTop, _tableTop + _tableHeight);
                 lineF.MoveTo(_tableLeft, Y(0));
                 for (int i = 1; i < yOut.Length; i++)
                     lineF.LineTo(_tableLeft + i, Y(i));
@@ -744,7 +744,7 @@ namespace GarnoNo
             float tmp = Math.Abs(_maxTickGain - gain);
             // Gain +18 dB lands on _tableTop and -18 dB on the bottom. For example, 0 dB with
             // height 360 is 180 px down.
-            item.Y = _tableTop + (float)_tableHeight * (tmp / rangY);
+            item.Y = _tableTop + _tableHeight * (tmp / rangY);
 
             // Maps frequency to x with 20 Hz at _tableLeft. Subtracting _pStepList[0] removes the
             // log10(20) - 1 offset. So fc = 20 gives 0 and fc = 20000 gives 3 * _offsetX, the
