@@ -383,11 +383,11 @@ namespace GarnoNo
             float rangY = Math.Abs(_maxTickGain - _minTickGain);
 
             float atren = Math.Abs(_maxGain - _minGain);
-            float a = _tableHeight * (atren / rangY);
+            float allowedHeight = _tableHeight * (atren / rangY);
             // This is the vertical middle of the table, the 0 dB line that curve values are
             // measured from.
             float start = _tableHeight / 2 + _tableTop;
-            _ratio = a / Math.Abs(_maxGain - _minGain);
+            _ratio = allowedHeight / Math.Abs(_maxGain - _minGain);
 
             buttonleft = (int)_tableLeft;
             float buttonRight = (_tableLeft +  _tableWidth);
@@ -416,12 +416,12 @@ namespace GarnoNo
         {
             // This is the gap between markers, so that _peqCount markers of width _eqWidth are
             // spread evenly across the three decades.
-            float eqWidth = (((_offsetX * 3) - (_peqCount - 1) * _eqWidth)) / (_peqCount - 1);
+            float eqGap = (((_offsetX * 3) - (_peqCount - 1) * _eqWidth)) / (_peqCount - 1);
             Eq[] eQs = new Eq[_peqCount];
             float rangY = Math.Abs(_maxTickGain - _minTickGain);
             float maxtick = Math.Abs(_maxTickGain);
 
-            float a = _tableHeight * maxtick / rangY;
+            float offset = _tableHeight * maxtick / rangY;
 
             if (EqItems == null)
                 EqItems = new List<Item>();
@@ -431,7 +431,7 @@ namespace GarnoNo
             for (int i = 0; i < _peqCount; i++)
             {
 
-               float x = _tableLeft + eqWidth * i + _eqWidth * i;
+               float x = _tableLeft + eqGap * i + _eqWidth * i;
                float
 
                  eqX = x - _tableLeft;
@@ -448,7 +448,7 @@ namespace GarnoNo
                     fc = 20000;
 
                 // Every band starts on the 0 dB row, which is 18/36 of the height down.
-                float y = _tableTop+a ;
+                float y = _tableTop+offset ;
 
                 eQs[i] = new Eq();
                 eQs[i].Type = CurveHead.PEQ_TYPE_PEQ;
@@ -614,7 +614,7 @@ namespace GarnoNo
             float y0 = Math.Clamp((float)(std_y - _ratio * _yOutList[0]), top, bottom);
             lineF.MoveTo(_tableLeft, y0);
             fillF.MoveTo(_tableLeft, y0);
-            float w = 0;
+            float firstY = 0;
             float left = 0;
             for (int i = 0; i < _yOutList.Length; i++)
             {
@@ -635,7 +635,7 @@ namespace GarnoNo
                 if (i == 0)
                 {
                     left = x;
-                     w = y;
+                     firstY = y;
                 }
 
                 // The fill edge sits one pixel above the stroke so the stroke is drawn over the
@@ -645,10 +645,10 @@ namespace GarnoNo
 
             // Steps down the right edge one pixel at a time, from the first sample's height to the
             // bottom. It then walks back along the bottom edge to close the fill area.
-            var jj = (int)(bottom - w);
-            for (int i = 0; i < jj; i++)
+            var edgeSteps = (int)(bottom - firstY);
+            for (int i = 0; i < edgeSteps; i++)
             {
-                fillF.LineTo(_tableLeft + _tableWidth, w + i);
+                fillF.LineTo(_tableLeft + _tableWidth, firstY + i);
             }
 
             for (int i = 0; i < _tableWidth; i++)
