@@ -741,10 +741,9 @@ namespace GarnoNo
             var item = EqItems[eqIndex];
 
             float rangY = Math.Abs(_maxTickGain - _minTickGain);
-            float tmp = Math.Abs(_maxTickGain - gain);
             // Gain +18 dB lands on _tableTop and -18 dB on the bottom. For example, 0 dB with
             // height 360 is 180 px down.
-            item.Y = _tableTop + _tableHeight * (tmp / rangY);
+            item.Y = _tableTop + _tableHeight * (Math.Abs(_maxTickGain - gain) / rangY);
 
             // Maps frequency to x with 20 Hz at _tableLeft. Subtracting _pStepList[0] removes the
             // log10(20) - 1 offset. So fc = 20 gives 0 and fc = 20000 gives 3 * _offsetX, the
