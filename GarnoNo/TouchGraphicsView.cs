@@ -17,7 +17,7 @@ namespace GarnoNo
         public event EventHandler<Point> TouchDown;
         public event EventHandler<Point> TouchMove;
         public event EventHandler<Point> TouchUp;
-        int n;
+        int _moveCount;
         public TouchGraphicsView()
         {
 #if ANDROID
@@ -51,7 +51,7 @@ namespace GarnoNo
 
         internal void OnTouchMove(Point point)
         {
-            n++;
+            _moveCount++;
             TouchMove?.Invoke(this, point);
         }
 
