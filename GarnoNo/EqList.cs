@@ -26,8 +26,6 @@ namespace GarnoNo
         /// </summary>
         public ScrollView Slv { get; set; }
 
-        public Color EqBtnColor { get => EqBtnClor; set => EqBtnClor = value; }
-
         public EqList()
         {
             TouchDown += onTouchDown;

@@ -48,13 +48,13 @@ namespace GarnoNo
         private Color _activeItemColor = Color.FromRgb(241, 209, 90);
         public bool IsEqDown { get { return _isEqDown; } }
 
-        public Color EqBtnClor
+        public Color EqBtnColor
         {
             get { return _eqBtnColor; }
             set { _eqBtnColor = value; }
         }
 
-        public Color HpBtnClor
+        public Color HpBtnColor
         {
             get { return _hpBtnColor; }
             set { _hpBtnColor = value; }
