@@ -60,7 +60,7 @@ namespace DevOpt
             sendByte.Add(0xff);
 
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
 
             // 添加功能码 (0x0002)
@@ -85,7 +85,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0005)
             bt = BitConverter.GetBytes((UInt16)5);
@@ -117,7 +117,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0109)
             bt = BitConverter.GetBytes((UInt16)0x0109);
@@ -155,7 +155,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0006)
             bt = BitConverter.GetBytes((UInt16)6);
@@ -193,7 +193,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0006)
             bt = BitConverter.GetBytes((UInt16)6);
@@ -244,7 +244,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x010A)
             bt = BitConverter.GetBytes((UInt16)0x010A);
@@ -290,7 +290,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0007)
             bt = BitConverter.GetBytes((UInt16)7);
@@ -317,7 +317,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0101)
             bt = BitConverter.GetBytes((UInt16)0x0101);
@@ -344,7 +344,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0102)
             bt = BitConverter.GetBytes((UInt16)0x0102);
@@ -377,7 +377,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0103)
             bt = BitConverter.GetBytes((UInt16)0x0103);
@@ -410,7 +410,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0104)
             bt = BitConverter.GetBytes((UInt16)0x0104);
@@ -443,7 +443,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0105)
             bt = BitConverter.GetBytes((UInt16)0x0105);
@@ -483,7 +483,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0108)
             bt = BitConverter.GetBytes((UInt16)264);
@@ -517,7 +517,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0106)
             bt = BitConverter.GetBytes((UInt16)262);
@@ -549,7 +549,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0107)
             bt = BitConverter.GetBytes((UInt16)263);
@@ -581,7 +581,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0201)
             bt = BitConverter.GetBytes((UInt16)0x0201);
@@ -618,7 +618,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0202)
             bt = BitConverter.GetBytes((UInt16)0x0202);
@@ -656,7 +656,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0301)
             bt = BitConverter.GetBytes((UInt16)0x0301);
@@ -699,7 +699,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0302)
             bt = BitConverter.GetBytes((UInt16)0x0302);
@@ -747,7 +747,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0401)
             bt = BitConverter.GetBytes((UInt16)0x0401);
@@ -780,7 +780,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0402)
             bt = BitConverter.GetBytes((UInt16)0x0402);
@@ -816,7 +816,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0501)
             bt = BitConverter.GetBytes((UInt16)0x0501);
@@ -856,7 +856,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0502)
             bt = BitConverter.GetBytes((UInt16)0x0502);
@@ -904,7 +904,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0504)
             bt = BitConverter.GetBytes((UInt16)0x0504);
@@ -950,7 +950,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0403)
             bt = BitConverter.GetBytes((UInt16)0x0403);
@@ -989,7 +989,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0503)
             bt = BitConverter.GetBytes((UInt16)0x0503);
@@ -1032,7 +1032,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0601)
             bt = BitConverter.GetBytes((UInt16)0x0601);
@@ -1071,7 +1071,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0602)
             bt = BitConverter.GetBytes((UInt16)0x0602);
@@ -1111,7 +1111,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0701)
             bt = BitConverter.GetBytes((UInt16)0x0701);
@@ -1160,7 +1160,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0702)
             bt = BitConverter.GetBytes((UInt16)0x0702);
@@ -1213,7 +1213,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0703)
             bt = BitConverter.GetBytes((UInt16)0x0703);
@@ -1252,7 +1252,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0704)
             bt = BitConverter.GetBytes((UInt16)0x0704);
@@ -1285,7 +1285,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0801)
             bt = BitConverter.GetBytes((UInt16)0x0801);
@@ -1318,7 +1318,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0802)
             bt = BitConverter.GetBytes((UInt16)0x0802);
@@ -1354,7 +1354,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0901)
             bt = BitConverter.GetBytes((UInt16)0x0901);
@@ -1395,7 +1395,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0902)
             bt = BitConverter.GetBytes((UInt16)0x0902);
@@ -1439,7 +1439,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0A01)
             bt = BitConverter.GetBytes((UInt16)0x0A01);
@@ -1472,7 +1472,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0A02)
             bt = BitConverter.GetBytes((UInt16)0x0A02);
@@ -1508,7 +1508,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0B01)
             bt = BitConverter.GetBytes((UInt16)0x0B01);
@@ -1548,7 +1548,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0B02)
             bt = BitConverter.GetBytes((UInt16)0x0B02);
@@ -1592,7 +1592,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0c05)
             bt = BitConverter.GetBytes((UInt16)0x0c05);
@@ -1625,7 +1625,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0c06)
             bt = BitConverter.GetBytes((UInt16)0x0c06);
@@ -1664,7 +1664,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0d05)
             bt = BitConverter.GetBytes((UInt16)0x0d05);
@@ -1724,7 +1724,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0d06)
             bt = BitConverter.GetBytes((UInt16)0x0d06);
@@ -1782,7 +1782,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0E01)
             bt = BitConverter.GetBytes((UInt16)0x0E01);
@@ -1814,7 +1814,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0E02)
             bt = BitConverter.GetBytes((UInt16)0x0E02);
@@ -1852,7 +1852,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt1 = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt1 = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt1);
             // 添加功能码 (0x0F01)
             bt1 = BitConverter.GetBytes((UInt16)0x0F01);
@@ -1892,7 +1892,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt1 = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt1 = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt1);
             // 添加功能码 (0x0F02)
             bt1 = BitConverter.GetBytes((UInt16)0x0F02);
@@ -1934,7 +1934,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1001)
             bt = BitConverter.GetBytes((UInt16)0x1001);
@@ -1963,7 +1963,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1101)
             bt = BitConverter.GetBytes((UInt16)0x1101);
@@ -1998,7 +1998,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1201)
             bt = BitConverter.GetBytes((UInt16)0x1201);
@@ -2027,7 +2027,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1301)
             bt = BitConverter.GetBytes((UInt16)0x1301);
@@ -2062,7 +2062,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1401)
             bt = BitConverter.GetBytes((UInt16)0x1401);
@@ -2091,7 +2091,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1501)
             bt = BitConverter.GetBytes((UInt16)0x1501);
@@ -2125,7 +2125,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1601)
             bt = BitConverter.GetBytes((UInt16)0x1601);
@@ -2154,7 +2154,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1701)
             bt = BitConverter.GetBytes((UInt16)0x1701);
@@ -2188,7 +2188,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1801)
             bt = BitConverter.GetBytes((UInt16)0x1801);
@@ -2220,7 +2220,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1802)
             bt = BitConverter.GetBytes((UInt16)0x1802);
@@ -2257,7 +2257,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1901)
             bt = BitConverter.GetBytes((UInt16)6401);
@@ -2305,7 +2305,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1902)
             bt = BitConverter.GetBytes((UInt16)6402);
@@ -2354,7 +2354,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1B01)
             bt = BitConverter.GetBytes((UInt16)0x1B01);
@@ -2384,7 +2384,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1C01)
             bt = BitConverter.GetBytes((UInt16)0x1C01);
@@ -2417,7 +2417,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2501)
             bt = BitConverter.GetBytes((UInt16)0x2501);
@@ -2447,7 +2447,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2502)
             bt = BitConverter.GetBytes((UInt16)0x2502);
@@ -2485,7 +2485,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2601)
             bt = BitConverter.GetBytes((UInt16)0x2601);
@@ -2522,7 +2522,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2701)
             bt = BitConverter.GetBytes((UInt16)0x2701);
@@ -2552,7 +2552,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2801)
             bt = BitConverter.GetBytes((UInt16)0x2801);
@@ -2585,7 +2585,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1003)
             bt = BitConverter.GetBytes((UInt16)0x1003);
@@ -2616,7 +2616,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1103)
             bt = BitConverter.GetBytes((UInt16)0x1103);
@@ -2652,7 +2652,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1D01)
             bt = BitConverter.GetBytes((UInt16)0x1D01);
@@ -2685,7 +2685,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1D02)
             bt = BitConverter.GetBytes((UInt16)0x1D02);
@@ -2722,7 +2722,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1E01)
             bt = BitConverter.GetBytes((UInt16)0x1E01);
@@ -2765,7 +2765,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1E02)
             bt = BitConverter.GetBytes((UInt16)0x1E02);
@@ -2811,7 +2811,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1F01)
             bt = BitConverter.GetBytes((UInt16)0x1F01);
@@ -2843,7 +2843,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1F02)
             bt = BitConverter.GetBytes((UInt16)0x1F02);
@@ -2874,7 +2874,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2002)
             bt = BitConverter.GetBytes((UInt16)0x2002);
@@ -2906,7 +2906,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2001)
             bt = BitConverter.GetBytes((UInt16)0x2001);
@@ -2933,7 +2933,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1004)
             bt = BitConverter.GetBytes((UInt16)0x1004);
@@ -2967,7 +2967,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1104)
             bt = BitConverter.GetBytes((UInt16)0x1104);
@@ -3002,7 +3002,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2D01)
             bt = BitConverter.GetBytes((UInt16)0x2D01);
@@ -3035,7 +3035,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2D02)
             bt = BitConverter.GetBytes((UInt16)0x2D02);
@@ -3071,7 +3071,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2E01)
             bt = BitConverter.GetBytes((UInt16)0x2E01);
@@ -3109,7 +3109,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x2E02)
             bt = BitConverter.GetBytes((UInt16)0x2E02);
@@ -3193,7 +3193,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0604)
             bt = BitConverter.GetBytes((UInt16)0x0604);
@@ -3232,7 +3232,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0705)
             bt = BitConverter.GetBytes((UInt16)0x0705);
@@ -3279,7 +3279,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0706)
             bt = BitConverter.GetBytes((UInt16)0x0706);
@@ -3331,7 +3331,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0707)
             bt = BitConverter.GetBytes((UInt16)0x0707);
@@ -3373,7 +3373,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0708)
             bt = BitConverter.GetBytes((UInt16)0x0708);
@@ -3406,7 +3406,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x1F03)
             bt = BitConverter.GetBytes((UInt16)0x1F03);
@@ -3438,7 +3438,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0605)
             bt = BitConverter.GetBytes((UInt16)0x0605);
@@ -3473,7 +3473,7 @@ namespace DevOpt
             sendByte.Add(0x55);
             sendByte.Add(0xff);
             // 设定设备编号
-            byte[] bt = BitConverter.GetBytes((UInt16)pId);
+            byte[] bt = BitConverter.GetBytes(pId);
             sendByte.AddRange(bt);
             // 添加功能码 (0x0709)
             bt = BitConverter.GetBytes((UInt16)0x0709);
@@ -3522,8 +3522,7 @@ namespace DevOpt
             sum = (ushort)(~sum + 0x0001);
 
             // 将校验和拆分为低字节和高字节
-            byte[] b = BitConverter.GetBytes(sum);
-            return b;
+            return BitConverter.GetBytes(sum);
         }
     }
 }
