@@ -108,7 +108,7 @@ namespace DevOpt
 			b++;
 			byte channel = rdata[b];
 			string chId = $"Out{channel}";
-			Dm.ChGainList[chId].Gain = (short)BitConverter.ToInt16(rdata, b += 1);
+			Dm.ChGainList[chId].Gain = BitConverter.ToInt16(rdata, b += 1);
 			Dm.ChGainList[chId].Mute = rdata[b += 2];
 			Dm.ChGainList[chId].Phase = rdata[b += 1];
 		}
@@ -124,7 +124,7 @@ namespace DevOpt
 			for (byte i = 0; i < count; i++)
 			{
 				string chId = $"Out{i}";
-				Dm.ChGainList[chId].Gain = (short)BitConverter.ToInt16(rdata, b);
+				Dm.ChGainList[chId].Gain = BitConverter.ToInt16(rdata, b);
 				Dm.ChGainList[chId].Mute = rdata[b += 2];
 				Dm.ChGainList[chId].Phase = rdata[b += 1];
 				b++;
@@ -201,8 +201,8 @@ namespace DevOpt
 
 			// Bytes 8-9 are skipped. X is at 10-11, Y at 12-13 and Mode at 14.
 			b += 2;
-			Dm.DelayMode.X = (Int16)BitConverter.ToInt16(rdata, b);
-			Dm.DelayMode.Y = (Int16)BitConverter.ToInt16(rdata, b += 2);
+			Dm.DelayMode.X = BitConverter.ToInt16(rdata, b);
+			Dm.DelayMode.Y = BitConverter.ToInt16(rdata, b += 2);
 			Dm.DelayMode.Mode = rdata[b += 2];
 		}
 
@@ -219,9 +219,9 @@ namespace DevOpt
 			byte channel = rdata[b];
 			string chId = $"Out{channel}";
 			byte segment = rdata[b += 1];
-			Dm.EqList[chId][segment].Fc = (UInt16)BitConverter.ToUInt16(rdata, b += 2);
-			Dm.EqList[chId][segment].Gain = (Int16)BitConverter.ToInt16(rdata, b += 2);
-			Dm.EqList[chId][segment].Q = (Int16)BitConverter.ToInt16(rdata, b += 2);
+			Dm.EqList[chId][segment].Fc = BitConverter.ToUInt16(rdata, b += 2);
+			Dm.EqList[chId][segment].Gain = BitConverter.ToInt16(rdata, b += 2);
+			Dm.EqList[chId][segment].Q = BitConverter.ToInt16(rdata, b += 2);
 			Dm.EqList[chId][segment].Type = rdata[b += 2];
 			Dm.EqList[chId][segment].Bypass = rdata[b += 1];
 		}
@@ -240,11 +240,11 @@ namespace DevOpt
 			for (int i = 0; i < count; i++)
 			{
 				Dm.EqList[chId][i].Fc = 
-					(UInt16)BitConverter.ToUInt16(rdata, b);
+					BitConverter.ToUInt16(rdata, b);
 				Dm.EqList[chId][i].Gain = 
-					(Int16)BitConverter.ToInt16(rdata, b += 2);
+					BitConverter.ToInt16(rdata, b += 2);
 				Dm.EqList[chId][i].Q = 
-					(Int16)BitConverter.ToInt16(rdata, b += 2);
+					BitConverter.ToInt16(rdata, b += 2);
 				Dm.EqList[chId][i].Type = rdata[b += 2];
 				Dm.EqList[chId][i].Bypass = rdata[b += 1];
 				b ++;
@@ -263,7 +263,7 @@ namespace DevOpt
 			byte channel = rdata[b];
 			string chId = $"Out{channel}";
 			Dm.HpList[chId].Fc = 
-				(UInt16)BitConverter.ToUInt16(rdata, b += 1);
+				BitConverter.ToUInt16(rdata, b += 1);
 			Dm.HpList[chId].Type = rdata[b += 2];
 			Dm.HpList[chId].Bypass = rdata[b += 1];
 		}
@@ -280,7 +280,7 @@ namespace DevOpt
 			{
 				string chId = $"Out{i}";
 				Dm.HpList[chId].Fc = 
-					(UInt16)BitConverter.ToUInt16(rdata, b);
+					BitConverter.ToUInt16(rdata, b);
 				Dm.HpList[chId].Type = rdata[b += 2];
 				Dm.HpList[chId].Bypass = rdata[b += 1];
 				b++;
@@ -297,7 +297,7 @@ namespace DevOpt
 			byte channel = rdata[b];
 			string chId = $"Out{channel}";
 			Dm.LpList[chId].Fc =
-				(UInt16)BitConverter.ToUInt16(rdata, b += 1);
+				BitConverter.ToUInt16(rdata, b += 1);
 			Dm.LpList[chId].Type = rdata[b += 2];
 			Dm.LpList[chId].Bypass = rdata[b += 1];
 		}
@@ -312,7 +312,7 @@ namespace DevOpt
 			{
 				string chId = $"Out{i}";
 				Dm.LpList[chId].Fc =
-					(UInt16)BitConverter.ToUInt16(rdata, b);
+					BitConverter.ToUInt16(rdata, b);
 				Dm.LpList[chId].Type = rdata[b += 2];
 				Dm.LpList[chId].Bypass = rdata[b += 1];
 				b++;
@@ -368,7 +368,7 @@ namespace DevOpt
 			// The device index is at 8 and is also stored in Index; the signed value is at 9-10.
 			byte dev = rdata[b];
 			Dm.BoosterList[dev].Index = dev;
-			Dm.BoosterList[dev].Value = (Int16)BitConverter.ToInt16(rdata, b += 1);
+			Dm.BoosterList[dev].Value = BitConverter.ToInt16(rdata, b += 1);
 		}
 
 		public static void AnalBoosters(byte[] rdata)
@@ -380,7 +380,7 @@ namespace DevOpt
 			for (byte i = 0; i < count; i++)
 			{
 				Dm.BoosterList[i].Index = i;
-				Dm.BoosterList[i].Value = (Int16)BitConverter.ToInt16(rdata, b);
+				Dm.BoosterList[i].Value = BitConverter.ToInt16(rdata, b);
 				b += 2;
 			}
 		}
@@ -388,7 +388,7 @@ namespace DevOpt
 		public static void AnalMainGain(byte[] rdata)
 		{
 			int b = 8;
-			Dm.MainGain.Gain = (short)BitConverter.ToInt16(rdata, b);
+			Dm.MainGain.Gain = BitConverter.ToInt16(rdata, b);
 			Dm.MainGain.Mute = rdata[b += 2];
 			Dm.MainGain.Phase = rdata[b += 1];
 		}
@@ -400,22 +400,22 @@ namespace DevOpt
 		public static void AnalRemDelay(byte[] rdata)
 		{
 			int b = 8;
-			Dm.RemDelay.TimeOn = (Int16)BitConverter.ToInt16(rdata, b);
-			Dm.RemDelay.TimeOff = (Int16)BitConverter.ToInt16(rdata, b += 2);
+			Dm.RemDelay.TimeOn = BitConverter.ToInt16(rdata, b);
+			Dm.RemDelay.TimeOff = BitConverter.ToInt16(rdata, b += 2);
 		}
 
 		public static void AnalNoiseGate(byte[] rdata)
 		{
 			int b = 8;
-			Dm.NoiseGate.Thd = (Int16)BitConverter.ToInt16(rdata, b);
+			Dm.NoiseGate.Thd = BitConverter.ToInt16(rdata, b);
 			Dm.NoiseGate.Bypass = rdata[b += 2];
 		}
 
 		public static void AnalInSrc(byte[] rdata)
 		{
 			int b = 8;
-			Dm.InSrc.InSrc1 = (byte)rdata[b];
-			Dm.InSrc.InSrc2 = (byte)rdata[b += 1];
+			Dm.InSrc.InSrc1 = rdata[b];
+			Dm.InSrc.InSrc2 = rdata[b += 1];
 		}
 
 
@@ -426,7 +426,7 @@ namespace DevOpt
 			// must carry Vols.Length * 2 bytes starting at 8.
 			for (int i = 0; i < Dm.SrcVols.Vols.Length; i++)
 			{
-				Dm.SrcVols.Vols[i] =(Int16)BitConverter.ToInt16(rdata, b);
+				Dm.SrcVols.Vols[i] =BitConverter.ToInt16(rdata, b);
 				b += 2;
 			}
 		}
@@ -510,8 +510,7 @@ namespace DevOpt
 			{
 				byte[] bn = new byte[2];
 				Array.Copy(btnState, i, bn, 0, bn.Length);
-				UInt16 state = BitConverter.ToUInt16(bn, 0);
-				Dm.Fctr.BtnStates[j] = state;
+				Dm.Fctr.BtnStates[j] = BitConverter.ToUInt16(bn, 0);
 				j++;
 			}
 		}
@@ -526,8 +525,7 @@ namespace DevOpt
 			// A single button: the index is at 8 and its 2-byte state at 9-10.
 			byte index = rdata[b];
 			b += 1;
-			UInt16 state = BitConverter.ToUInt16(rdata, b);
-			Dm.Fctr.BtnStates[index] = state;
+			Dm.Fctr.BtnStates[index] = BitConverter.ToUInt16(rdata, b);
 		}
 
 		/// <summary>
@@ -541,9 +539,9 @@ namespace DevOpt
 			b++;
 			byte outChId = rdata[b];
 			string outId = $"Out{outChId}";
-			Dm.LimitList[outId].Thrd =(Int16)BitConverter.ToInt16(rdata, b += 1);
-			Dm.LimitList[outId].Attack = (Int16)BitConverter.ToInt16(rdata, b += 2);
-			Dm.LimitList[outId].Release = (Int16)BitConverter.ToInt16(rdata, b += 2);
+			Dm.LimitList[outId].Thrd =BitConverter.ToInt16(rdata, b += 1);
+			Dm.LimitList[outId].Attack = BitConverter.ToInt16(rdata, b += 2);
+			Dm.LimitList[outId].Release = BitConverter.ToInt16(rdata, b += 2);
 		}
 
 		public static void AnalLimits(byte[] rdata)
@@ -557,9 +555,9 @@ namespace DevOpt
 			for (byte i = 0; i < count; i++)
 			{
 				string outId = $"Out{i}";
-				Dm.LimitList[outId].Thrd = (Int16)BitConverter.ToInt16(rdata, b);
-				Dm.LimitList[outId].Attack = (Int16)BitConverter.ToInt16(rdata, b += 2);
-				Dm.LimitList[outId].Release = (Int16)BitConverter.ToInt16(rdata, b += 2);
+				Dm.LimitList[outId].Thrd = BitConverter.ToInt16(rdata, b);
+				Dm.LimitList[outId].Attack = BitConverter.ToInt16(rdata, b += 2);
+				Dm.LimitList[outId].Release = BitConverter.ToInt16(rdata, b += 2);
 				b += 2;
 			}
 		}
@@ -604,8 +602,7 @@ namespace DevOpt
 		{
 			int b = 8;
 			// The volume is unsigned, at bytes 8-9.
-			UInt16 vol = BitConverter.ToUInt16(rdata, b);
-			Dm.Vol.Vol = vol;
+			Dm.Vol.Vol = BitConverter.ToUInt16(rdata, b);
 		}
 
 		public static void AnalVols(byte[] rdata)
@@ -630,9 +627,9 @@ namespace DevOpt
 			byte inChIndex = rdata[b];
 			string inId = "In";
 			byte segment = rdata[b += 1];
-			Dm.EqList[inId][segment].Fc = (UInt16)BitConverter.ToUInt16(rdata, b += 2);
-			Dm.EqList[inId][segment].Gain = (Int16)BitConverter.ToInt16(rdata, b += 2);
-			Dm.EqList[inId][segment].Q = (Int16)BitConverter.ToInt16(rdata, b += 2);
+			Dm.EqList[inId][segment].Fc = BitConverter.ToUInt16(rdata, b += 2);
+			Dm.EqList[inId][segment].Gain = BitConverter.ToInt16(rdata, b += 2);
+			Dm.EqList[inId][segment].Q = BitConverter.ToInt16(rdata, b += 2);
 			Dm.EqList[inId][segment].Type = rdata[b += 2];
 			Dm.EqList[inId][segment].Bypass = rdata[b += 1];
 		}
@@ -649,9 +646,9 @@ namespace DevOpt
 			b += 2;
 			for (int i = 0; i < count; i++)
 			{
-				Dm.EqList[inId][i].Fc = (UInt16)BitConverter.ToUInt16(rdata, b);
-				Dm.EqList[inId][i].Gain = (Int16)BitConverter.ToInt16(rdata, b += 2);
-				Dm.EqList[inId][i].Q = (Int16)BitConverter.ToInt16(rdata, b += 2);
+				Dm.EqList[inId][i].Fc = BitConverter.ToUInt16(rdata, b);
+				Dm.EqList[inId][i].Gain = BitConverter.ToInt16(rdata, b += 2);
+				Dm.EqList[inId][i].Q = BitConverter.ToInt16(rdata, b += 2);
 				Dm.EqList[inId][i].Type = rdata[b += 2];
 				Dm.EqList[inId][i].Bypass = rdata[b += 1];
 				b ++;
@@ -663,8 +660,7 @@ namespace DevOpt
 			int b = 8;
 			// Byte 8 is skipped. The signed volume is at 9-10.
 			b += 1;
-			Int16 vol = BitConverter.ToInt16(rdata, b);
-			Dm.SubVol.Vol = vol;
+			Dm.SubVol.Vol = BitConverter.ToInt16(rdata, b);
 		}
 
 		public static void AnalInEqEff(byte[] rdata)
