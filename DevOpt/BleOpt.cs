@@ -99,9 +99,9 @@ namespace DevOpt
                     // Closed before sending so no further frame is taken until a reply or timeout
                     // reopens the gate.
                     enableWrite = false;
-                    var num = new byte[2] { write[4], write[5] };
+                    var idBytes = new byte[2] { write[4], write[5] };
                     // Bytes 4 and 5 of the outgoing frame hold the command id, little-endian.
-                    UInt16 comId = BitConverter.ToUInt16(num, 0);
+                    UInt16 comId = BitConverter.ToUInt16(idBytes, 0);
                     _fid = comId;
 
                     // A heartbeat is dropped unsent while the device is online, and the gate opens
@@ -207,16 +207,16 @@ namespace DevOpt
         }
 
         // 辅助函数：用长度校验截取指点长度并反转字节序
-        public static byte[] GetByteData(byte[] frame, int starIndex, int len)
+        public static byte[] GetByteData(byte[] frame, int startIndex, int len)
         {
-            // Copies len bytes from starIndex in reverse order, so a little-endian field reads as
+            // Copies len bytes from startIndex in reverse order, so a little-endian field reads as
             // big-endian; returns null when the frame is too short.
             byte[] recdata = new byte[len];
-            if (frame.Length < starIndex + len)
+            if (frame.Length < startIndex + len)
                 return null;
             for (int i = 0; i < len; i++)
             {
-                recdata[len - 1 - i] = frame[starIndex + i];
+                recdata[len - 1 - i] = frame[startIndex + i];
             }
             return recdata;
         }
@@ -226,35 +226,35 @@ namespace DevOpt
         {
             try
             {
-                UInt16 num = 0;
+                UInt16 sum = 0;
                 string str;
-                UInt16 _dateLen;
+                UInt16 _dataLen;
                 byte[] _payLoad;
 
                 //校验1.取得数据部分大小
                 str = CCommon.ByteArrToStr(GetByteData(frame, 6, 2), 2);
                 // The length field at offsets 6 and 7 is reversed to hex text and parsed back;
                 // bytes 07 00 give 7.
-                _dateLen = Convert.ToUInt16(str, 16);//反转字节序
+                _dataLen = Convert.ToUInt16(str, 16);//反转字节序
 
-                num = 0;
-                _payLoad = GetByteData(frame, 8, _dateLen);
+                sum = 0;
+                _payLoad = GetByteData(frame, 8, _dataLen);
                 if (_payLoad == null)
                     return false;
 
                 // Sum of payload bytes is kept in 16 bits and wraps on overflow.
-                for (int i = 0; i < _dateLen; i++)
+                for (int i = 0; i < _dataLen; i++)
                 {
-                    num += (UInt16)(_payLoad[i]);
+                    sum += _payLoad[i];
                 }
                 // Two's complement: payload bytes 01 02 sum to 3 and give 0xFFFD, which must match
                 // the last two frame bytes read little-endian.
-                num = (UInt16)((~num) + 1);
+                sum = (UInt16)((~sum) + 1);
                 byte[] _check = GetByteData(frame, frame.Length - 2, 2);
                 if (_check == null)
                     return false;
                 str = CCommon.ByteArrToStr(_check, 2);
-                if (Convert.ToUInt16(num) == (UInt16)(Convert.ToUInt16(str, 16)))
+                if (sum == Convert.ToUInt16(str, 16))
                     return true;
             }
             catch (Exception)
@@ -295,11 +295,11 @@ namespace DevOpt
                 if (received_count == 0)//首包
                 {
                     //查找帧头
-                    int byte1flag = Array.IndexOf(data, Convert.ToByte("55", 16));
-                    if (byte1flag >= 0)
+                    int headerIndex = Array.IndexOf(data, Convert.ToByte("55", 16));
+                    if (headerIndex >= 0)
                     {
-                        Array.Copy(data, byte1flag, buffer, received_count, data.Length - byte1flag);
-                        received_count += data.Length - byte1flag;
+                        Array.Copy(data, headerIndex, buffer, received_count, data.Length - headerIndex);
+                        received_count += data.Length - headerIndex;
                     }
                 }
                 else
@@ -322,12 +322,12 @@ namespace DevOpt
                     return;
                 }
                 //截取帧长度判断是否收完
-                byte[] num = BleOpt.GetByteData(buffer, 6, 2);
-                if (num == null) { var str0 = CCommon.ByteToString(write, write.Length); var str = CCommon.ByteToString(buffer, received_count);
+                byte[] lenBytes = BleOpt.GetByteData(buffer, 6, 2);
+                if (lenBytes == null) { var str0 = CCommon.ByteToString(write, write.Length); var str = CCommon.ByteToString(buffer, received_count);
                     return; }
                 // Whole frame = payload length + 10 bytes of header and checksum; a length of 7
                 // needs 17 bytes.
-                UInt16 datalen = (UInt16)(Convert.ToUInt16(CCommon.ByteArrToStr(num, 2), 16) + 10);
+                UInt16 datalen = (UInt16)(Convert.ToUInt16(CCommon.ByteArrToStr(lenBytes, 2), 16) + 10);
                 if (datalen > (UInt16)received_count) return;//一帧数据未接收完整
                 //正常接收到一帧数据
                 byte[] recdata = new byte[datalen];
