@@ -53,10 +53,10 @@ namespace DevOpt
 
             // Handlers attach to the shared adapter, so every BleService instance receives the
             // same adapter events.
-            BindEven();
+            BindEvents();
         }
        
-        private void BindEven()
+        private void BindEvents()
         {
             // 监听蓝牙状态
             _bluetoothLE.StateChanged += onStateChanged;
@@ -185,10 +185,9 @@ namespace DevOpt
             }
 
             // 获取目标服务
-            var service = await _connectedDevice.GetServiceAsync(serviceId);
             // Assigned before the null check, so a missing service leaves _targetService null
             // rather than keeping an earlier one.
-            _targetService = service;
+            _targetService = await _connectedDevice.GetServiceAsync(serviceId);
             if (_targetService == null)
             {
                 succ = false;
