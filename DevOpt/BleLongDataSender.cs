@@ -91,10 +91,10 @@ namespace DevOpt
             var result = new List<byte[]>();
             // 20 bytes is the payload room of the default 23-byte MTU after its 3-byte ATT
             // overhead.
-            int matureBytesInPacket = 20;
-            int sjpackets = data.Length / matureBytesInPacket;
+            int bytesPerPacket = 20;
+            int sjpackets = data.Length / bytesPerPacket;
             // Example: 45 bytes gives 2 full packets and a remainder of 5, so 3 packets in all.
-            int sjlenByte = data.Length % matureBytesInPacket;
+            int sjlenByte = data.Length % bytesPerPacket;
             //如果有余数，总包数+1
             if (sjlenByte > 0)
                 sjpackets += 1;
@@ -102,14 +102,14 @@ namespace DevOpt
             for (int i = 0; i < sjpackets; i++)
             {
                 //截取多少数据放在每一个小包,从哪一个下标开始截取
-                int sjnum = i * matureBytesInPacket;
+                int sjnum = i * bytesPerPacket;
                 //判断小包应该是20或者拆分后剩余字节数
                 //最后一个数据包
                 if (i == sjpackets - 1)
                 {
                     // When the length is an exact multiple of 20 the remainder is 0 and the last
                     // packet stays a full 20 bytes.
-                    byte[] sjarr1 = new byte[matureBytesInPacket];
+                    byte[] sjarr1 = new byte[bytesPerPacket];
                     if (sjlenByte > 0)
                         sjarr1 = new byte[sjlenByte];
 
@@ -120,7 +120,7 @@ namespace DevOpt
                 else
                 {
                     //不是最后一个数据包，填满20个有效数据
-                    byte[] sjarr2 = new byte[matureBytesInPacket];
+                    byte[] sjarr2 = new byte[bytesPerPacket];
                     Array.Copy(data, sjnum, sjarr2, 0, sjarr2.Length);
                     result.Add(sjarr2);
                 }
@@ -144,8 +144,8 @@ namespace DevOpt
                 {
                     try
                     {
-                        string asa = ByteToString(chunk, chunk.Length);
-                        var str = DateTime.Now.ToString("HH:mm:ss:fff") + "发送分片:" + "\r\n" + asa;
+                        string hex = ByteToString(chunk, chunk.Length);
+                        var str = DateTime.Now.ToString("HH:mm:ss:fff") + "发送分片:" + "\r\n" + hex;
                         Console.WriteLine(str);
 
                         await characteristic.WriteAsync(chunk, cancellationToken);
