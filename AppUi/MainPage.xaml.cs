@@ -341,7 +341,7 @@ public partial class MainPage : ContentPage
         byte[] data = null;
         AmFunBuild.VoltageGet(CSysMess.Dm.DevInfo.ProId, true, ref data);
         AmFunBuild.LimitStaGet(CSysMess.Dm.DevInfo.ProId, (byte)CSysMess.Dm.LmtStaList.Count, true, ref data);
-        AmFunBuild.ClipStatelGet(CSysMess.Dm.DevInfo.ProId, 0x02, true, ref data);
+        AmFunBuild.ClipStateGet(CSysMess.Dm.DevInfo.ProId, 0x02, true, ref data);
     }
 
     //Input Noise Gate bypass button

@@ -2866,7 +2866,7 @@ namespace DevOpt
                 BleOpt.DataList.Enqueue(data);
             }
         }
-        public static void ChVoltagelGet(ushort pId, byte count, bool send, ref byte[] data)
+        public static void ChVoltageGet(ushort pId, byte count, bool send, ref byte[] data)
         {
             // 创建一个 List<byte> 来存储数据包
             List<byte> sendByte = new List<byte>();
@@ -3398,7 +3398,7 @@ namespace DevOpt
             }
         }
 
-        public static void ClipStatelGet(ushort pId, byte count, bool send, ref byte[] data)
+        public static void ClipStateGet(ushort pId, byte count, bool send, ref byte[] data)
         {
             // 创建一个 List<byte> 来存储数据包
             List<byte> sendByte = new List<byte>();
