@@ -1841,8 +1841,7 @@ namespace DevOpt
         }
 
         /// <summary>
-        /// The parameter is named bt, so the scratch array is named bt1. Payload: Index followed by
-        /// Value.
+        /// Payload: Index followed by Value.
         /// </summary>
         public static void BoosterSet(ushort pId, M_Booster bt, bool send, ref byte[] data)
         {
