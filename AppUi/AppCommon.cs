@@ -255,19 +255,19 @@ namespace AppUi
         /// <returns></returns>
         public static Queue<byte[]> GetDevAllData(byte pindex)
         {
-            // numArray is passed by ref and reassigned by each build call before it is queued.
-            Queue<byte[]> numArrs = new Queue<byte[]>();
-            byte[] numArray = null;
+            // frame is passed by ref and reassigned by each build call before it is queued.
+            Queue<byte[]> frames = new Queue<byte[]>();
+            byte[] frame = null;
 
-            AmFunBuild.PstInfoGet(CSysMess.Dm.DevInfo.ProId, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PstInfoGet(CSysMess.Dm.DevInfo.ProId, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.PwGet(CSysMess.Dm.DevInfo.ProId, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PwGet(CSysMess.Dm.DevInfo.ProId, false, ref frame);
+            frames.Enqueue(frame);
 
             // Counts are cast to byte, so a channel or band count above 255 would wrap.
-            AmFunBuild.ChDelayMultiGet(CSysMess.Dm.DevInfo.ProId,  pindex, (byte)CSysMess.Dm.DelayList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChDelayMultiGet(CSysMess.Dm.DevInfo.ProId,  pindex, (byte)CSysMess.Dm.DelayList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
             // The "In" key is skipped here and read separately through InEqMultiGet. Every other
             // key must be "Out" followed by a number, because byte.Parse throws otherwise.
@@ -277,43 +277,43 @@ namespace AppUi
                     continue;
                 // For example, "Out3" gives channel 3.
                 byte ch = byte.Parse(key.Replace("Out", "")) ;
-                AmFunBuild.ChEqMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, ch, (byte)CSysMess.Dm.EqList[key].Count, false, ref numArray);
-                numArrs.Enqueue(numArray);
+                AmFunBuild.ChEqMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, ch, (byte)CSysMess.Dm.EqList[key].Count, false, ref frame);
+                frames.Enqueue(frame);
             }
             // Requires an "In" key in EqList, or the indexer throws KeyNotFoundException.
-            AmFunBuild.InEqMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, 0, (byte)CSysMess.Dm.EqList["In"].Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InEqMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, 0, (byte)CSysMess.Dm.EqList["In"].Count, false, ref frame);
+            frames.Enqueue(frame);
 
 
 
-            AmFunBuild.ChGainMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.ChGainList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChGainMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.ChGainList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChHpMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.HpList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChHpMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.HpList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChLpMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.LpList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChLpMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.LpList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.MasterVolGet(CSysMess.Dm.DevInfo.ProId, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.MasterVolGet(CSysMess.Dm.DevInfo.ProId, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.MixMultiGet(CSysMess.Dm.DevInfo.ProId, (byte)CSysMess.Dm.MixList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.MixMultiGet(CSysMess.Dm.DevInfo.ProId, (byte)CSysMess.Dm.MixList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.NoiseGateGet(CSysMess.Dm.DevInfo.ProId, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.NoiseGateGet(CSysMess.Dm.DevInfo.ProId, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.MainSrcAttenGet(CSysMess.Dm.DevInfo.ProId, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.MainSrcAttenGet(CSysMess.Dm.DevInfo.ProId, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.LimitMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.LimitList.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.LimitMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.LimitList.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.InEqEffGet(CSysMess.Dm.DevInfo.ProId,pindex, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InEqEffGet(CSysMess.Dm.DevInfo.ProId,pindex, false, ref frame);
+            frames.Enqueue(frame);
 
-            return numArrs;
+            return frames;
         }
 
 
@@ -324,77 +324,77 @@ namespace AppUi
         /// <returns></returns>
         public static Queue<byte[]> SetDevAllData(byte pindex)
         {
-            Queue<byte[]> numArrs = new Queue<byte[]>();
-            byte[] numArray = null;
+            Queue<byte[]> frames = new Queue<byte[]>();
+            byte[] frame = null;
             // This overload writes the device password, not the per-preset one that is queued near
             // the end.
-            AmFunBuild.PwSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.DevPw, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PwSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.DevPw, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.InsrcSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.InSrc, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InsrcSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.InSrc, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.MainSrcAttenSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.SrcAtten, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.MainSrcAttenSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.SrcAtten, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.MasterVolSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.MainGain, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.MasterVolSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.MainGain, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.MixMultiSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.MixList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.MixMultiSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.MixList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.NoiseGateSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.NoiseGate, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.NoiseGateSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.NoiseGate, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.OutModeMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.OutModeList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.OutModeMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.OutModeList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.RemDelaySet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.RemDelay, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.RemDelaySet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.RemDelay, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChDelayMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.DelayList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChDelayMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.DelayList, false, ref frame);
+            frames.Enqueue(frame);
 
             foreach (string key in CSysMess.Dm.EqList.Keys)
             {
                 if (key == "In")
                     continue;
                 byte ch = byte.Parse(key.Replace("Out", ""));
-                AmFunBuild.ChEqMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, ch, CSysMess.Dm.EqList[key], false, ref numArray);
-                numArrs.Enqueue(numArray);
+                AmFunBuild.ChEqMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, ch, CSysMess.Dm.EqList[key], false, ref frame);
+                frames.Enqueue(frame);
             }
-            AmFunBuild.InEqMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, 0, CSysMess.Dm.EqList["In"], false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InEqMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, 0, CSysMess.Dm.EqList["In"], false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChGainMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.ChGainList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChGainMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.ChGainList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChHpMultiSet(CSysMess.Dm.DevInfo.ProId, pindex,  CSysMess.Dm.HpList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChHpMultiSet(CSysMess.Dm.DevInfo.ProId, pindex,  CSysMess.Dm.HpList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChLpMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.LpList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChLpMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.LpList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.SrcVolSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.SrcVols, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.SrcVolSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.SrcVols, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.LimitMultiSet(CSysMess.Dm.DevInfo.ProId, pindex,  CSysMess.Dm.LimitList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.LimitMultiSet(CSysMess.Dm.DevInfo.ProId, pindex,  CSysMess.Dm.LimitList, false, ref frame);
+            frames.Enqueue(frame);
 
             // pindex must be below PstPws.Length.
-            AmFunBuild.PwSet(CSysMess.Dm.DevInfo.ProId,pindex, CSysMess.Dm.PstPws[pindex], false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PwSet(CSysMess.Dm.DevInfo.ProId,pindex, CSysMess.Dm.PstPws[pindex], false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.SubVolSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.SubVol, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.SubVolSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.SubVol, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.PhaseAngMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.PhaseAngList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PhaseAngMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.PhaseAngList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.InEqEffSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.InEqEff, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InEqEffSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.InEqEff, false, ref frame);
+            frames.Enqueue(frame);
 
-            return numArrs;
+            return frames;
         }
 
         /// <summary>
@@ -404,52 +404,52 @@ namespace AppUi
         /// <returns></returns>
         public static Queue<byte[]> SetDevPresetData(byte pindex)
         {
-            Queue<byte[]> numArrs = new Queue<byte[]>();
-            byte[] numArray = null;
+            Queue<byte[]> frames = new Queue<byte[]>();
+            byte[] frame = null;
 
-            AmFunBuild.ChDelayMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.DelayList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChDelayMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.DelayList, false, ref frame);
+            frames.Enqueue(frame);
 
             foreach (string key in CSysMess.Dm.EqList.Keys)
             {
                 if (key == "In")
                     continue;
                 byte ch = byte.Parse(key.Replace("Out", ""));
-                AmFunBuild.ChEqMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, ch, CSysMess.Dm.EqList[key], false, ref numArray);
-                numArrs.Enqueue(numArray);
+                AmFunBuild.ChEqMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, ch, CSysMess.Dm.EqList[key], false, ref frame);
+                frames.Enqueue(frame);
             }
-            AmFunBuild.InEqMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, 0, CSysMess.Dm.EqList["In"], false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InEqMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, 0, CSysMess.Dm.EqList["In"], false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChGainMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.ChGainList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChGainMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.ChGainList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChHpMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.HpList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChHpMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.HpList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChLpMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.LpList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChLpMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.LpList, false, ref frame);
+            frames.Enqueue(frame);
 
 
-            AmFunBuild.OutModeMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.OutModeList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.OutModeMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.OutModeList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.LimitMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.LimitList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.LimitMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.LimitList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.PwSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.PstPws[pindex], false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PwSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.PstPws[pindex], false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.SubVolSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.SubVol, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.SubVolSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.SubVol, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.PhaseAngMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.PhaseAngList, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PhaseAngMultiSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.PhaseAngList, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.InEqEffSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.InEqEff, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InEqEffSet(CSysMess.Dm.DevInfo.ProId, pindex, CSysMess.Dm.InEqEff, false, ref frame);
+            frames.Enqueue(frame);
 
-            return numArrs;
+            return frames;
         }
 
         /// <summary>
@@ -459,53 +459,53 @@ namespace AppUi
         /// <returns></returns>
         public static Queue<byte[]> GetDevPresetData(byte pindex)
         {
-            Queue<byte[]> numArrs = new Queue<byte[]>();
-            byte[] numArray = null;
+            Queue<byte[]> frames = new Queue<byte[]>();
+            byte[] frame = null;
 
-            AmFunBuild.ChDelayMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.DelayList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChDelayMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.DelayList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
             foreach (string key in CSysMess.Dm.EqList.Keys)
             {
                 if (key == "In")
                     continue;
                 byte ch = byte.Parse(key.Replace("Out", ""));
-                AmFunBuild.ChEqMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, ch, (byte)CSysMess.Dm.EqList[key].Count, false, ref numArray);
-                numArrs.Enqueue(numArray);
+                AmFunBuild.ChEqMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, ch, (byte)CSysMess.Dm.EqList[key].Count, false, ref frame);
+                frames.Enqueue(frame);
             }
-            AmFunBuild.InEqMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, 0, (byte)CSysMess.Dm.EqList["In"].Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InEqMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, 0, (byte)CSysMess.Dm.EqList["In"].Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChGainMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.ChGainList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChGainMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.ChGainList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChHpMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.HpList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChHpMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.HpList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.ChLpMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.LpList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.ChLpMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.LpList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.OutModeMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.OutModeList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.OutModeMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.OutModeList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
             // The count comes from OutModeList. This is the same number as LimitList because both
             // are filled for every output.
-            AmFunBuild.LimitMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.OutModeList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.LimitMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.OutModeList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.PwGet(CSysMess.Dm.DevInfo.ProId, pindex,  false, ref numArray); 
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PwGet(CSysMess.Dm.DevInfo.ProId, pindex,  false, ref frame); 
+            frames.Enqueue(frame);
 
-            AmFunBuild.SubVolGet(CSysMess.Dm.DevInfo.ProId,  pindex, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.SubVolGet(CSysMess.Dm.DevInfo.ProId,  pindex, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.PhaseAngMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.PhaseAngList.Keys.Count, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.PhaseAngMultiGet(CSysMess.Dm.DevInfo.ProId, pindex, (byte)CSysMess.Dm.PhaseAngList.Keys.Count, false, ref frame);
+            frames.Enqueue(frame);
 
-            AmFunBuild.InEqEffGet(CSysMess.Dm.DevInfo.ProId, pindex, false, ref numArray);
-            numArrs.Enqueue(numArray);
+            AmFunBuild.InEqEffGet(CSysMess.Dm.DevInfo.ProId, pindex, false, ref frame);
+            frames.Enqueue(frame);
 
-            return numArrs;
+            return frames;
         }
 
         /// <summary>
@@ -514,12 +514,12 @@ namespace AppUi
         /// </summary>
         public static byte[] SetMixDefault(string chn)
         {
-            byte[] numArray = null;
+            byte[] frame = null;
             byte outChn = byte.Parse(chn.Replace("Out", ""));
             Dictionary<string, byte> chlist = new Dictionary<string, byte>();
             DataRow[] rows = DeviceDt.Select($"proid='{CSysMess.Dm.DevInfo.ProId}'");
             if (rows.Length == 0)
-                return numArray;
+                return frame;
             // inputs has the form "id:ch,ch,...|id:ch,...". Each channel name must match an "InM"
             // key in the mix row to take effect.
             string[] devCh = rows[0]["inputs"].ToString().Split('|');
@@ -634,8 +634,8 @@ namespace AppUi
                     CSysMess.Dm.MixList[chn][key].Gain = chlist[key];
                 }
             }
-            AmFunBuild.MixSet(CSysMess.Dm.DevInfo.ProId, outChn, CSysMess.Dm.MixList[chn], false, ref numArray);
-            return numArray;
+            AmFunBuild.MixSet(CSysMess.Dm.DevInfo.ProId, outChn, CSysMess.Dm.MixList[chn], false, ref frame);
+            return frame;
         }
 
         /// <summary>
