@@ -1216,7 +1216,7 @@ namespace AppUi
             // rounded.
             float devisor = 1;
             float dValue = currentV;
-            float microS = 304.8f;
+            float mmPerFt = 304.8f;
             switch (unit)
             {
                 case "ms":
@@ -1226,7 +1226,7 @@ namespace AppUi
                     dValue = currentV / 1000F * 340 * 100;
                     break;
                 case "ft":
-                    devisor = microS / 340;
+                    devisor = mmPerFt / 340;
                     dValue = currentV / devisor;
                     break;
                 case "in":
@@ -1247,7 +1247,7 @@ namespace AppUi
 
             float devisor = 1;
             float dValue = currentV;
-            float microS = 304.8f;
+            float mmPerFt = 304.8f;
             switch (unit)
             {
                 case "ms":
@@ -1258,7 +1258,7 @@ namespace AppUi
                     dValue = currentV * 10 * devisor;
                     break;
                 case "ft":
-                    devisor = microS / 340;
+                    devisor = mmPerFt / 340;
                     dValue = currentV * devisor;
                     break;
                 case "in":
