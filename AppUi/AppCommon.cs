@@ -878,7 +878,7 @@ namespace AppUi
             byte site= Convert.ToByte(rows[0]["Site"]);
             byte side= Convert.ToByte(rows[0]["Side"]);
             byte spk= Convert.ToByte(rows[0]["spk"]);
-            if (spk == (byte)255)
+            if (spk == 255)
                 return ach;
             // Side 1 pairs with side 2, and every other side pairs with side 1. The partner must
             // have the same site and spk.
@@ -1078,7 +1078,7 @@ namespace AppUi
                 siteStr = GetText("C0093");
                 return siteStr;
             }
-            if (site == (byte)0 || site == (byte)1)
+            if (site == 0 || site == 1)
             {
                 switch (site)
                 {
@@ -1141,7 +1141,7 @@ namespace AppUi
                         break;
                 }
             }
-            else if (site == (byte)2)
+            else if (site == 2)
             {
                 switch (side)
                 {
@@ -1164,7 +1164,7 @@ namespace AppUi
                         break;
                 }
             }
-            else if (site == (byte)3 || site == (byte)4)
+            else if (site == 3 || site == 4)
             {
                 switch (side)
                 {
@@ -1189,7 +1189,7 @@ namespace AppUi
                         break;
                 }
             }
-            else if (site == (byte)6)
+            else if (site == 6)
             {
                 switch (side)
                 {
