@@ -28,10 +28,10 @@ public partial class Pg004 : ContentPage
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
             DisplayInfo mainDisplayInfo = DeviceDisplay.Current.MainDisplayInfo;
-            double num = mainDisplayInfo.Width / mainDisplayInfo.Density;
+            double screenWidthDp = mainDisplayInfo.Width / mainDisplayInfo.Density;
             // Fits three items per row into the screen width in device-independent units, after
             // leaving 100 units of room and a 1.2 scale factor.
-            double num2 = (num / 1.2f - 100.0) / 3.0;
+            double itemWidth = (screenWidthDp / 1.2f - 100.0) / 3.0;
             // Channels are numbered by index, so LimitList must hold "Out0" through "Out{count-1}"
             // or the lookups below throw.
             int count = CSysMess.Dm.LimitList.Count;
@@ -48,53 +48,53 @@ public partial class Pg004 : ContentPage
                 ChCnt cnt = new ChCnt();
                 cnt.StyleId = chName;
                 _chlist.Add(chName, cnt);
-                LmtItem lmtItem = new LmtItem();
-                lmtItem.Name = chName + "_Thd";
-                lmtItem.Tag = "Thd";
-                lmtItem.WidthRequest = num2;
-                lmtItem.HeightRequest = 90.0;
-                lmtItem.Auto = false;
-                lmtItem.Margin = new Thickness(0.0, 10.0, 0.0, 10.0);
-                lmtItem.Output = chName;
-                lmtItem.Text = "Threshold";
-                lmtItem.MinValue = -60f;
-                lmtItem.MaxValue = 6f;
-                lmtItem.ValueChanged += item_ValueChanged;
-                lmtItem.ValueClicked += onValueClicked;
-                cnt.AddItem(lmtItem);
-                LmtItem lmtItem2 = new LmtItem();
-                lmtItem2.Name = chName + "_Atk";
-                lmtItem2.Tag = "Atk";
-                lmtItem2.WidthRequest = num2;
-                lmtItem2.HeightRequest = 90.0;
-                lmtItem2.Auto = _auto;
-                lmtItem2.Margin = new Thickness(20.0, 10.0, 0.0, 10.0);
-                lmtItem2.Output = chName;
-                lmtItem2.Text = "Attack";
-                lmtItem2.MinValue = 0f;
-                lmtItem2.MaxValue = 200f;
-                lmtItem2.ValueClicked += onValueClicked;
-                lmtItem2.ValueChanged += item_ValueChanged;
-                cnt.AddItem(lmtItem2);
-                LmtItem lmtItem3 = new LmtItem();
-                lmtItem3.Name = chName + "_Rel";
-                lmtItem3.Tag = "Rel";
-                lmtItem3.WidthRequest = num2;
-                lmtItem3.HeightRequest = 90.0;
-                lmtItem3.Auto = _auto;
-                lmtItem3.Margin = new Thickness(20.0, 10.0, 0.0, 10.0);
-                lmtItem3.Output = chName;
-                lmtItem3.Text = "Release";
-                lmtItem3.MinValue = 0f;
-                lmtItem3.MaxValue = 990f;
-                lmtItem3.ValueClicked += onValueClicked;
-                lmtItem3.ValueChanged += item_ValueChanged;
-                cnt.AddItem(lmtItem3);
-                lmtItem.Value = CSysMess.Dm.LimitList[chName].Thrd;
+                LmtItem thdItem = new LmtItem();
+                thdItem.Name = chName + "_Thd";
+                thdItem.Tag = "Thd";
+                thdItem.WidthRequest = itemWidth;
+                thdItem.HeightRequest = 90.0;
+                thdItem.Auto = false;
+                thdItem.Margin = new Thickness(0.0, 10.0, 0.0, 10.0);
+                thdItem.Output = chName;
+                thdItem.Text = "Threshold";
+                thdItem.MinValue = -60f;
+                thdItem.MaxValue = 6f;
+                thdItem.ValueChanged += item_ValueChanged;
+                thdItem.ValueClicked += onValueClicked;
+                cnt.AddItem(thdItem);
+                LmtItem atkItem = new LmtItem();
+                atkItem.Name = chName + "_Atk";
+                atkItem.Tag = "Atk";
+                atkItem.WidthRequest = itemWidth;
+                atkItem.HeightRequest = 90.0;
+                atkItem.Auto = _auto;
+                atkItem.Margin = new Thickness(20.0, 10.0, 0.0, 10.0);
+                atkItem.Output = chName;
+                atkItem.Text = "Attack";
+                atkItem.MinValue = 0f;
+                atkItem.MaxValue = 200f;
+                atkItem.ValueClicked += onValueClicked;
+                atkItem.ValueChanged += item_ValueChanged;
+                cnt.AddItem(atkItem);
+                LmtItem relItem = new LmtItem();
+                relItem.Name = chName + "_Rel";
+                relItem.Tag = "Rel";
+                relItem.WidthRequest = itemWidth;
+                relItem.HeightRequest = 90.0;
+                relItem.Auto = _auto;
+                relItem.Margin = new Thickness(20.0, 10.0, 0.0, 10.0);
+                relItem.Output = chName;
+                relItem.Text = "Release";
+                relItem.MinValue = 0f;
+                relItem.MaxValue = 990f;
+                relItem.ValueClicked += onValueClicked;
+                relItem.ValueChanged += item_ValueChanged;
+                cnt.AddItem(relItem);
+                thdItem.Value = CSysMess.Dm.LimitList[chName].Thrd;
                 // Attack is stored in tenths, so a stored 125 shows as 12.5; every write back
                 // multiplies by 10 to keep that scale.
-                lmtItem2.Value = (float)CSysMess.Dm.LimitList[chName].Attack / 10f;
-                lmtItem3.Value = CSysMess.Dm.LimitList[chName].Release;
+                atkItem.Value = (float)CSysMess.Dm.LimitList[chName].Attack / 10f;
+                relItem.Value = CSysMess.Dm.LimitList[chName].Release;
                 cnt.Text = text;
                 cnt.BackgroundColor = ((i % 2 == 0) ? Color.FromRgb(31, 29, 30) : Color.FromRgb(18, 18, 18));
                 vsllmt.Children.Add(cnt);
@@ -155,20 +155,20 @@ public partial class Pg004 : ContentPage
                     // Auto timing comes from this channel's high-pass Fc: 560 * Fc^-1.042. For Fc
                     // = 100 that is about 4.6, which rounds to 5, giving Attack 50 (shown as 5.0)
                     // and Release 80.
-                    double num = 560.0 * Math.Pow(CSysMess.Dm.HpList[lmtItem.Output].Fc, -1.042);
+                    double autoBase = 560.0 * Math.Pow(CSysMess.Dm.HpList[lmtItem.Output].Fc, -1.042);
                     // Rounds to a whole number through its text form; a result beyond the short
                     // range makes Parse throw.
-                    short num2 = short.Parse(num.ToString("0"));
+                    short roundedBase = short.Parse(autoBase.ToString("0"));
                     // A high Fc drives the result below 0.5, which rounds to 0; the floor of 1
                     // keeps attack and release nonzero.
-                    if (num2 < 1)
+                    if (roundedBase < 1)
                     {
-                        num2 = 1;
+                        roundedBase = 1;
                     }
-                    CSysMess.Dm.LimitList[lmtItem.Output].Attack = (short)(num2 * 10);
+                    CSysMess.Dm.LimitList[lmtItem.Output].Attack = (short)(roundedBase * 10);
                     // Release is always 16 times the rounded base, and Attack 10 times it in
                     // tenths, so in auto mode the two stay in a fixed ratio.
-                    CSysMess.Dm.LimitList[lmtItem.Output].Release = (short)(16 * num2);
+                    CSysMess.Dm.LimitList[lmtItem.Output].Release = (short)(16 * roundedBase);
                     ChCnt chCnt = _chlist[lmtItem.Output];
                     ((LmtItem)chCnt.FindView(lmtItem.Output + "_Atk")).Value = (float)CSysMess.Dm.LimitList[lmtItem.Output].Attack / 10f;
                     ((LmtItem)chCnt.FindView(lmtItem.Output + "_Rel")).Value = CSysMess.Dm.LimitList[lmtItem.Output].Release;
@@ -194,39 +194,39 @@ public partial class Pg004 : ContentPage
     private void item_ValueChanged(object sender, EventArgs e)
     {
         LmtItem lmtItem = (LmtItem)sender;
-        string[] array = lmtItem.Name.Split('_');
+        string[] nameParts = lmtItem.Name.Split('_');
         if (lmtItem.Name.Contains("Thd"))
         {
-            CSysMess.Dm.LimitList[array[0]].Thrd = (short)lmtItem.Value;
+            CSysMess.Dm.LimitList[nameParts[0]].Thrd = (short)lmtItem.Value;
             if (_auto)
             {
-                double num = 560.0 * Math.Pow(CSysMess.Dm.HpList[array[0]].Fc, -1.042);
-                short num2 = short.Parse(num.ToString("0"));
-                if (num2 < 1)
+                double autoBase = 560.0 * Math.Pow(CSysMess.Dm.HpList[nameParts[0]].Fc, -1.042);
+                short roundedBase = short.Parse(autoBase.ToString("0"));
+                if (roundedBase < 1)
                 {
-                    num2 = 1;
+                    roundedBase = 1;
                 }
-                CSysMess.Dm.LimitList[array[0]].Attack = (short)(num2 * 10);
-                CSysMess.Dm.LimitList[array[0]].Release = (short)(16 * num2);
-                ChCnt chCnt = _chlist[array[0]];
-                ((LmtItem)chCnt.FindView(array[0] + "_Atk")).Value = (float)CSysMess.Dm.LimitList[array[0]].Attack / 10f;
-                ((LmtItem)chCnt.FindView(array[0] + "_Rel")).Value = CSysMess.Dm.LimitList[array[0]].Release;
+                CSysMess.Dm.LimitList[nameParts[0]].Attack = (short)(roundedBase * 10);
+                CSysMess.Dm.LimitList[nameParts[0]].Release = (short)(16 * roundedBase);
+                ChCnt chCnt = _chlist[nameParts[0]];
+                ((LmtItem)chCnt.FindView(nameParts[0] + "_Atk")).Value = (float)CSysMess.Dm.LimitList[nameParts[0]].Attack / 10f;
+                ((LmtItem)chCnt.FindView(nameParts[0] + "_Rel")).Value = CSysMess.Dm.LimitList[nameParts[0]].Release;
             }
         }
         else if (lmtItem.Name.Contains("Atk"))
         {
-            CSysMess.Dm.LimitList[array[0]].Attack = (short)(lmtItem.Value * 10f);
+            CSysMess.Dm.LimitList[nameParts[0]].Attack = (short)(lmtItem.Value * 10f);
         }
         else
         {
-            CSysMess.Dm.LimitList[array[0]].Release = (short)lmtItem.Value;
+            CSysMess.Dm.LimitList[nameParts[0]].Release = (short)lmtItem.Value;
         }
         // Slider drags only update the model and restart the timer; the send goes out when the
         // timer fires, after input has paused.
         // Only the last channel touched is kept in Output, so if another channel's change is still
         // pending, it is sent first.
-        if (_tm.Enabled && _tm.Output != array[0]) tm_Elapsed(_tm, null);
-        _tm.Output = array[0];
+        if (_tm.Enabled && _tm.Output != nameParts[0]) tm_Elapsed(_tm, null);
+        _tm.Output = nameParts[0];
         _tm.Enabled = true;
     }
 
