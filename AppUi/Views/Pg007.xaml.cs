@@ -17,7 +17,7 @@ public partial class Pg007 : ContentPage
 
     #region"Max Preload"
 
-    private async Task InitiLmt()
+    private async Task InitiPhaseItem()
     {
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
@@ -62,14 +62,14 @@ public partial class Pg007 : ContentPage
     #region"控件事件"
     private void item_ValueChanged(object? sender, EventArgs e)
     {
-        var photItem = sender as PhaseItem;
+        var phaseItem = sender as PhaseItem;
         // The model is updated before the command is built so ChGainSet sends the new phase.
-        CSysMess.Dm.ChGainList[photItem.Output].Phase = photItem.Phase;
+        CSysMess.Dm.ChGainList[phaseItem.Output].Phase = phaseItem.Phase;
         // The channel index is parsed back from the "Out" key, so keys must stay "Out" plus a
         // number from 0 to 255.
-        byte o = byte.Parse(photItem.Output.Replace("Out", ""));
-        byte[] cfc = null;
-        AmFunBuild.ChGainSet(CSysMess.Dm.DevInfo.ProId, 0X00, o, CSysMess.Dm.ChGainList[photItem.Output], true, ref cfc);
+        byte ch = byte.Parse(phaseItem.Output.Replace("Out", ""));
+        byte[] data = null;
+        AmFunBuild.ChGainSet(CSysMess.Dm.DevInfo.ProId, 0X00, ch, CSysMess.Dm.ChGainList[phaseItem.Output], true, ref data);
     }
     #endregion
 
@@ -84,7 +84,7 @@ public partial class Pg007 : ContentPage
         BleOpt.DevLeaved  += onDevLeaved;
         btn_Cnnt.Source =  CSysMess.Dm.Online ? "online" : "offline";
         lbl_Dev.Text = CSysMess.Dm.DevName;
-        await InitiLmt();
+        await InitiPhaseItem();
     }
 
     // The device events are static: a page that is not shown stops listening, so a closed one is let go.
