@@ -17,7 +17,7 @@ public partial class Pg008 : ContentPage
         _tmSend.Elapsed += _tmSend_Elapsed;
     }
 
-    private async Task InitiGainItem()
+    private async Task InitiDelayItem()
     {
         await MainThread.InvokeOnMainThreadAsync(async () =>
         {
@@ -28,14 +28,14 @@ public partial class Pg008 : ContentPage
             {
                 DelayItem item = new DelayItem();
                 item.Slv = slv;
-                var o = $"Out{i}";
+                var chn = $"Out{i}";
                 item.HeightRequest = 85;
                 item.MaximumHeightRequest = 100;
                 item.MaxValue = 20;
-                item.Value = CSysMess.Dm.DelayList[o].Time / 100f;
+                item.Value = CSysMess.Dm.DelayList[chn].Time / 100f;
                 item.Margin = new Thickness(0, 6, 0, 6);
                 item.Text = "CH " + (i + 1).ToString();
-                item.Output = o;
+                item.Output = chn;
                 item.Unit = "mm";
                 item.ValueChanged += item_ValueChanged;
                 item.BackgroundColor = i % 2 == 0 ? Color.FromRgb(31, 29, 30) : Color.FromRgb(18, 18, 18);
@@ -79,7 +79,7 @@ public partial class Pg008 : ContentPage
         DevLeaved += onDevLeaved;
         btn_Cnnt.Source = CSysMess.Dm.Online ? "online" : "offline";
         lbl_Dev.Text = CSysMess.Dm.DevName;
-        await InitiGainItem();
+        await InitiDelayItem();
     }
 
     // The device events are static: a page that is not shown stops listening, so a closed one is let go.
