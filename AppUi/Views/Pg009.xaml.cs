@@ -6,7 +6,7 @@ namespace AppUi.Views;
 public partial class Pg009 : ContentPage
 {
     private bool _isRead;
-    private int _pIdnx;
+    private int _pstIdx;
     private Queue<byte[]> _datalist = new Queue<byte[]>();
 
     string appDataPath = FileSystem.Current.AppDataDirectory;
@@ -45,7 +45,7 @@ public partial class Pg009 : ContentPage
             }
         }
 
-        _pIdnx = CSysMess.Dm.PstInfo.Current;
+        _pstIdx = CSysMess.Dm.PstInfo.Current;
     }
 
     protected override void OnAppearing()
@@ -88,7 +88,7 @@ public partial class Pg009 : ContentPage
 
         b.Background = Color.FromRgb(255, 73, 14);
         string[] values = b.StyleId.Split('_');
-        _pIdnx = byte.Parse(values[1]);
+        _pstIdx = byte.Parse(values[1]);
     }
 
     private async void btn_Save_Clicked(object sender, EventArgs e)
@@ -96,7 +96,7 @@ public partial class Pg009 : ContentPage
         if (_isRead)
             return;
 
-        if (CSysMess.Dm.PstInfo.Valids[_pIdnx] == 1)
+        if (CSysMess.Dm.PstInfo.Valids[_pstIdx] == 1)
         {
 #if ANDROID
         Android.Views.WindowManagerFlags _Flags = Android.Views.WindowManagerFlags.KeepScreenOn;
@@ -110,10 +110,10 @@ public partial class Pg009 : ContentPage
         }
         byte[] recdata = null;
 
-        AmFunBuild.PstSave(CSysMess.Dm.DevInfo.ProId,(byte)_pIdnx,CSysMess.Dm.PstNames[_pIdnx],true, ref recdata);
+        AmFunBuild.PstSave(CSysMess.Dm.DevInfo.ProId,(byte)_pstIdx,CSysMess.Dm.PstNames[_pstIdx],true, ref recdata);
 
-        CSysMess.Dm.PstInfo.Valids[_pIdnx] = 1;
-        CSysMess.Dm.PstInfo.Current = (byte)_pIdnx;
+        CSysMess.Dm.PstInfo.Valids[_pstIdx] = 1;
+        CSysMess.Dm.PstInfo.Current = (byte)_pstIdx;
     }
 
 
@@ -134,15 +134,15 @@ public partial class Pg009 : ContentPage
             return;
         }
 
-        _datalist = AppCommon.GetDevPresetData((byte)_pIdnx);
+        _datalist = AppCommon.GetDevPresetData((byte)_pstIdx);
         byte[] recdata = null;
-        AmFunBuild.PstLoad(CSysMess.Dm.DevInfo.ProId, (byte)_pIdnx, false, ref recdata);
+        AmFunBuild.PstLoad(CSysMess.Dm.DevInfo.ProId, (byte)_pstIdx, false, ref recdata);
         _datalist.Enqueue(recdata);
        
         pbar.IsVisible= true;
         pbar.IsRunning = true;
 
-        CSysMess.Dm.PstInfo.Current = (byte)_pIdnx;
+        CSysMess.Dm.PstInfo.Current = (byte)_pstIdx;
         _isRead=true;
         BleOpt.DataList.Enqueue(_datalist.Dequeue());
     }
@@ -201,21 +201,21 @@ public partial class Pg009 : ContentPage
 
     void InitFiles()
     {
-        string dirIndex = Path.Combine(appDataPath, "DspFiles", "");
-        if (!Directory.Exists(dirIndex))
+        string dspFilesDir = Path.Combine(appDataPath, "DspFiles", "");
+        if (!Directory.Exists(dspFilesDir))
         {
             return;
         }
 
         vsl.Children.Clear();
 
-        var sftpFilePaths = Directory.GetFiles(dirIndex, "*.*");
-        foreach (var filepath in sftpFilePaths)
+        var filePaths = Directory.GetFiles(dspFilesDir, "*.*");
+        foreach (var filepath in filePaths)
         {
-            string FileName = Path.GetFileName(filepath);
+            string fileName = Path.GetFileName(filepath);
 
             // <name>.<product id>: the name may hold dots itself.
-            string[] values = [Path.GetFileNameWithoutExtension(FileName), Path.GetExtension(FileName).TrimStart('.')];
+            string[] values = [Path.GetFileNameWithoutExtension(fileName), Path.GetExtension(fileName).TrimStart('.')];
             if (values[1] == CSysMess.Dm.DevInfo.ProId.ToString())
             {
                 var item = new UserCtl.PstItem();
@@ -296,14 +296,14 @@ public partial class Pg009 : ContentPage
 
         var item = sender as UserCtl.PstItem;
 
-        PopView testPop = new PopView();
-        testPop.FilePath=item.Path;
-        testPop.Text = item.Text;
+        PopView popup = new PopView();
+        popup.FilePath=item.Path;
+        popup.Text = item.Text;
 
         DateTime createTime = File.GetCreationTime(item.Path);
-        testPop.DateText = createTime.ToString("dd/MM/yyyy HH:mm:ss");
+        popup.DateText = createTime.ToString("dd/MM/yyyy HH:mm:ss");
 
-        this.ShowPopupAsync(testPop);
+        this.ShowPopupAsync(popup);
     }
 
     async void item_DelClicked(object? sender, EventArgs e)
@@ -351,10 +351,10 @@ public partial class Pg009 : ContentPage
 
         try
         {
-            string dirIndex = Path.Combine(appDataPath, "DspFiles", "");
-            if (!Directory.Exists(dirIndex))
+            string dspFilesDir = Path.Combine(appDataPath, "DspFiles", "");
+            if (!Directory.Exists(dspFilesDir))
             {
-                Directory.CreateDirectory(dirIndex);
+                Directory.CreateDirectory(dspFilesDir);
             }
 
             string path = Path.Combine(appDataPath, "DspFiles", ent_Text.Text + "." + CSysMess.Dm.DevInfo.ProId.ToString());
