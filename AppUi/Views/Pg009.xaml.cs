@@ -391,8 +391,7 @@ public partial class Pg009 : ContentPage
             }
             catch (Exception ex)
             {
-               string errormsgs = ex.ToString();
-                await DisplayAlert("Err", errormsgs, "OK");
+                await DisplayAlert("Err", ex.ToString(), "OK");
             }
         }
         catch (Exception ex)
