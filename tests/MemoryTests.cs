@@ -115,7 +115,7 @@ public class MemoryTests
         Connect();
         OpenMemories(local: true);
         PhoneHost.Tap("btn_Dev");
-        Assert.True(PhoneHost.Run(() => Find<Grid>("grd_Dev").IsVisible && !Find<Grid>("grd_Loacl").IsVisible));
+        Assert.True(PhoneHost.Run(() => Find<Grid>("grd_Dev").IsVisible && !Find<Grid>("grd_Local").IsVisible));
         PhoneHost.Tap("btn_Local");
         Assert.Equal(0, CSysMess.Dm.NoiseGate.Thd);
         PhoneHost.Answers.Enqueue(true);

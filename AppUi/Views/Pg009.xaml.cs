@@ -175,7 +175,7 @@ public partial class Pg009 : ContentPage
             return;
 
         grd_Dev.IsVisible = true;
-        grd_Loacl.IsVisible = false;
+        grd_Local.IsVisible = false;
 
         btn_Dev.Background = Color.FromRgb(20, 20, 20);
         btn_Local.Background = Color.FromRgb(42, 42, 42);
@@ -190,7 +190,7 @@ public partial class Pg009 : ContentPage
             return;
 
         grd_Dev.IsVisible = false;
-        grd_Loacl.IsVisible = true;
+        grd_Local.IsVisible = true;
 
         btn_Dev.Background = Color.FromRgb(42, 42, 42);
         btn_Local.Background = Color.FromRgb(20, 20, 20);
