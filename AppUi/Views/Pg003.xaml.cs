@@ -110,10 +110,10 @@ public partial class Pg003 : ContentPage
         {
             return;
         }
-        string[] strFiles = drs[0]["typelist"].ToString().Replace("\n", "").Split('|');
-        string[] mps = strFiles[0].Split(',');
+        string[] typeParts = drs[0]["typelist"].ToString().Replace("\n", "").Split('|');
+        string[] mps = typeParts[0].Split(',');
         hltpList = mps.ToList();
-        EqhltpList = strFiles[1].Split(',').ToList();
+        EqhltpList = typeParts[1].Split(',').ToList();
 
         _tpList = new ObservableCollection<object>();
 
@@ -444,8 +444,8 @@ public partial class Pg003 : ContentPage
         popCopy.ParentPage = this;
         popCopy.Size = new Size((float)screenWidth / 3, (float)screenHeight);
         popCopy.ChNum = CSysMess.Dm.HpList.Count;
-        var menu = await this.ShowPopupAsync(popCopy);
-        if (menu?.ToString() != "OK") { return; }
+        var result = await this.ShowPopupAsync(popCopy);
+        if (result?.ToString() != "OK") { return; }
         string fromChn = popCopy.FromChn;
         foreach (var toChn in popCopy.ToChnList)
         {
@@ -458,7 +458,7 @@ public partial class Pg003 : ContentPage
         }
         RefreshPage();
 
-        if (menu.ToString() == "OK")
+        if (result.ToString() == "OK")
         {
 #if ANDROID
             Platform.CurrentActivity?.Window?.SetFlags(WindowManagerFlags.LayoutNoLimits, WindowManagerFlags.LayoutNoLimits);
