@@ -111,8 +111,7 @@ public partial class Pg003 : ContentPage
             return;
         }
         string[] typeParts = drs[0]["typelist"].ToString().Replace("\n", "").Split('|');
-        string[] mps = typeParts[0].Split(',');
-        hltpList = mps.ToList();
+        hltpList = typeParts[0].Split(',').ToList();
         EqhltpList = typeParts[1].Split(',').ToList();
 
         _tpList = new ObservableCollection<object>();
