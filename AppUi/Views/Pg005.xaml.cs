@@ -42,10 +42,10 @@ public partial class Pg005 : ContentPage
         _eqParList = new ObservableCollection<object>();
         // Each entry of C0020 is "name:gain,gain,..." separated by '|'; the name becomes both the
         // dictionary key and the list text, so names must be unique or Add throws.
-        string[] st = AppCommon.GetText("C0020").Split('|');
-        for (int i = 0; i < st.Length; i++)
+        string[] presets = AppCommon.GetText("C0020").Split('|');
+        for (int i = 0; i < presets.Length; i++)
         {
-            string[] kv = st[i].Split(':');
+            string[] kv = presets[i].Split(':');
             _dicEqparList.Add(kv[0], kv[1]);
             LstItem item = new LstItem();
             item.Text = kv[0];
@@ -360,11 +360,11 @@ public partial class Pg005 : ContentPage
         var mainDisplayInfo = DeviceDisplay.Current.MainDisplayInfo;
         var width = mainDisplayInfo.Width / mainDisplayInfo.Density;
         var height = mainDisplayInfo.Height / mainDisplayInfo.Density;
-        PopMem model = new PopMem();
-        model.Size = new Microsoft.Maui.Graphics.Size((float)width / 4, (float)height / 4 * 3);
-        model.SelectedItemChanged += par_SelectedItemChanged;
-        model.ItemList = _eqParList;
-        this.ShowPopupAsync(model);
+        PopMem popup = new PopMem();
+        popup.Size = new Microsoft.Maui.Graphics.Size((float)width / 4, (float)height / 4 * 3);
+        popup.SelectedItemChanged += par_SelectedItemChanged;
+        popup.ItemList = _eqParList;
+        this.ShowPopupAsync(popup);
     }
     void par_SelectedItemChanged(object sender, SelectedChangedEventArgs e)
     {
