@@ -81,17 +81,17 @@ public partial class MainPage : ContentPage
         AppCommon.MainPage = this;
 
         _eqParList = [];
-        var temp = AppCommon.GetText("C0020").Split('|');
-        var a = 0;
-        foreach (var t in temp)
+        var presets = AppCommon.GetText("C0020").Split('|');
+        var idx = 0;
+        foreach (var preset in presets)
         {
-            var str=t.Split(':');
-            _dicEqparList.Add(str[0],str[1]);
+            var kv=preset.Split(':');
+            _dicEqparList.Add(kv[0],kv[1]);
             LstItem item = new LstItem();
-            item.Text=str[0];
-            item.Idx=(byte)a;
+            item.Text=kv[0];
+            item.Idx=(byte)idx;
             _eqParList.Add(item);
-            a++;
+            idx++;
         }
     }
 
