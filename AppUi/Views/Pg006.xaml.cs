@@ -174,8 +174,8 @@ public partial class Pg006 : ContentPage
 #if ANDROID
         Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.Window.SetFlags(Android.Views.WindowManagerFlags.KeepScreenOn, Android.Views.WindowManagerFlags.KeepScreenOn);
 #endif
-        bool t = await this.DisplayAlert("Question", "Reset all equalization for this channel?", "Yes", "Cancel");
-        if (!t)
+        bool answer = await this.DisplayAlert("Question", "Reset all equalization for this channel?", "Yes", "Cancel");
+        if (!answer)
         {
             return;
         }
@@ -253,9 +253,9 @@ public partial class Pg006 : ContentPage
         {
             if (v is ChBtn)
             {
-                ChBtn cbtn2 = (ChBtn)v;
-                cbtn2.BackColor = Color.FromRgb(42, 42, 42);
-                cbtn2.TextColor = Colors.White;
+                ChBtn chBtn = (ChBtn)v;
+                chBtn.BackColor = Color.FromRgb(42, 42, 42);
+                chBtn.TextColor = Colors.White;
             }
         }
         cbtn.BackColor = Color.FromRgb(30, 30, 30);
@@ -291,34 +291,34 @@ public partial class Pg006 : ContentPage
             
             // Gain is clamped to ±1500 hundredths, ±15 dB; with an increment of 10 each repeat
             // moves 0.1 dB, so 1495 steps to 1500 rather than 1505.
-            float oldvalue = CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain;
+            float gain = CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain;
             if (_cbtn == 1)
             {
-                if (oldvalue + _increment <= 1500)
+                if (gain + _increment <= 1500)
                 {
-                    oldvalue += _increment;
+                    gain += _increment;
                 }
                 else
                 {
-                    oldvalue = 1500;
+                    gain = 1500;
                 }
             }
             else if (_cbtn == -1)
             {
-                if (oldvalue - _increment >= -1500)
+                if (gain - _increment >= -1500)
                 {
-                    oldvalue -= _increment;
+                    gain -= _increment;
                 }
                 else
                 {
-                    oldvalue = -1500;
+                    gain = -1500;
                 }
             }
 
             // Nothing is redrawn or sent once the gain is pinned at a limit.
-            if (oldvalue != CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain)
+            if (gain != CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain)
             {
-                CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain = (short)oldvalue;
+                CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain = (short)gain;
 
                 this.eq.setEq(eq.CurrEqIndex, CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Type
                     , CSysMess.Dm.EqList[_chn][this.eq.CurrEqIndex].Fc
@@ -414,19 +414,19 @@ public partial class Pg006 : ContentPage
         pop.ChNum = CSysMess.Dm.HpList.Count;
         pop.ParentPage = this;
         if (await this.ShowPopupAsync(pop) as string != "OK") return;
-        string formCh = pop.FromChn;
+        string fromCh = pop.FromChn;
         List<string> toChList = pop.ToChnList;
         foreach (var chn in toChList)
         {
             // Bands are copied by index; when the target has fewer bands the extra source bands
             // are dropped, and when it has more, its remaining bands keep their values.
-            for (int i = 0; i < CSysMess.Dm.EqList[formCh].Count; i++)
+            for (int i = 0; i < CSysMess.Dm.EqList[fromCh].Count; i++)
             {
                 if (i<=CSysMess.Dm.EqList[chn].Count-1)
                 {
                     // Each band is copied with Copy() so that later edits to the source channel do
                     // not change the target.
-                    CSysMess.Dm.EqList[chn][i] = CSysMess.Dm.EqList[formCh][i].Copy();
+                    CSysMess.Dm.EqList[chn][i] = CSysMess.Dm.EqList[fromCh][i].Copy();
                 }
             }
             byte[] write = null;
