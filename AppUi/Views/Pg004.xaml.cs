@@ -93,7 +93,7 @@ public partial class Pg004 : ContentPage
                 thdItem.Value = CSysMess.Dm.LimitList[chName].Thrd;
                 // Attack is stored in tenths, so a stored 125 shows as 12.5; every write back
                 // multiplies by 10 to keep that scale.
-                atkItem.Value = (float)CSysMess.Dm.LimitList[chName].Attack / 10f;
+                atkItem.Value = CSysMess.Dm.LimitList[chName].Attack / 10f;
                 relItem.Value = CSysMess.Dm.LimitList[chName].Release;
                 cnt.Text = text;
                 cnt.BackgroundColor = ((i % 2 == 0) ? Color.FromRgb(31, 29, 30) : Color.FromRgb(18, 18, 18));
@@ -170,7 +170,7 @@ public partial class Pg004 : ContentPage
                     // tenths, so in auto mode the two stay in a fixed ratio.
                     CSysMess.Dm.LimitList[lmtItem.Output].Release = (short)(16 * roundedBase);
                     ChCnt chCnt = _chlist[lmtItem.Output];
-                    ((LmtItem)chCnt.FindView(lmtItem.Output + "_Atk")).Value = (float)CSysMess.Dm.LimitList[lmtItem.Output].Attack / 10f;
+                    ((LmtItem)chCnt.FindView(lmtItem.Output + "_Atk")).Value = CSysMess.Dm.LimitList[lmtItem.Output].Attack / 10f;
                     ((LmtItem)chCnt.FindView(lmtItem.Output + "_Rel")).Value = CSysMess.Dm.LimitList[lmtItem.Output].Release;
                 }
                 break;
@@ -209,7 +209,7 @@ public partial class Pg004 : ContentPage
                 CSysMess.Dm.LimitList[nameParts[0]].Attack = (short)(roundedBase * 10);
                 CSysMess.Dm.LimitList[nameParts[0]].Release = (short)(16 * roundedBase);
                 ChCnt chCnt = _chlist[nameParts[0]];
-                ((LmtItem)chCnt.FindView(nameParts[0] + "_Atk")).Value = (float)CSysMess.Dm.LimitList[nameParts[0]].Attack / 10f;
+                ((LmtItem)chCnt.FindView(nameParts[0] + "_Atk")).Value = CSysMess.Dm.LimitList[nameParts[0]].Attack / 10f;
                 ((LmtItem)chCnt.FindView(nameParts[0] + "_Rel")).Value = CSysMess.Dm.LimitList[nameParts[0]].Release;
             }
         }

@@ -144,7 +144,7 @@ public partial class Pg005 : ContentPage
         CSysMess.Dm.EqList[_chn][e.Index].Q = (short)(eq.MainPeqList[e.Index].Q * 100);
         // Any manual edit marks the preset as index 0xc, so the preset button no longer reflects
         // the stored preset after a drag.
-        CSysMess.Dm.InEqEff.EffId = (byte)0xc;
+        CSysMess.Dm.InEqEff.EffId = 0xc;
         byte[] rst = null;
         AmFunBuild.InEqEffSet(
            CSysMess.Dm.DevInfo.ProId,
@@ -282,7 +282,7 @@ public partial class Pg005 : ContentPage
     {
         // The first step happens on press so a short tap still changes the gain by one increment;
         // _tm then repeats it while held.
-        if (CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain + (short)_increment >= (short)1500)
+        if (CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain + (short)_increment >= 1500)
         {
             CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Gain =1500;
         }
@@ -301,7 +301,7 @@ public partial class Pg005 : ContentPage
               0, 0, (byte)eq.CurrEqIndex,
               CSysMess.Dm.EqList[_chn][eq.CurrEqIndex]
           , true, ref upData);
-        CSysMess.Dm.InEqEff.EffId = (byte)0xc;
+        CSysMess.Dm.InEqEff.EffId = 0xc;
         AmFunBuild.InEqEffSet(
                CSysMess.Dm.DevInfo.ProId,
                0,
@@ -333,7 +333,7 @@ public partial class Pg005 : ContentPage
               0, 0, (byte)eq.CurrEqIndex,
               CSysMess.Dm.EqList[_chn][eq.CurrEqIndex]
           , true, ref upData);
-        CSysMess.Dm.InEqEff.EffId = (byte)0xc;
+        CSysMess.Dm.InEqEff.EffId = 0xc;
         AmFunBuild.InEqEffSet(
                CSysMess.Dm.DevInfo.ProId,
                0,

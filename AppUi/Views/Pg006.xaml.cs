@@ -67,7 +67,7 @@ public partial class Pg006 : ContentPage
             this.vsl.Add(chBtn);
             if (i < CSysMess.Dm.HpList.Count - 1)
             {
-                global::Microsoft.Maui.Controls.Image image = new global::Microsoft.Maui.Controls.Image();
+                Image image = new Image();
                 image.Source = "line";
                 image.Aspect = Aspect.AspectFit;
                 image.WidthRequest = 1;
@@ -279,7 +279,7 @@ public partial class Pg006 : ContentPage
 
         // Timers fire off the UI thread, so the gain step and the redraw of the curve run through
         // the dispatcher.
-        this.Dispatcher.Dispatch((Action)(() =>
+        this.Dispatcher.Dispatch(() =>
         {
             // After the button has been held for more than one second the repeat speeds up from
             // 150 ms to 20 ms; release sets the interval to 200, which is then the starting rate
@@ -330,7 +330,7 @@ public partial class Pg006 : ContentPage
                 _tmSend.Tag = eq.CurrEqIndex;
                 _tmSend.Enabled = true;
             }
-        }));
+        });
     }
 
     private void btn_Add_Released(object sender, EventArgs e)
@@ -474,11 +474,11 @@ public partial class Pg006 : ContentPage
     private void onDevLeaved(byte[] write,byte[] recdata, ushort comId)
     {
         // Devices leave on a BLE callback thread, so the icon update runs through the dispatcher.
-        this.Dispatcher.Dispatch((Action)(() =>
+        this.Dispatcher.Dispatch(() =>
         {
             this.btn_Cnnt.Source = "offline";
 
-        }));
+        });
     }
 
     private void upd_Fc_ValueClicked(object sender, EventArgs e)
@@ -489,7 +489,7 @@ public partial class Pg006 : ContentPage
         pop.MaxValue = 20000;
         pop.MinValue = 20;
         // The keyboard popup works in display units; Fc is in Hz, while Q is divided by 100.
-        pop.Value = (float)CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Fc;
+        pop.Value = CSysMess.Dm.EqList[_chn][eq.CurrEqIndex].Fc;
         pop.Places = 0;
         pop.ValueChanged += keyValueChanged;
         this.ShowPopupAsync(pop);

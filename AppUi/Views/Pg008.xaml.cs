@@ -68,9 +68,9 @@ public partial class Pg008 : ContentPage
     {
         _tmSend.Enabled = false;
         // Channel number comes from the "OutN" key, so "Out3" gives 3.
-        byte ch = byte.Parse((_tmSend).Output.Replace("Out", ""));
+        byte ch = byte.Parse(_tmSend.Output.Replace("Out", ""));
         byte[] sendbytes = null;
-        AmFunBuild.ChDelaySet(CSysMess.Dm.DevInfo.ProId, (byte)0, ch, CSysMess.Dm.DelayList[_tmSend.Output],true, ref sendbytes);
+        AmFunBuild.ChDelaySet(CSysMess.Dm.DevInfo.ProId, 0, ch, CSysMess.Dm.DelayList[_tmSend.Output],true, ref sendbytes);
     }
 
     protected override async void OnAppearing()

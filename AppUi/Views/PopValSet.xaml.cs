@@ -112,7 +112,7 @@ public partial class PopValSet :CommunityToolkit.Maui.Views.Popup
     private void tBar_ValueChanged(object sender, EventArgs e)
     {
         string fmt = "0.".PadRight(_places + 2, '0');
-        string str = ((float)tBar.Value / 100f).ToString(fmt);
+        string str = (tBar.Value / 100f).ToString(fmt);
         // The stored value is re-read from the formatted text so it matches what the label shows,
         // e.g. 1234 on the track with Places 1 stores 12.3.
         _value = float.Parse(str);

@@ -135,11 +135,11 @@ public partial class PopView : Popup
                 gain += $"{Ci}" + $"  [ {(fc.Presets[0].ChGainList[i].Gain / 100f).ToString()}dB ]\r\n";
                 Cross += $"{Ci}";                
                 if (fc.Presets[0].HpList[i].Bypass==0)
-                    Cross += "\r\n       HPF  " + fc.Presets[0].HpList[i].Fc.ToString() + $"  {Lbpnl[(int)fc.Presets[0].HpList[i].Type]}" + "\r\n";
+                    Cross += "\r\n       HPF  " + fc.Presets[0].HpList[i].Fc.ToString() + $"  {Lbpnl[fc.Presets[0].HpList[i].Type]}" + "\r\n";
                 else
                     Cross += "\r\n       HPF  " + fc.Presets[0].HpList[i].Fc.ToString() + "  [ OFF ]" + "\r\n";
                 if(fc.Presets[0].LpList[i].Bypass==0)
-                    Cross += "       LPF  " + fc.Presets[0].LpList[i].Fc.ToString() + $"  {Lbpnl[(int)fc.Presets[0].LpList[i].Type]}" + "\r\n";                
+                    Cross += "       LPF  " + fc.Presets[0].LpList[i].Fc.ToString() + $"  {Lbpnl[fc.Presets[0].LpList[i].Type]}" + "\r\n";                
                 else
                     Cross += "       LPF  " + fc.Presets[0].LpList[i].Fc.ToString() + "  [ OFF ]" + "\r\n";
 
