@@ -76,25 +76,25 @@ public partial class PopView : Popup
                 return;
             // Product ids are matched as text inside a DataTable filter, so exactly one row per id
             // is expected and the first match wins.
-            var ItemList=AppCommon.DeviceDt.Select($"proid='{CSysMess.Dm.DevInfo.ProId}'");
-            if (ItemList.Length == 0)
+            var rows=AppCommon.DeviceDt.Select($"proid='{CSysMess.Dm.DevInfo.ProId}'");
+            if (rows.Length == 0)
                 return;
-            List<string>Lbpnl=new List<string>();
+            List<string>typeNames=new List<string>();
             // Only the first '|'-separated group of "typelist" is used. Its comma-separated
             // entries are indexed by the HP/LP filter Type, so a Type past the list's end throws,
             // leaves every label unchanged and shows the error.
-            Lbpnl = ItemList[0]["typelist"].ToString().Replace("\n","").Split('|')[0].Split(',').ToList();
+            typeNames = rows[0]["typelist"].ToString().Replace("\n","").Split('|')[0].Split(',').ToList();
             string conf = File.ReadAllText(_path);
             var opt = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
-            DevFactory fc = JsonSerializer.Deserialize<DevFactory>(conf, opt)!;
+            DevFactory factory = JsonSerializer.Deserialize<DevFactory>(conf, opt)!;
             // A preset saved for a different product id is ignored, and the summary keeps whatever
             // it showed before.
-            if (CSysMess.Dm.DevInfo.ProId != ushort.Parse(fc.ProId))
+            if (CSysMess.Dm.DevInfo.ProId != ushort.Parse(factory.ProId))
                 return;
-            string rt = "";
+            string rout = "";
             // Gain is stored offset so that -6000 maps to 0% and 600 maps to 100%; for example, a
             // stored 0 gives 6000/6600*100 = 91%.
-            string G = ((fc.McuPreset.MainGain.Gain + 6000) / 6600f * 100).ToString("0");
+            string G = ((factory.McuPreset.MainGain.Gain + 6000) / 6600f * 100).ToString("0");
             string gain = $"Main  [ {G}% ]\r\n";
             string Cross = "";
             string Limit = "";
@@ -104,12 +104,12 @@ public partial class PopView : Popup
             string Eq_Out = "";
             // Input EQ is EqList[0], and per-channel output EQ starts at EqList[i+1]. The number
             // of output entries therefore has to be at least the channel count plus one.
-            for (int i = 0; i < fc.Presets[0].EqList[0].Length; i++)
+            for (int i = 0; i < factory.Presets[0].EqList[0].Length; i++)
             {
-                Eq_In += "[ "+(i + 1).ToString()+ " ]" + "  F: " + fc.Presets[0].EqList[0][i].Fc.ToString() + " Hz";
-                string gn = (fc.Presets[0].EqList[0][i].Gain / 100f).ToString();                
+                Eq_In += "[ "+(i + 1).ToString()+ " ]" + "  F: " + factory.Presets[0].EqList[0][i].Fc.ToString() + " Hz";
+                string gn = (factory.Presets[0].EqList[0][i].Gain / 100f).ToString();                
                 Eq_In += "    G: " + gn + " dB";
-                if (i < fc.Presets[0].EqList[0].Length - 1)
+                if (i < factory.Presets[0].EqList[0].Length - 1)
                     Eq_In += "\r\n";                    
             }
             Eq_In = $"{Eq_In}";         
@@ -119,55 +119,55 @@ public partial class PopView : Popup
             {
                 string Ci = $"CH {i+1}";
                 string ln = "";
-                for (int j = 0; j < fc.McuPreset.MixerList[i].Length; j++)
+                for (int j = 0; j < factory.McuPreset.MixerList[i].Length; j++)
                 {                
-                    if (fc.McuPreset.MixerList[i][j].Gain != 0)
+                    if (factory.McuPreset.MixerList[i][j].Gain != 0)
                     {
                         string Lb = "In" + (j + 1).ToString();
                         ln += $"{Lb}" + '+';
                     }            
                 }
-                rt += $"{Ci}" + "  ";
+                rout += $"{Ci}" + "  ";
                 // The slice removes the trailing '+'; a channel with no route ends its line too.
                 if (!ln.Equals(""))
-                    rt += ln[..^1];
-                rt += "\r\n";
-                gain += $"{Ci}" + $"  [ {(fc.Presets[0].ChGainList[i].Gain / 100f).ToString()}dB ]\r\n";
+                    rout += ln[..^1];
+                rout += "\r\n";
+                gain += $"{Ci}" + $"  [ {(factory.Presets[0].ChGainList[i].Gain / 100f).ToString()}dB ]\r\n";
                 Cross += $"{Ci}";                
-                if (fc.Presets[0].HpList[i].Bypass==0)
-                    Cross += "\r\n       HPF  " + fc.Presets[0].HpList[i].Fc.ToString() + $"  {Lbpnl[fc.Presets[0].HpList[i].Type]}" + "\r\n";
+                if (factory.Presets[0].HpList[i].Bypass==0)
+                    Cross += "\r\n       HPF  " + factory.Presets[0].HpList[i].Fc.ToString() + $"  {typeNames[factory.Presets[0].HpList[i].Type]}" + "\r\n";
                 else
-                    Cross += "\r\n       HPF  " + fc.Presets[0].HpList[i].Fc.ToString() + "  [ OFF ]" + "\r\n";
-                if(fc.Presets[0].LpList[i].Bypass==0)
-                    Cross += "       LPF  " + fc.Presets[0].LpList[i].Fc.ToString() + $"  {Lbpnl[fc.Presets[0].LpList[i].Type]}" + "\r\n";                
+                    Cross += "\r\n       HPF  " + factory.Presets[0].HpList[i].Fc.ToString() + "  [ OFF ]" + "\r\n";
+                if(factory.Presets[0].LpList[i].Bypass==0)
+                    Cross += "       LPF  " + factory.Presets[0].LpList[i].Fc.ToString() + $"  {typeNames[factory.Presets[0].LpList[i].Type]}" + "\r\n";                
                 else
-                    Cross += "       LPF  " + fc.Presets[0].LpList[i].Fc.ToString() + "  [ OFF ]" + "\r\n";
+                    Cross += "       LPF  " + factory.Presets[0].LpList[i].Fc.ToString() + "  [ OFF ]" + "\r\n";
 
                 Eq_Out += Ci + "  \r\n";
-                for (int j = 0; j < fc.Presets[0].EqList[i+1].Length; j++)
+                for (int j = 0; j < factory.Presets[0].EqList[i+1].Length; j++)
                 {
-                    string f= fc.Presets[0].EqList[i+1][j].Fc.ToString()+" Hz";                    
+                    string f= factory.Presets[0].EqList[i+1][j].Fc.ToString()+" Hz";                    
                     Eq_Out += "[ " + (j + 1).ToString() + " ]" + "  F: " +f;
-                    string gn = (fc.Presets[0].EqList[i+1][j].Gain / 100f).ToString();
+                    string gn = (factory.Presets[0].EqList[i+1][j].Gain / 100f).ToString();
                     Eq_Out += "    G: " + gn + " dB";
-                    string q= (fc.Presets[0].EqList[i + 1][j].Q / 100f).ToString();
+                    string q= (factory.Presets[0].EqList[i + 1][j].Q / 100f).ToString();
                     Eq_Out += "    Q: " + q + "\r\n";
                 }
 
                 Limit += $"{Ci}";                
-                Limit +="\r\n       Threshold  "+fc.Presets[0].LimitList[i].Thrd.ToString()+"\r\n";
+                Limit +="\r\n       Threshold  "+factory.Presets[0].LimitList[i].Thrd.ToString()+"\r\n";
                 // Attack is divided by 10 with integer division, so the remainder is truncated;
                 // for example, 25 shows as 2.
-                Limit += "       Attack  " + (fc.Presets[0].LimitList[i].Attack/10).ToString() + "\r\n";
-                Limit += "       Release  " + fc.Presets[0].LimitList[i].Release.ToString() + "\r\n";
+                Limit += "       Attack  " + (factory.Presets[0].LimitList[i].Attack/10).ToString() + "\r\n";
+                Limit += "       Release  " + factory.Presets[0].LimitList[i].Release.ToString() + "\r\n";
 
                 // Any non-zero phase value is shown as 180°.
-                string phase=fc.Presets[0].ChGainList[i].Phase == 0 ? "0°" : "180°";
+                string phase=factory.Presets[0].ChGainList[i].Phase == 0 ? "0°" : "180°";
                 Phase += $"{Ci}" + $"  [ {phase} ]\r\n";
 
                 // Delay time is stored in hundredths of a millisecond. For example, 150 becomes
                 // 1.5 ms before it is converted to millimetres and truncated to a whole number.
-                int mm = (int)AppCommon.MsToMm(fc.Presets[0].DelayList[i].Time / 100f);
+                int mm = (int)AppCommon.MsToMm(factory.Presets[0].DelayList[i].Time / 100f);
                 Delay+=$"{Ci}" + $"  [ {mm.ToString()} mm ]\r\n";
             }
             
@@ -179,7 +179,7 @@ public partial class PopView : Popup
             Lbl_Gain.Text = gain;
             Lbl_Limiter.Text = Limit;
             Lbl_Phase.Text = Phase;
-            Lbl_Rout.Text = rt;
+            Lbl_Rout.Text = rout;
         }
         catch (Exception ex)
         {
