@@ -65,8 +65,8 @@ public partial class PgPwSet : ContentPage
                 DevOpt.CSysMess.Dm.DevPw.PwChars = bytes.ToArray();
             }
             // The new password is stored locally before it is sent to the device.
-            byte[]? IcComPk = null;
-            DevOpt.AmFunBuild.PwSet(DevOpt.CSysMess.Dm.DevInfo.ProId, sNewPw, true, ref IcComPk);
+            byte[]? data = null;
+            DevOpt.AmFunBuild.PwSet(DevOpt.CSysMess.Dm.DevInfo.ProId, sNewPw, true, ref data);
             IsOk = true;
             await Shell.Current.GoToAsync("..");
         }
