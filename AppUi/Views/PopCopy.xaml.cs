@@ -90,10 +90,10 @@ public partial class PopCopy : Popup
 		{
 			if (v is CheckBoxEx)
 			{
-				CheckBoxEx cbto = (CheckBoxEx)v;
-				if (cbto.Channel == cb.Channel)
+				CheckBoxEx cbfrom = (CheckBoxEx)v;
+				if (cbfrom.Channel == cb.Channel)
 					continue;
-				cbto.IsChecked = false;
+				cbfrom.IsChecked = false;
 			}
 		}
     }
