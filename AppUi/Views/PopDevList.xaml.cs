@@ -43,20 +43,20 @@ public partial class PopDevList : ContentPage
      
     private void Initi()
     {
-        var a1 = new ObservableCollection<object>();
-        foreach (System.Data.DataRow drw in AppCommon.DeviceDt.Rows)
+        var items = new ObservableCollection<object>();
+        foreach (System.Data.DataRow row in AppCommon.DeviceDt.Rows)
         {
-            LstItem li = new LstItem();
-            li.Text = drw["devname"].ToString();
+            LstItem item = new LstItem();
+            item.Text = row["devname"].ToString();
             // The shown input count is the stored count minus 2, so an innum of 10 displays 8.
             // int.Parse throws on a non-numeric cell.
-            li.InputNum = (int.Parse(drw["innum"].ToString())-2).ToString();
-            li.OutputNum = drw["outnum"].ToString();
+            item.InputNum = (int.Parse(row["innum"].ToString())-2).ToString();
+            item.OutputNum = row["outnum"].ToString();
             // ushort.Parse throws if proid is not a number or lies outside 0 to 65535.
-            li.ProId = ushort.Parse(drw["proid"].ToString());
-            a1.Add(li);
+            item.ProId = ushort.Parse(row["proid"].ToString());
+            items.Add(item);
         }
-        lv.ItemsSource = a1;
+        lv.ItemsSource = items;
     }
 
 	protected override void OnAppearing()
@@ -71,9 +71,9 @@ public partial class PopDevList : ContentPage
     //设备选择事件
     private async void OnDeviceSelected(object sender, SelectedItemChangedEventArgs e)
     {
-        var ci = (ushort)((e.SelectedItem as AppUi.Modes.LstItem).ProId );
+        var proId = (ushort)((e.SelectedItem as AppUi.Modes.LstItem).ProId );
         // The main page receives the product id before this page navigates one level back.
-        AppCommon.MainPage.OnResultReturned(ci);
+        AppCommon.MainPage.OnResultReturned(proId);
         await Shell.Current.GoToAsync("..");
     }
 	private async void OnCloseModalClicked(object sender, EventArgs e)
