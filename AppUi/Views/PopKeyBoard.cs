@@ -60,8 +60,8 @@ public partial class PopKeyBoard : Popup
 			_value = value;
 			
 			// Formatted value
-			string x = "0.".PadRight(_places + 2, '0');
-			string val=_value.ToString(x);
+			string fmt = "0.".PadRight(_places + 2, '0');
+			string val=_value.ToString(fmt);
 
 			// Propagate
 			lbl_Value.Text = val + _unit;
@@ -130,18 +130,18 @@ public partial class PopKeyBoard : Popup
 
 	private async void btn_OK_Clicked(object sender, EventArgs e)
     {
-        string val0 = lbl_Value.Text;
+        string text = lbl_Value.Text;
 
 		// An empty entry or a lone minus is not a number, so OK does nothing and the popup stays
 		// open.
-		if (val0.Equals("") || val0.Equals("-"))
+		if (text.Equals("") || text.Equals("-"))
 			return;
 
         float val = _value;
         // The shown text may use the current culture's decimal comma, so it becomes a dot before
         // invariant parsing. If nothing was typed, the text still carries the unit and the parse
         // fails, so the old value stays.
-        if (!float.TryParse(val0.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
+        if (!float.TryParse(text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out val))
             val = _value;
 
         if (val > _maxValue)
