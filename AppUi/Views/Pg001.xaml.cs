@@ -37,8 +37,8 @@ public partial class Pg001 : ContentPage
 			_tList.Clear();
 			// Each entry has the form "proid:names", and entries are separated by ';'. A duplicate
 			// or non-numeric proid throws here.
-			string[] s = AppCommon.GetText("C0001").Split(';');
-			foreach (var item in s)
+			string[] entries = AppCommon.GetText("C0001").Split(';');
+			foreach (var item in entries)
 			{
 				string[] info = item.Split(':');
 				ushort pid = ushort.Parse(info[0]);
@@ -51,8 +51,8 @@ public partial class Pg001 : ContentPage
 				inputnames = new Dictionary<string, string>();
 				// Names for this product have the form "In0-name|In1-name"; a product id missing
 				// from the list throws.
-				s = _tList[DevOpt.CSysMess.Dm.DevInfo.ProId].Split("|");
-				foreach (var item in s)
+				entries = _tList[DevOpt.CSysMess.Dm.DevInfo.ProId].Split("|");
+				foreach (var item in entries)
 				{
 					string[] info = item.Split('-');
 					inputnames.Add(info[0], info[1]);
@@ -200,19 +200,19 @@ public partial class Pg001 : ContentPage
 		// Disabling before building the frame means a change that arrives during the build starts
 		// a new 150 ms wait rather than being dropped.
 		_tm.Enabled = false;
-		byte[] d = null;
+		byte[] data = null;
 		if (_tm.Tag.ToString() == "Atten")
 		{
 
 
-            DevOpt.AmFunBuild.MainSrcAttenSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.SrcAtten, true, ref d);
+            DevOpt.AmFunBuild.MainSrcAttenSet(CSysMess.Dm.DevInfo.ProId, CSysMess.Dm.SrcAtten, true, ref data);
         }
 		else
         {
             // Output ids have the form "Out" plus the zero-based index, so "Out3" gives channel
             // byte 3.
             byte ch = byte.Parse(_tm.Output.Replace("Out", ""));
-            DevOpt.AmFunBuild.MixSet(CSysMess.Dm.DevInfo.ProId, ch, CSysMess.Dm.MixList[_tm.Output], true, ref d);
+            DevOpt.AmFunBuild.MixSet(CSysMess.Dm.DevInfo.ProId, ch, CSysMess.Dm.MixList[_tm.Output], true, ref data);
 			
         }
 		
