@@ -124,10 +124,10 @@ public partial class GainItem : ContentView
         bd.HeightRequest = height / 2;
         // A radius of half the height rounds the ends fully, e.g. height 40 gives radius 10 on a
         // border 20 high.
-        var rr = (float)bd.HeightRequest / 2;
+        var cornerRadius = (float)bd.HeightRequest / 2;
         bd.StrokeShape = new RoundRectangle()
         {
-            CornerRadius = new CornerRadius(rr, rr, rr, rr),
+            CornerRadius = new CornerRadius(cornerRadius, cornerRadius, cornerRadius, cornerRadius),
         };
     }
     public event EventHandler MuteClicked;

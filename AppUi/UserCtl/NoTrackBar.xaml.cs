@@ -89,10 +89,10 @@ namespace AppUi.UserCtl
 
             // Corner radius of half the height gives fully rounded ends, e.g. height 40 gives
             // radius 20 on each corner.
-            float pp = (float)height / 2;
+            float cornerRadius = (float)height / 2;
             bd.StrokeShape = new RoundRectangle
             {
-                CornerRadius = new CornerRadius(pp, pp, pp, pp) // 定义四个角的半径
+                CornerRadius = new CornerRadius(cornerRadius, cornerRadius, cornerRadius, cornerRadius) // 定义四个角的半径
             };
         }
 

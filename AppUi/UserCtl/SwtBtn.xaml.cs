@@ -29,10 +29,10 @@ public partial class SwtBtn : ContentView
         bddr.WidthRequest = width;
         bddr.HeightRequest = height;
         // Half the height gives fully round ends, e.g. height 30 gives corner radius 15.
-        var dt = (float)height / 2;
+        var cornerRadius = (float)height / 2;
         bddr.StrokeShape = new Microsoft.Maui.Controls.Shapes.RoundRectangle()
         {
-            CornerRadius = new CornerRadius(dt, dt, dt, dt)
+            CornerRadius = new CornerRadius(cornerRadius, cornerRadius, cornerRadius, cornerRadius)
         };
         btn_State.MinimumWidthRequest = 5;
         btn_State.MinimumHeightRequest = 5;
