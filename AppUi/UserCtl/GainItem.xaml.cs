@@ -48,15 +48,15 @@ public partial class GainItem : ContentView
             _value = value;
             // The slider works in hundredths of a dB, e.g. -20.5 becomes -2050.
             tBar.Value = Convert.ToInt32(_value * 100);
-            var vv = (float)Math.Round(_value, _places);
-            var uu = vv + _unit;
+            var rounded = (float)Math.Round(_value, _places);
+            var text = rounded + _unit;
             // Rounding a small negative such as -0.04 gives negative zero, which prints as "-0";
             // it is shown as "0" instead.
-            if (uu == "-0" + _unit)
-                uu = "0" + _unit;
-            if (uu == "-0.0" + _unit)
-                uu = "0.0" + _unit;
-            lbl_Value.Text = uu;
+            if (text == "-0" + _unit)
+                text = "0" + _unit;
+            if (text == "-0.0" + _unit)
+                text = "0.0" + _unit;
+            lbl_Value.Text = text;
             //加载图片
             if (_mute == 0)
             {
@@ -154,12 +154,12 @@ public partial class GainItem : ContentView
             if (_value > -40f && _value <= -20f) btn_Mute.Source = "spk2";
             if (_value > -20f && _value <= MaxValue) btn_Mute.Source = "spk3";
         }
-        var v1 = _value + _unit;
-        if (v1 == "-0" + _unit)
-            v1 = "0" + _unit;
-        if (v1 == "-0.0" + _unit)
-            v1 = "0.0" + _unit;
-        lbl_Value.Text = v1;
+        var text = _value + _unit;
+        if (text == "-0" + _unit)
+            text = "0" + _unit;
+        if (text == "-0.0" + _unit)
+            text = "0.0" + _unit;
+        lbl_Value.Text = text;
         if (ValueChanged != null)
             ValueChanged(this, new EventArgs());
     }
