@@ -74,9 +74,9 @@ namespace AppUi.UserCtl
             // otherwise the XAML sizing stands.
             if (_square)
             {
-                double zl = Math.Min(width, height);
-                bd.WidthRequest = zl;
-                bd.HeightRequest = zl;
+                double side = Math.Min(width, height);
+                bd.WidthRequest = side;
+                bd.HeightRequest = side;
             }
         }
         /// <summary>
