@@ -62,8 +62,7 @@ public partial class DelayItem : ContentView
     /// </summary>
     void SetVal()
     {
-        var vl = AppCommon.MsToMm(Value) * 10;
-        tBar.Value = vl;
+        tBar.Value = AppCommon.MsToMm(Value) * 10;
         string str = "";
         switch (_unit)
         {
@@ -110,8 +109,7 @@ public partial class DelayItem : ContentView
     public event EventHandler<EventArgs>? ValueChanged;
     private void tBar_ValueChanged(object? sender, EventArgs e)
     {
-        var val = AppCommon.MmtoMs(tBar.Value / 10);
-        Value = val;
+        Value = AppCommon.MmtoMs(tBar.Value / 10);
         ValueChanged?.Invoke(this, new EventArgs());
     }
     private void btn_Red_Pressed(object? sender, EventArgs e)
