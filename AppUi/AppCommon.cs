@@ -55,7 +55,7 @@ namespace AppUi
         /// 初始化当前设备配置
         /// </summary>
         /// <param name="proId">设备项目</param>
-        public static DevMess InlitDevMess(UInt16 proId)
+        public static DevMess InitiDevMess(UInt16 proId)
         {
             // Any bad cell in the row ends up in the catch. This covers a short comma list, a
             // non-numeric value or a duplicate key, and the caller gets null instead of a

@@ -99,7 +99,7 @@ public partial class MainPage : ContentPage
     {
         try
         {
-            CSysMess.Dm = AppCommon.InlitDevMess(pid);
+            CSysMess.Dm = AppCommon.InitiDevMess(pid);
             CSysMess.Dm.DevInfo.ProId = pid;
 
             foreach (var k in CSysMess.Dm.OutModeList.Keys)
@@ -430,7 +430,7 @@ public partial class MainPage : ContentPage
 
                 var info = CSysMess.Dm.DevInfo; // Only Scan Items
                 var proid = info.ProId;
-                CSysMess.Dm = AppCommon.InlitDevMess(proid); // Initial some variable
+                CSysMess.Dm = AppCommon.InitiDevMess(proid); // Initial some variable
 
                 // If devices is new
                 if (CSysMess.Dm == null)
