@@ -115,25 +115,25 @@ namespace AppUi
                 // Every comma list read here is indexed by output channel. Each must have at least
                 // outnum entries, or Convert on a missing index throws and the method returns
                 // null.
-                string[] fcList = rows[0]["hfc"].ToString().Split(',');
-                string[] bpList = rows[0]["hbp"].ToString().Split(',');
-                string[] typeListh = rows[0]["htype"].ToString().Split(',');
+                string[] hpFcList = rows[0]["hfc"].ToString().Split(',');
+                string[] hpBpList = rows[0]["hbp"].ToString().Split(',');
+                string[] hpTypeList = rows[0]["htype"].ToString().Split(',');
 
-                string[] fcList1= rows[0]["lfc"].ToString().Split(',');
-                string[] bpList1 = rows[0]["lbp"].ToString().Split(',');
-                string[] typeList1 = rows[0]["ltype"].ToString().Split(',');
+                string[] lpFcList= rows[0]["lfc"].ToString().Split(',');
+                string[] lpBpList = rows[0]["lbp"].ToString().Split(',');
+                string[] lpTypeList = rows[0]["ltype"].ToString().Split(',');
 
                 // ngthd must parse as a 16-bit signed value.
-                string thd = rows[0]["ngthd"].ToString(); //NG 阈值
+                string ngThd = rows[0]["ngthd"].ToString(); //NG 阈值
 
-                dm.NoiseGate.Thd = Convert.ToInt16(thd);
+                dm.NoiseGate.Thd = Convert.ToInt16(ngThd);
 
                 string[] siteList = rows[0]["site"].ToString().Split(',');
                 string[] sdList = rows[0]["side"].ToString().Split(',');
                 string[] spkList = rows[0]["spk"].ToString().Split(',');
                 // eqch gives the EqList keys in table order. Preset code and the queue builders
                 // expect one key "In" plus keys "Out0", "Out1" and so on.
-                string[] chSite = rows[0]["eqch"].ToString().Split(',');
+                string[] eqKeys = rows[0]["eqch"].ToString().Split(',');
                 // eqfc is indexed by band, not by channel. Every channel's band j starts at the
                 // same frequency, so eqfc needs as many entries as the largest eqcount.
                 string[] chFc = rows[0]["eqfc"].ToString().Split(',');
@@ -142,7 +142,7 @@ namespace AppUi
                 string[] chCount= rows[0]["eqcount"].ToString().Split(',');
                 // Threshold, attack and release are single values, so every output limiter starts
                 // with the same settings.
-                string thd1 = rows[0]["thd"].ToString();
+                string lmtThd = rows[0]["thd"].ToString();
                 string atk= rows[0]["atk"].ToString();
                 string rel= rows[0]["rel"].ToString();
                 // Every per-output dictionary is filled in the same loop. Their key order
@@ -152,10 +152,10 @@ namespace AppUi
                     string chnKey = "Out" + i;
                     dm.ChGainList.Add(chnKey, new P_Gain());
                     dm.DelayList.Add(chnKey, new P_Delay());
-                    dm.HpList.Add(chnKey, new P_Hlp() { Bypass=Convert.ToByte(bpList[i]),Fc= Convert.ToUInt16(fcList[i]),Type= Convert.ToByte(typeListh[i]) });
-                    dm.LpList.Add(chnKey, new P_Hlp() { Bypass = Convert.ToByte(bpList1[i]), Fc = Convert.ToUInt16(fcList1[i]),Type=Convert.ToByte(typeList1[i]) });
+                    dm.HpList.Add(chnKey, new P_Hlp() { Bypass=Convert.ToByte(hpBpList[i]),Fc= Convert.ToUInt16(hpFcList[i]),Type= Convert.ToByte(hpTypeList[i]) });
+                    dm.LpList.Add(chnKey, new P_Hlp() { Bypass = Convert.ToByte(lpBpList[i]), Fc = Convert.ToUInt16(lpFcList[i]),Type=Convert.ToByte(lpTypeList[i]) });
                     dm.OutModeList.Add(chnKey, new P_OutMode() { Site = Convert.ToByte(siteList[i]), Side = Convert.ToByte(sdList[i]), Spk = Convert.ToByte(spkList[i]) });
-                    dm.LimitList.Add(chnKey, new P_Limit() { Attack = Convert.ToInt16(atk), Thrd = Convert.ToInt16(thd1), Release = Convert.ToInt16(rel) });
+                    dm.LimitList.Add(chnKey, new P_Limit() { Attack = Convert.ToInt16(atk), Thrd = Convert.ToInt16(lmtThd), Release = Convert.ToInt16(rel) });
                     dm.ClipList.Add(chnKey, new M_Clip());
                     dm.ChVolList.Add(chnKey, new M_Vol());
                     dm.PhaseAngList.Add(chnKey, new P_PhaseAng());
@@ -164,10 +164,10 @@ namespace AppUi
 
                 // Example: eqch "In,Out0", eqcount "10,8" and eqfc with 10 entries give In bands
                 // 0..9 and Out0 bands 0..7.
-                for (int i = 0; i < chSite.Length; i++)  //通道数据初始化
+                for (int i = 0; i < eqKeys.Length; i++)  //通道数据初始化
                 {
                     Dictionary<int, P_Eq> dicP = new Dictionary<int, P_Eq>();
-                    // chCount must have at least as many entries as chSite.
+                    // chCount must have at least as many entries as eqKeys.
                     int count = Convert.ToInt32(chCount[i]);
                     for (int j = 0; j < count; j++)
                     {
@@ -179,7 +179,7 @@ namespace AppUi
                         pEq.Bypass = 0;
                         dicP.Add(j,pEq);
                     }
-                    dm.EqList.Add(chSite[i], dicP);
+                    dm.EqList.Add(eqKeys[i], dicP);
                 }
 
                 // btkeys are byte keys. A duplicate throws, and BuildMcuPreset later uses each key
