@@ -217,11 +217,9 @@ namespace AppUi
                     }
                     dm.MixList.Add(chnKey,dic);
                 }
-                M_State mc = new M_State();
                 // Input clip state is kept only for inputs 0 and 1.
-                dm.InClipStaList.Add(0, mc);
-                M_State mc1 = new M_State();
-                dm.InClipStaList.Add(1, mc1);
+                dm.InClipStaList.Add(0, new M_State());
+                dm.InClipStaList.Add(1, new M_State());
                 dm.DevName = rows[0]["devname"].ToString();
                 dm.DevUnit= rows[0]["unit"].ToString();
                 // Slots 0 and 1 are named "0" and "1". Slot i from 2 up is named "memory i-1", so
