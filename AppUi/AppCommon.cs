@@ -885,10 +885,10 @@ namespace AppUi
                 return ach;
             if (side == 1)
                 aSide = 2;
-            DataRow[] rows1 = OutSetDt.Select($"site='{site}' and side='{aSide}' and spk='{spk}'");
-            if (rows1.Length == 0)
+            DataRow[] partnerRows = OutSetDt.Select($"site='{site}' and side='{aSide}' and spk='{spk}'");
+            if (partnerRows.Length == 0)
                 return ach;
-            ach=rows1[0]["chn"].ToString();
+            ach=partnerRows[0]["chn"].ToString();
             return ach;
         }
 
@@ -903,19 +903,19 @@ namespace AppUi
             {
                 if (key.Contains("Out"))
                 {
-                    // Each "Out" key must have a row in OutSetDt, since rows1[0] is read without a
+                    // Each "Out" key must have a row in OutSetDt, since rows[0] is read without a
                     // check.
-                    DataRow[] rows1 = OutSetDt.Select($"chn='{key}'");
-                    rows1[0]["Site"] = CSysMess.Dm.OutModeList[key].Site;
-                    rows1[0]["Side"] = CSysMess.Dm.OutModeList[key].Side;
-                    rows1[0]["Spk"] = CSysMess.Dm.OutModeList[key].Spk;
+                    DataRow[] rows = OutSetDt.Select($"chn='{key}'");
+                    rows[0]["Site"] = CSysMess.Dm.OutModeList[key].Site;
+                    rows[0]["Side"] = CSysMess.Dm.OutModeList[key].Side;
+                    rows[0]["Spk"] = CSysMess.Dm.OutModeList[key].Spk;
                     if(!string.IsNullOrEmpty(CSysMess.Dm.OutModeList[key].UsrName))
                     {
-                        rows1[0]["text"] = CSysMess.Dm.OutModeList[key].UsrName;
+                        rows[0]["text"] = CSysMess.Dm.OutModeList[key].UsrName;
                     }
                     else
                     {
-                        rows1[0]["text"] = SetOutName(CSysMess.Dm.OutModeList[key].Site, CSysMess.Dm.OutModeList[key].Side, CSysMess.Dm.OutModeList[key].Spk);
+                        rows[0]["text"] = SetOutName(CSysMess.Dm.OutModeList[key].Site, CSysMess.Dm.OutModeList[key].Side, CSysMess.Dm.OutModeList[key].Spk);
                     }
                     
                 }
