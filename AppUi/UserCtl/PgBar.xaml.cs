@@ -185,25 +185,25 @@ namespace AppUi.UserCtl
             if (_showParText && _parText!= "")
             {
                 // Measured at the font size plus 2, giving some slack around the drawn text.
-                M.SizeF cc = canvas.GetStringSize(_parText, Font.Default, _fnsize + 2, M.HorizontalAlignment.Left, M.VerticalAlignment.Center);
-                canvas.DrawString(_parText, 5, (float)(Height - cc.Height) / 2f - 1, cc.Width, cc.Height + 2, M.HorizontalAlignment.Right, M.VerticalAlignment.Center);
+                M.SizeF size = canvas.GetStringSize(_parText, Font.Default, _fnsize + 2, M.HorizontalAlignment.Left, M.VerticalAlignment.Center);
+                canvas.DrawString(_parText, 5, (float)(Height - size.Height) / 2f - 1, size.Width, size.Height + 2, M.HorizontalAlignment.Right, M.VerticalAlignment.Center);
             }
             if (_showValText)
             {
-                string aa = _value.ToString("0") + _unit;
-                M.SizeF cc = canvas.GetStringSize(aa, Font.Default, _fnsize + 2, M.HorizontalAlignment.Center, M.VerticalAlignment.Center);
-                canvas.DrawString(aa, (float)(Width - cc.Width) / 2f, (float)(Height - cc.Height) / 2f - 1, cc.Width, cc.Height + 2, M.HorizontalAlignment.Right, M.VerticalAlignment.Center);
+                string text = _value.ToString("0") + _unit;
+                M.SizeF size = canvas.GetStringSize(text, Font.Default, _fnsize + 2, M.HorizontalAlignment.Center, M.VerticalAlignment.Center);
+                canvas.DrawString(text, (float)(Width - size.Width) / 2f, (float)(Height - size.Height) / 2f - 1, size.Width, size.Height + 2, M.HorizontalAlignment.Right, M.VerticalAlignment.Center);
 
             }
 
             if (_showPecText)
             {
                 // Percentage of the range, e.g. -22.5 in -60..15 shows "50%".
-                string aa = ((_value - _min) / (_max - _min) * 100).ToString("0") + "%";
-                M.SizeF cc = canvas.GetStringSize(aa, Font.Default, _fnsize + 2, M.HorizontalAlignment.Right, M.VerticalAlignment.Center);
+                string text = ((_value - _min) / (_max - _min) * 100).ToString("0") + "%";
+                M.SizeF size = canvas.GetStringSize(text, Font.Default, _fnsize + 2, M.HorizontalAlignment.Right, M.VerticalAlignment.Center);
                 // Right-aligned and inset by half the height to clear the rounded end of the
                 // enclosing border.
-                canvas.DrawString(aa, (float)(Width - cc.Width - Height / 2), (float)(Height - cc.Height) / 2f - 1, cc.Width, cc.Height + 2, M.HorizontalAlignment.Right, M.VerticalAlignment.Center);
+                canvas.DrawString(text, (float)(Width - size.Width - Height / 2), (float)(Height - size.Height) / 2f - 1, size.Width, size.Height + 2, M.HorizontalAlignment.Right, M.VerticalAlignment.Center);
             }
         }
 
@@ -217,19 +217,19 @@ namespace AppUi.UserCtl
         void TouchMoveEx(object sender, M.Point e)
         {
             float v_fw = (float)((_max - _min) / Width);
-            float vv = ((float)e.X - _x) * v_fw;
+            float dx = ((float)e.X - _x) * v_fw;
 
-            if (_value + vv > _max)
+            if (_value + dx > _max)
             {
                 _value = _max;
             }
-            else if (_value + vv < _min)
+            else if (_value + dx < _min)
             {
                 _value = _min;
             }
             else
             {
-                _value += vv;
+                _value += dx;
             }
             // Tracks the last touch position so each move only adds its own delta.
             _x = (float)e.X;
