@@ -145,11 +145,11 @@ public partial class Pg005 : ContentPage
         // Any manual edit marks the preset as index 0xc, so the preset button no longer reflects
         // the stored preset after a drag.
         CSysMess.Dm.InEqEff.EffId = 0xc;
-        byte[] rst = null;
+        byte[] upData = null;
         AmFunBuild.InEqEffSet(
            CSysMess.Dm.DevInfo.ProId,
            0,
-           CSysMess.Dm.InEqEff, true, ref rst);
+           CSysMess.Dm.InEqEff, true, ref upData);
         // Dragging raises many ValueChanged events; the band itself is only sent when _tmSend
         // fires, while the preset id is sent at once. Tag keeps the band edited.
         _tmSend.Tag = eq.CurrEqIndex;
