@@ -198,8 +198,8 @@ namespace AppUi
                 // throw.
                 foreach (string ch in mixCh)
                 {
-                    string[] index = ch.Split('|');
-                    chIndexDic.Add(Convert.ToByte(index[0]), Convert.ToInt16(index[1]));
+                    string[] parts = ch.Split('|');
+                    chIndexDic.Add(Convert.ToByte(parts[0]), Convert.ToInt16(parts[1]));
                 }
                 int inChnNum = int.Parse(rows[0]["innum"].ToString());
                 // The mix matrix has outnum rows keyed "OutN". Each row has innum cells keyed
@@ -522,10 +522,10 @@ namespace AppUi
             // key in the mix row to take effect.
             string[] devCh = rows[0]["inputs"].ToString().Split('|');
             Dictionary<byte, string> inChDic = new Dictionary<byte, string>();
-            foreach (string chList in devCh)
+            foreach (string group in devCh)
             {
-                string[] ch = chList.Split(':');
-                inChDic.Add(Convert.ToByte(ch[0]),ch[1]);
+                string[] parts = group.Split(':');
+                inChDic.Add(Convert.ToByte(parts[0]),parts[1]);
             }
             // Gains are 100 for a full feed and 50 per side for the summed case (Site 2). Inputs
             // not listed end up at 0.
