@@ -27,7 +27,7 @@ namespace GarnoNo
         {
             base.OnSizeAllocated(width, height);
 
-            InlitDrawParameters();
+            InitiDrawParameters();
             Invalidate();
         }
 
@@ -338,7 +338,7 @@ namespace GarnoNo
         /// Runs only once. After the first successful call, later size changes do not recompute the
         /// layout.
         /// </summary>
-        public void InlitDrawParameters()
+        public void InitiDrawParameters()
         {
             if (_isinit)
                 return;

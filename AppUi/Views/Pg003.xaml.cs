@@ -46,7 +46,7 @@ public partial class Pg003 : ContentPage
     #region <==== 你的功能函数 ====>
     /// <summary>
     /// Builds one button per output channel, with a divider image between buttons but not after the
-    /// last one. The first button starts highlighted to match _chn = "Out0" set in Initil.
+    /// last one. The first button starts highlighted to match _chn = "Out0" set in Initi.
     /// </summary>
     private void InitiChBtn()
     {
@@ -82,7 +82,7 @@ public partial class Pg003 : ContentPage
         }
     }
 
-    public void Initil()
+    public void Initi()
     {
         eq.OtherColorList = new Dictionary<int, Color>();
         for (int i = 0; i < _colorList.Length; i++)
@@ -264,7 +264,7 @@ public partial class Pg003 : ContentPage
 
     #region <==== 系统函数 ====>
     /// <summary>
-    /// Channel buttons are created before Initil resets _chn and the overlay list, and refreshing
+    /// Channel buttons are created before Initi resets _chn and the overlay list, and refreshing
     /// is left to OnSizeAllocated.
     /// </summary>
     protected override void OnAppearing()
@@ -275,7 +275,7 @@ public partial class Pg003 : ContentPage
         lbl_Dev.Text = CSysMess.Dm.DevName;
 
         InitiChBtn();
-        Initil();
+        Initi();
     }
     /// <summary>
     /// Runs after each layout pass. The short delay lets the graph pick up its new size before the
